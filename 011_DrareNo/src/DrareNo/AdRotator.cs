@@ -7,7 +7,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.ComponentModel;
 using System.Diagnostics;
-using MELREDOR;
 
 namespace DrareNo
 {

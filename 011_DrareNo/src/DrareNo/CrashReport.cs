@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
-using BRAND;
 
 namespace DrareNo
 {

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Diagnostics.CodeAnalysis;
-using MELREDOR;
 using TRANSLATIONS;
 
 namespace DrareNo

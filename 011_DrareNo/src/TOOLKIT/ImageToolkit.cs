@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-namespace TOOLKIT
+namespace DrareNo
 {
   public static class ImageToolkit
   {

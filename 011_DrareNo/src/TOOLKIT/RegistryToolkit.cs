@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
-namespace TOOLKIT
+namespace DrareNo
 {
   public static class RegistryToolkit
   {
