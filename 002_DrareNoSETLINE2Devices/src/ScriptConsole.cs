@@ -43,6 +43,25 @@ namespace DrareNo.SETLINE2.Devices
 		#endregion
 		
 		private static readonly Mutex		dialogsMutex			= new Mutex();
+
+		/// <summary>
+		/// The console as the script view shows it: a script runs (ACTIVE), failed (ERROR) or
+		/// the console is ready.
+		/// </summary>
+		public enum IOStateLevels { Ready, Running, Error }
+
+		public new IOStateLevels State
+		{
+			get
+			{
+				switch (base.State)
+				{
+					case global::DrareNo.SETLINE2.IOStateLevels.ACTIVE: return IOStateLevels.Running;
+					case global::DrareNo.SETLINE2.IOStateLevels.ERROR: return IOStateLevels.Error;
+					default: return IOStateLevels.Ready;
+				}
+			}
+		}
 		
 		public ScriptConsole()
 		{

@@ -4,7 +4,6 @@ using System.Text;
 using System.IO.Ports;
 using System.Windows.Forms;
 using System.Xml;
-using DrareNo.Reader;
 using System.IO;
 using DrareNo.SETLINE2;
 using DrareNo;
@@ -133,7 +132,7 @@ namespace DrareNo.SETLINE2.Devices
 		
 		/// <summary>
 		/// Each tag maps back to a setter; a missing attribute or bad value makes Parse throw, and
-		/// unknown tags are ignored.
+		/// the other tags go to the base class.
 		/// </summary>
 		protected override void XMLTag (string srcFile, XmlReader input)
 		{
@@ -162,6 +161,9 @@ namespace DrareNo.SETLINE2.Devices
 			case "signals":
 				RTS = Boolean.Parse(input.GetAttribute("rts"));
 				DTR = Boolean.Parse(input.GetAttribute("dtr"));
+				break;
+			default:
+				base.XMLTag(srcFile, input);
 				break;
 
 			}

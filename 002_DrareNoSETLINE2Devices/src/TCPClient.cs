@@ -202,7 +202,7 @@ namespace DrareNo.SETLINE2.Devices
 
       public override string
       LastError
-      { get{ return "(not implemented)"; }
+      { get{ return StateProperty.StateString; }
       }
 
       public int

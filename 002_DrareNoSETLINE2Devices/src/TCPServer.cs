@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
-using DrareNo.SETLINE2.Toolkit;
 
 namespace DrareNo.SETLINE2.Devices
 {
@@ -100,7 +99,7 @@ namespace DrareNo.SETLINE2.Devices
                 // left to the caller.
                 if (c.Online)
                 {
-                    c.OnlineProperty.PropertyUpdated += TcpClientOnlineProperty_PropertyUpdated;
+                    c.OnlineProperty.PropertyWritten += TcpClientOnlineProperty_PropertyUpdated;
                     activeClients.Add(c);
                 }
             }
@@ -163,7 +162,7 @@ namespace DrareNo.SETLINE2.Devices
             {
                 // Unsubscribe first: setting Online false would otherwise run the handler, which
                 // removes the client from activeClients while this loop iterates it and throws.
-                c.OnlineProperty.PropertyUpdated -= TcpClientOnlineProperty_PropertyUpdated;
+                c.OnlineProperty.PropertyWritten -= TcpClientOnlineProperty_PropertyUpdated;
 
                 try
                 {
@@ -210,7 +209,7 @@ namespace DrareNo.SETLINE2.Devices
             if (!client.Online)
             {
                 client.Dispose();
-                client.OnlineProperty.PropertyUpdated -= TcpClientOnlineProperty_PropertyUpdated;
+                client.OnlineProperty.PropertyWritten -= TcpClientOnlineProperty_PropertyUpdated;
                 this.activeClients.Remove(client);
             }
         }
@@ -223,6 +222,7 @@ namespace DrareNo.SETLINE2.Devices
         protected override void XMLTags(string dstFile, StreamWriter output)
         {
             base.XMLTags(dstFile, output);
+            output.WriteLine(string.Format("<server port=\"{0}\" />", ServerPortProperty.Value));
         }
 
         /// <summary>
@@ -232,6 +232,7 @@ namespace DrareNo.SETLINE2.Devices
         /// <param name="input">Handle to a XmlReader that wraps the file to process</param>
         protected override void XMLTag(string srcFile, XmlReader input)
         {
+            if (input.Name == "server") ImportAttribute(input, "port", ServerPortProperty);
             base.XMLTag(srcFile, input);
         }
 

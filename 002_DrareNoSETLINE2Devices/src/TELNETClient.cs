@@ -220,7 +220,7 @@ namespace DrareNo.SETLINE2.Devices
           case TelnetOptions.SUPPRESSGOAHEAD:
             GoAheadEnabledProperty.Write( false ); break;
           default:
-            throw new UnsupportedFeatureException( String.Format("TELNET option {0} cannot be enabled", (int)buf[0] ) );
+            throw new UnsupportedFeatureException( String.Format("TELNET option {0} cannot be disabled", (int)buf[0] ) );
         }
       }
       else

@@ -1,4 +1,3 @@
-using DrareNo.SETLINE2.Toolkit;
 
 namespace DrareNo.SETLINE2.Devices
 {

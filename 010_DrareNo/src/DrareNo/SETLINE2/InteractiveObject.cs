@@ -652,7 +652,7 @@ namespace DrareNo.SETLINE2 {
 			string pollingTag = string.Format("<polling enabled=\"{0}\" />", EnablePollingProperty.Value);
 			output.WriteLine(pollingTag);
 
-			string transactionTag = string.Format("<transaction timeout=\"{0}\" />", LockTransactionTimeout.Value);
+			string transactionTag = string.Format(CultureInfo.InvariantCulture, "<transaction timeout=\"{0}\" />", LockTransactionTimeout.Value);
 			output.WriteLine(transactionTag);
 		}
 

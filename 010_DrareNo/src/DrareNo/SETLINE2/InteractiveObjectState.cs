@@ -8,7 +8,10 @@ namespace DrareNo.SETLINE2
   {
     NORMAL = 0,		// The lowest level must have index 0
     WARNING = 1,
-    ERROR = 2
+    ERROR = 2,
+    ACTIVE = 3,		// a running activity (a script): ranks between NORMAL and WARNING
+    Warning = WARNING, Error = ERROR, Critical = ERROR, FAIL = ERROR,
+    Info = NORMAL, Information = NORMAL, Success = NORMAL, READY = NORMAL, TRANSPARENT = NORMAL
   };
 
 
@@ -19,18 +22,21 @@ namespace DrareNo.SETLINE2
     NO_REPLY_FROM_PEER,
     POLLING_TASK,
     REPORT_MODIFIED,
-    SCRIPT_RUNNING
+    SCRIPT_RUNNING,
+    RUNNING = SCRIPT_RUNNING, CONFIGURATION = REPORT_MODIFIED, DeviceIO = EXPORT_TO_PRINTER,
+    IO = EXPORT_TO_FILE, FileIO = EXPORT_TO_FILE, None = EXPORT_TO_FILE, Empty = EXPORT_TO_FILE
   };
 
 
   /// <summary>
-  /// Collects keyed messages at three levels; a key sits in at most one level list at a time.
+  /// Collects keyed messages at four levels; a key sits in at most one level list at a time.
   /// </summary>
   public class InteractiveObjectState : InteractiveProperty
   {
     private readonly List<object> normalKeys = new List<object>();
     private readonly List<object> warningKeys = new List<object>();
     private readonly List<object> errorKeys = new List<object>();
+    private readonly List<object> activeKeys = new List<object>();
     /// <summary>
     /// Text stays in this table after its key is removed from a level, and is cleared only by
     /// Reset().
@@ -53,6 +59,7 @@ namespace DrareNo.SETLINE2
         normalKeys.Clear();
         warningKeys.Clear();
         errorKeys.Clear();
+        activeKeys.Clear();
         stringsForKeys.Clear();
 
         OnPropertyUpdated();
@@ -83,6 +90,8 @@ namespace DrareNo.SETLINE2
         updated = true;
       }
 
+      // A key leaves ACTIVE whatever level it is set to or reset from.
+      updated |= activeKeys.Remove(key);
       return updated;
     }
 
@@ -125,6 +134,12 @@ namespace DrareNo.SETLINE2
             errorKeys.Add(key);
             added = true;
           }
+          break;
+
+        case IOStateLevels.ACTIVE:
+          removed = ResetSilently(key, true, true, true);
+          activeKeys.Add(key);
+          added = true;
           break;
 
         default:
@@ -199,7 +214,7 @@ namespace DrareNo.SETLINE2
         else if (warningKeys.Contains(key))
           return true;
         else
-          return normalKeys.Contains(key);
+          return normalKeys.Contains(key) || activeKeys.Contains(key);
       }
     }
 
@@ -217,6 +232,8 @@ namespace DrareNo.SETLINE2
             return IOStateLevels.ERROR;
           else if (warningKeys.Count > 0)
             return IOStateLevels.WARNING;
+          else if (activeKeys.Count > 0)
+            return IOStateLevels.ACTIVE;
           else
             return IOStateLevels.NORMAL;
         }
@@ -266,7 +283,7 @@ namespace DrareNo.SETLINE2
           }
           else
           {
-            foreach (object normalKey in normalKeys)
+            foreach (object normalKey in (activeKeys.Count != 0 ? activeKeys : normalKeys))
             {
               k = normalKey;
               msg = stringsForKeys[k] as string;

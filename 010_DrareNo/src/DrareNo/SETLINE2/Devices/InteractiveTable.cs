@@ -68,6 +68,7 @@ namespace DrareNo.SETLINE2.Devices
         {
           this.xValues = this.defaultX;
           this.yValues = this.defaultY;
+          ScanMinMax();
           // Notifies only when something differed from the defaults; repeated Reset calls stay
           // silent.
           OnPropertyUpdated();
