@@ -145,13 +145,13 @@ namespace DrareNo.SETLINE2.Chart
 
                         if (axisDirection == Direction.X)
                         {
-                            vpMin = decimal.Min(vpMin, cd.TransformedXMin);
-                            vpMax = decimal.Max(vpMax, cd.TransformedXMax);
+                            vpMin = Math.Min(vpMin, cd.TransformedXMin);
+                            vpMax = Math.Max(vpMax, cd.TransformedXMax);
                         }
                         else
                         {
-                            vpMin = decimal.Min(vpMin, cd.TransformedYMin);
-                            vpMax = decimal.Max(vpMax, cd.TransformedYMax);
+                            vpMin = Math.Min(vpMin, cd.TransformedYMin);
+                            vpMax = Math.Max(vpMax, cd.TransformedYMax);
                         }
                     }
                 }
@@ -208,7 +208,7 @@ namespace DrareNo.SETLINE2.Chart
                 // 0.25 gives 200..400.
                 decimal delta = viewportMax - viewportMin;
                 decimal v = max - min;
-                v = decimal.Max(v - delta, 0);
+                v = Math.Max(v - delta, 0);
                 fixedMin = v * fixedPercentage;
                 fixedMax = fixedMin + delta;
                 Console.Out.WriteLine("FixedPercentage=" + fixedPercentage.ToString());
@@ -230,7 +230,7 @@ namespace DrareNo.SETLINE2.Chart
             // Shows the last window of the span, counted from zero. Data 0..500 with a window of
             // 100 gives 400..500, and a shorter span gives 0..window.
             decimal v = max - min;
-            decimal vMin = decimal.Max(v - slidingView, 0);
+            decimal vMin = Math.Max(v - slidingView, 0);
             min = vMin;
             max = min + slidingView;
         }

@@ -791,9 +791,7 @@ namespace DrareNo.SETLINE2.Chart {
         private void UpdateMouse_delegate() {
             Point p = System.Windows.Forms.Cursor.Position;
             Point local = PointToClient(p);
-            // The cursor is tested against Bounds, which is in parent coordinates, while local is
-            // in client coordinates.
-            if (!Bounds.Contains(local)) {
+            if (!ClientRectangle.Contains(local)) {
                 MouseHasLeft();
             }
             else {

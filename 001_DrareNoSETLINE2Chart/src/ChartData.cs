@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime;
 using System.Drawing;
-using DrareNo.SETLINE2.Toolkit;
 
 namespace DrareNo.SETLINE2.Chart {
     // either a sine wave, a probability distribution or a bunch of manually placed points

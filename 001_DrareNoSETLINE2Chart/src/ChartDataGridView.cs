@@ -414,6 +414,8 @@ namespace DrareNo.SETLINE2.Chart {
 
 		private void FromChartToGrid_delegate() {
 			if (chartData != null) {
+				// The grid is refilled from the chart, so its edits must not flow back to the chart.
+				DisableEvents();
 				int rowIndex = 0;
 				foreach (ChartPoint point in chartData.Points) {
 					// Existing rows are overwritten in place rather than cleared, which keeps the
@@ -451,6 +453,7 @@ namespace DrareNo.SETLINE2.Chart {
 						dataGridView1.Columns[0].DisplayIndex = 1;
 						break;
 				}
+				EnableEvents();
 			}
 		}
 

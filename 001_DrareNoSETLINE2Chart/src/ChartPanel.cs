@@ -39,7 +39,7 @@ namespace DrareNo.SETLINE2.Chart {
         private void InitializeComponent() {
             this.panel2 = new System.Windows.Forms.Panel();
             this.panel1 = new System.Windows.Forms.Panel();
-            this.ribbon1 = new global::DrareNo.SETLINE2.Chart.Ribbon();
+            this.ribbon1 = new global::DrareNo.Ribbon();
             this.SuspendLayout();
             // 
             // panel2
