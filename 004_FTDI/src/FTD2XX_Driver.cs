@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using DrareNo.SETLINE2;
-using FTD2XX_NET;
 
 namespace FTDI
 {
