@@ -178,6 +178,7 @@ namespace Tests
             r2.Leave();
             WaitFor(() => writing);
             var r3 = RWLock.GetLock(name);
+            Assert.Throws<TimeoutException>(() => r3.Enter(50)); // no reader beside the writer
             r3.Enter(); // blocks until the writer leaves
             Assert.False(writing);
             r3.Leave();

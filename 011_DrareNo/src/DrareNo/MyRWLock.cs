@@ -71,7 +71,11 @@ namespace DrareNo
             {
                 ReadersWaitingToAcquireReaderLock++;
 
-                readersQueue.WaitOne(millisecondsTimeout, true);
+                if (readersQueue.WaitOne(millisecondsTimeout, true) == false)
+                {
+                    ReadersWaitingToAcquireReaderLock--;
+                    throw new TimeoutException();
+                }
 
                 ReadersWaitingToAcquireReaderLock--;
             }
