@@ -13,6 +13,12 @@ namespace DrareNo.SETLINE2.Chart {
 			if (disposing && (components != null)) {
 				components.Dispose();
 			}
+			if (disposing) {
+				// Mono clears the rows of a disposed grid: the chart keeps its points and no
+				// longer refills this grid.
+				DisableEvents();
+				UnregisterEvents();
+			}
 			base.Dispose(disposing);
 
 			// to avoid memory leaks

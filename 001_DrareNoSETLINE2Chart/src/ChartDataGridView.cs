@@ -377,8 +377,8 @@ namespace DrareNo.SETLINE2.Chart {
 			}
 
 			// Duplicates are checked only on the column the chart is sorted by. The row being
-			// edited may keep its own value. The new row is skipped here because AddPoint rejects
-			// its duplicates with ArgumentException.
+			// edited may keep its own value. The new row is skipped here: ChartData admits equal
+			// keys, so an import adds its point first and is refused by this check just after.
 			if (columnIndex == 0 && chartData.SortColumn == ChartData.SortingColumn.X) {
 				int existingX = chartData.PointExistsWithSameX(value);
 				if (existingX != -1 && existingX != rowIndex && rowIndex != dataGridView1.NewRowIndex) {
@@ -583,8 +583,9 @@ namespace DrareNo.SETLINE2.Chart {
 					}
 					string line;
 					int currentRow = 0;
-					// Clearing raises RowsRemoved, which also removes the points from ChartData.
-					dataGridView1.Rows.Clear();
+					// Emptying ChartData empties the grid through ChartDataChanged (clearing the rows
+					// instead would count the new row too, and RemovePoints would refuse them all).
+					chartData.RemoveAllPoints();
 					while ((line = reader.ReadLine()) != null) {
 						string[] fields = line.Split(delim);
 						try {
