@@ -7,6 +7,9 @@ using Jalnerix.BLOG.Devices;
 using TRANSLATIONS;
 using Xunit;
 
+// WinForms tests share one display, mouse and message loop: run them one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     public class ResourcesTests
