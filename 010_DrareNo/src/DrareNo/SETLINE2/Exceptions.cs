@@ -22,14 +22,6 @@ namespace DrareNo.SETLINE2 {
 	}
 
 	/// <summary>
-	/// The device answered, but it is not one this program drives.
-	/// </summary>
-	public class UnsupportedDeviceException : Exception {
-		public UnsupportedDeviceException() {
-		}
-	}
-
-	/// <summary>
 	/// A file or firmware version this program cannot read.
 	/// </summary>
 	public class UnsupportedVersionException : Exception {
