@@ -237,7 +237,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ToXmlThenFromXmlRestoresADevice()
+        public void ToXmlThenFromXmlRestoresADeviceAndAnActivity()
         {
             var server = new TcpServer { DisplayName = "srv", Alias = "a1", PollingEnabled = true };
             server.ServerPortProperty.Update(4567);
@@ -253,6 +253,23 @@ namespace Tests
             back.FinalizeXML();
             Assert.Equal(("srv", "a1", 4567m, true), (back.DisplayName, back.Alias, back.ServerPortProperty.Value, back.PollingEnabled));
             Assert.Same(back.DisplayNameProperty, back.GetProperty("Object.Name"));
+
+            var console = new ScriptConsole();
+            Activity activity = console.GetActivity("script_console");
+            activity.InstanceTitle = "Bench \"A\"";
+            text = new MemoryStream();
+            output = new StreamWriter(text);
+            activity.ActivityToXML("workspace.xml", output);
+            output.Flush();
+            text.Position = 0;
+            input = XmlReader.Create(text);
+            input.ReadToFollowing("activity");
+            Assert.Equal("script_console", input.GetAttribute("name"));
+            var reloaded = new ScriptConsoleActivity(console);
+            int renamed = 0;
+            reloaded.TitleChanged += (s, e) => renamed++;
+            reloaded.ActivityFromXML("workspace.xml", input.ReadSubtree());
+            Assert.Equal(("Bench \"A\"", 1), (reloaded.InstanceTitle, renamed));
         }
 
         [Fact]
