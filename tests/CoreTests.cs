@@ -92,6 +92,7 @@ namespace Tests
             p1.Online = false;
             Assert.Equal(new[] { p2 }, list);
             server.Online = false;
+            Assert.Equal(IOStateLevels.NORMAL, server.State); // its clients and its socket closed
             c1.Online = c2.Online = false;
         }
 

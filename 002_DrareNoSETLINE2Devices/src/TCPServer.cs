@@ -183,7 +183,8 @@ namespace DrareNo.SETLINE2.Devices
             try
             {
 
-                socket.Shutdown(SocketShutdown.Both);
+                // A listening socket has no connection to shut down (Shutdown throws there), so
+                // it is only closed.
                 socket.Close();
 
                 //Reset internal state
