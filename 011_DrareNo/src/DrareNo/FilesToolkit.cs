@@ -71,14 +71,14 @@ namespace DrareNo
 
 			int ct = similarCt; //this is the count of similar directories, at the root
 			// One ".." for every reference directory left after the common prefix; e.g. C:\a\b to
-			// C:\a\c\f.txt gives .\..\c\f.txt.
+			// C:\a\c\f.txt gives .\..\c\f.txt (with this system's separator).
 			for (int i = ct; i < relParts.Length; i++)
 			{ //for each dir in the evaluating (rel) path
-				rel += "\\" + ".."; //go back a level
+				rel += Path.DirectorySeparatorChar + ".."; //go back a level
 			}
 			for (int i = similarCt; i < pathParts.Length; i++)
 			{ //for each dir in the path
-				rel += "\\" + pathParts[i]; //drill into that dir
+				rel += Path.DirectorySeparatorChar + pathParts[i]; //drill into that dir
 			}
 
 			return rel;
