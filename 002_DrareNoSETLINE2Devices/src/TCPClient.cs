@@ -176,6 +176,10 @@ namespace DrareNo.SETLINE2.Devices
           }
           return null;
         }
+        catch( SocketException ex ) when( ex.SocketErrorCode==SocketError.TimedOut || ex.SocketErrorCode==SocketError.WouldBlock )
+        { // Nothing came within ReadTimeout (Mono says WouldBlock): null, as the other streams answer.
+          return null;
+        }
         catch( Exception ex )
         { StateProperty.Set( IOStateLevels.ERROR, InteractiveStreamStates.READING, ex.Message );
           throw;
