@@ -3,8 +3,6 @@ using System.IO;
 using System.Xml;
 using System.Windows.Forms;
 
-using DrareNo.SL2.ScriptLanguage;
-
 namespace DrareNo.SETLINE2
 {
 	/// <summary>

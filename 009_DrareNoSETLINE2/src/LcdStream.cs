@@ -11,7 +11,6 @@ namespace DrareNo.SETLINE2
  using global::SETLINE2.Activities;
 
  using DrareNo.SETLINE2.Devices;
- using DrareNo.SETLINE2.PhysicalLayer;
 
 
  /// <summary>
@@ -91,8 +90,9 @@ namespace DrareNo.SETLINE2
   }
 
   /// <summary>
-  /// The loop has no sleep, so the cleared flag is seen at the end of the current frame, or sooner
-  /// if the interrupt hits a blocking call.
+  /// The loop has no sleep, so the cleared flag is seen at the end of the current frame. No
+  /// Interrupt: it can't wake a stream read, and left pending it was thrown by GoOffline's wait in
+  /// the finally block, which then never ran.
   /// </summary>
   internal void Stop()
   {
@@ -102,7 +102,6 @@ namespace DrareNo.SETLINE2
     {
      _runThread_ = false;
 
-     _sinkThread_.Interrupt();
      _sinkThread_.Join();
     }
    }

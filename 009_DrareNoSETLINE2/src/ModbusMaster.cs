@@ -273,9 +273,14 @@ namespace DrareNo.SETLINE2
         modbusMasterUI.execute();
       }
 
-      // An interrupt raised during this sleep leaves the loop through the finally block.
+      // An interrupt raised during this sleep, or during the Invoke above, leaves the loop
+      // through the catch and the finally block.
       Thread.Sleep(period);
     } while ( _runThread_ );
+   }
+
+   catch ( ThreadInterruptedException )
+   {
    }
 
    finally
@@ -287,7 +292,8 @@ namespace DrareNo.SETLINE2
 
   private void OnMasterStarted( )
   {
-   modbusMasterUI.Invoke(new MethodInvoker(
+   // BeginInvoke: the UI thread may be blocked in StopMaster's Join.
+   modbusMasterUI.BeginInvoke(new MethodInvoker(
      delegate ()
      {
       modbusMasterUI.startStopCeckBoxh.Checked = true;
@@ -298,7 +304,7 @@ namespace DrareNo.SETLINE2
 
   private void OnMasterStopped( )
   {
-   modbusMasterUI.Invoke(new MethodInvoker(
+   modbusMasterUI.BeginInvoke(new MethodInvoker(
      delegate ()
      {
       modbusMasterUI.startStopCeckBoxh.Checked = false;

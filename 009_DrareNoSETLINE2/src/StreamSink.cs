@@ -70,9 +70,9 @@ namespace DrareNo.SETLINE2
 				if(_runThread_)
 				{
 					_runThread_ = false;
-					// Interrupt only wakes the thread from a wait, sleep or join. Join then waits
-					// for the finally block, so GoOffline has run before Stop returns.
-					_sinkThread_.Interrupt();
+					// Join waits for the read under way (ReadTimeout at most) and for the finally
+					// block, so GoOffline has run before Stop returns. No Interrupt: it can't wake
+					// a stream read, and left pending it was thrown by GoOffline's wait.
 					_sinkThread_.Join();
 				}
 			}
