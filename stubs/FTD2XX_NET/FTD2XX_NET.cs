@@ -9,9 +9,12 @@
 // EEPROM is kept in memory for the life of the process, under the serial its pair names (its
 // factory serial): EEPROM contents survive unplugging, and a chip shows what its EEPROM says
 // (serial number, description) each time it enumerates: when plugged in and after CyclePort.
+// A chip takes what is written to it but nothing stands behind it: every read waits for the read
+// timeout and ends with nothing received, as with an unplugged cable.
 
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace FTD2XX_NET
 {
@@ -20,6 +23,12 @@ namespace FTD2XX_NET
         public enum FT_STATUS { FT_OK = 0, FT_DEVICE_NOT_FOUND = 2, FT_DEVICE_NOT_OPENED = 3 }
 
         public enum FT_DEVICE { FT_DEVICE_232R = 5 }
+
+        public class FT_PURGE
+        {
+            public const byte FT_PURGE_RX = 0x01;
+            public const byte FT_PURGE_TX = 0x02;
+        }
 
         public class FT_DEVICE_INFO_NODE
         {
@@ -68,6 +77,7 @@ namespace FTD2XX_NET
 
         private static readonly Dictionary<string, Chip> chips = new Dictionary<string, Chip>();
         private Chip open;
+        private uint readTimeout;
 
         /// <summary>
         /// The chips plugged in now, in the order the variable names them.
@@ -197,7 +207,60 @@ namespace FTD2XX_NET
         public FT_STATUS GetSerialNumber(out string SerialNumber)
         {
             SerialNumber = open == null ? "" : open.Serial;
-            return open == null ? FT_STATUS.FT_DEVICE_NOT_OPENED : FT_STATUS.FT_OK;
+            return Opened;
+        }
+
+        private FT_STATUS Opened
+        {
+            get { return open == null ? FT_STATUS.FT_DEVICE_NOT_OPENED : FT_STATUS.FT_OK; }
+        }
+
+        public FT_STATUS SetBaudRate(uint BaudRate)
+        {
+            return Opened;
+        }
+
+        /// <summary>
+        /// In milliseconds; 0, the driver's default, waits for ever.
+        /// </summary>
+        public FT_STATUS SetTimeouts(uint ReadTimeout, uint WriteTimeout)
+        {
+            readTimeout = ReadTimeout;
+            return Opened;
+        }
+
+        public FT_STATUS Write(byte[] dataBuffer, int numBytesToWrite, ref uint numBytesWritten)
+        {
+            numBytesWritten = open == null ? 0 : (uint)numBytesToWrite;
+            return Opened;
+        }
+
+        /// <summary>
+        /// No data ever comes: the read ends at its timeout with nothing read.
+        /// </summary>
+        public FT_STATUS Read(byte[] dataBuffer, uint numBytesToRead, ref uint numBytesRead)
+        {
+            numBytesRead = 0;
+            if (open == null)
+            {
+                return FT_STATUS.FT_DEVICE_NOT_OPENED;
+            }
+            Thread.Sleep(readTimeout == 0 ? Timeout.Infinite : (int)readTimeout);
+            return FT_STATUS.FT_OK;
+        }
+
+        public FT_STATUS GetRxBytesAvailable(ref uint RxQueue)
+        {
+            RxQueue = 0;
+            return Opened;
+        }
+
+        /// <summary>
+        /// Drops the data waiting in the queues named by FT_PURGE bits; none ever waits.
+        /// </summary>
+        public FT_STATUS Purge(uint purgemask)
+        {
+            return Opened;
         }
 
         public FT_STATUS Close()
