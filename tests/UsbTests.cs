@@ -3,8 +3,10 @@ using System.ComponentModel;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using DrareNo.SETLINE2;
 using DrareNo.SETLINE2.Devices;
 using FTDI;
+using Jalnerix.BLOG.Devices;
 using Xunit;
 using EEPROM = FTD2XX_NET.FTDI.FT232R_EEPROM_STRUCTURE;
 
@@ -15,6 +17,51 @@ namespace Tests
     public class UsbTests
     {
         private const string Chips = "FTD2XX_SIMULATED_DEVICES";
+        private const string UsbDevices = "LIBUSB_SIMULATED_DEVICES";
+
+        // Online on a plugged device: bytes go out, a read times out with nothing (no instrument
+        // behind); once unplugged, going online fails and the state tells why.
+        private static void OnlineOnlyWhilePlugged(InteractiveStream stream, string variable, string timedOut, string message)
+        {
+            stream.ReadTimeout = 50;
+            stream.Online = true;
+            Assert.True(stream.SendBytes(new byte[] { 1, 2, 3 }, 1, 2));
+            Assert.Null(stream.RecvBytes());
+            Assert.Equal(timedOut, stream.LastError);
+            stream.Online = false;
+            Environment.SetEnvironmentVariable(variable, "");
+            Assert.Throws<DeviceNotFoundException>(() => stream.Online = true);
+            Assert.Equal((IOStateLevels.ERROR, false), (stream.State, stream.Online));
+            Assert.Contains(message, stream.StateProperty.StateString);
+            stream.Dispose();
+        }
+
+        [Fact]
+        public void CubixUsbIsListedByVidPidAndNameAndGoesOnlineOnlyWhilePlugged()
+        {
+            Environment.SetEnvironmentVariable(UsbDevices, "");
+            Assert.Empty(JALNERIX_CUBIX_Usb.DetectAll());
+            Environment.SetEnvironmentVariable(UsbDevices, "2824:0601:CUBIX V1:cubix;2824:0602:CUBIX:pid;2825:0601:CUBIX:vid;2824:0601:XALIS:name");
+            Assert.Equal(new[] { "cubix", "name" }, LIBUSB1_Device.ListDevices(0x2824, 0x0601, null));
+            var cubix = (JALNERIX_CUBIX_Usb)Assert.Single(JALNERIX_CUBIX_Usb.DetectAll());
+            Assert.Equal("cubix", cubix.DeviceIdentifier);
+            OnlineOnlyWhilePlugged(cubix, UsbDevices, "IoTimedOut", "Device not found.");
+        }
+
+        [Fact]
+        public void IccubAndUlcos100AreListedByDescriptionAndGoOnlineOnlyWhilePlugged()
+        {
+            Environment.SetEnvironmentVariable(Chips, "");
+            Assert.Empty(JALNERIX_ICCUB_Usb.DetectAll());
+            Assert.Empty(new JALNERIX_ICCUB_Usb().ListPorts());
+            Environment.SetEnvironmentVariable(Chips, "IC1:IC CUB233.205;UL1:ULCOS 100;FT1:FT232R USB UART");
+            Assert.Equal(new[] { "IC1", "UL1", "FT1" }, FTDI_FTD2XX.ListDevices(null));
+            Assert.Equal(new[] { "IC1" }, FTDI_FTD2XX.ListDevices("CUB233.205"));
+            Assert.Equal("UL1", ((FTDI_FTD2XX)Assert.Single(ZENRETIX_ULCOS_100.DetectAll())).DeviceIdentifier);
+            var iccub = (JALNERIX_ICCUB_Usb)Assert.Single(JALNERIX_ICCUB_Usb.DetectAll());
+            Assert.Equal(new[] { iccub.DeviceIdentifier }, iccub.ListPorts());
+            OnlineOnlyWhilePlugged(iccub, Chips, "FT_OK", "FTDI device IC1: FT_DEVICE_NOT_FOUND");
+        }
 
         [Fact]
         public void ProgrammerReadsAndRewritesTheEepromUnderANewSerial()

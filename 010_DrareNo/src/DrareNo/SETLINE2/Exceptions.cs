@@ -14,7 +14,7 @@ namespace DrareNo.SETLINE2 {
 	/// The device or its connection is not there.
 	/// </summary>
 	public class DeviceNotFoundException : Exception {
-		public DeviceNotFoundException() {
+		public DeviceNotFoundException() : base("Device not found.") {
 		}
 
 		public DeviceNotFoundException(string message) : base(message) {
