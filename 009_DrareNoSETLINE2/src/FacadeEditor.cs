@@ -4,8 +4,6 @@ using System.Xml;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using DrareNo.SL2.ScriptLanguage;
-
 namespace DrareNo.SETLINE2
 {
 	/// <summary>
@@ -34,7 +32,7 @@ namespace DrareNo.SETLINE2
 			// unchanged.
 			if (newNode != null && newNode is PropertyNode) 
 			{
-				InteractiveProperty[] props = ((PropertyNode)newNode).Properties;
+				InteractiveProperty[] props = ((PropertyNode)newNode).Properties.Properties.ToArray();
 				this.facadeEditorUI.UpdateComponentsList(props);
 			}
 			else if (oldNode != null && oldNode is PropertyNode) 

@@ -5,7 +5,6 @@ namespace DrareNo.SETLINE2
  using System.IO;
  using System.Xml;
 
- using DrareNo.SETLINE2.Trace;
  using global::SETLINE2.Activities;
 
 

@@ -196,7 +196,7 @@ namespace DrareNo.SETLINE2
             if (configPanel != null)
                 line1.AppendFormat("configpanel=\"{0}\" ", configPanel.InternalTitle);
             else if (activity != null)
-                line1.AppendFormat("activity=\"{0}\" ", activity.InstanceTitle);
+                line1.AppendFormat("activity=\"{0}\" ", activity.BaseTitle);
             line1.Append("/>");
 
             output.WriteLine(line1.ToString());
@@ -235,9 +235,12 @@ namespace DrareNo.SETLINE2
         {
             base.FinalizeXML();
 
-            // With no device name the link is not resolved, and any existing targets are kept.
+            // With no device name the link is not resolved, and any existing targets are kept. A
+            // device the workspace doesn't hold leaves the link invalid.
             if (_jit_device_ != null) {
                 device = DeviceRegistry.FindDeviceByDisplayName(_jit_device_);
+                if (device == null)
+                    return;
                 if (_jit_configpanel_ != null)
                     configPanel = device.GetConfigurationPanel(_jit_configpanel_);
                 else if (_jit_activity_ != null)

@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml;
-using DrareNo.SL2.ScriptLanguage;
 
 namespace DrareNo.SETLINE2
 {
@@ -117,7 +116,8 @@ namespace DrareNo.SETLINE2
 		{
 			this.picturePath = path;
 			Stream s = new FileStream(this.picturePath, FileMode.Open, FileAccess.Read);
-			this.SetPicture(Image.FromStream(s));
+			// A copy: GDI+ needs the stream of an image read from it for as long as the image lives.
+			this.SetPicture(new Bitmap(Image.FromStream(s)));
 			s.Close();
 		}
 		
@@ -145,7 +145,7 @@ namespace DrareNo.SETLINE2
 			{
 				if (this.picturePath != null)
 				{
-					xml = XMLToolkit.FileToXML(dstFile, this.picturePath, "picture");
+					xml = XMLToolkit.FileToXML(Path.GetDirectoryName(dstFile), this.picturePath, "picture");
 					output.WriteLine(xml);
 				}
 			}
@@ -163,7 +163,7 @@ namespace DrareNo.SETLINE2
 		{
 			if (input.Name == "picture")
 			{
-				string fullName = XMLToolkit.XMLToFile(srcFile, input);
+				string fullName = XMLToolkit.XMLToFile(Path.GetDirectoryName(srcFile), input);
 				this.LoadPicture(fullName);
 			}
 			else if (input.Name == "value")
