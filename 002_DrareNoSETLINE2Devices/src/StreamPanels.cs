@@ -73,14 +73,6 @@ namespace DrareNo.SETLINE2.Devices
 			dtrBox = AddField("DTR", new CheckBox());
 		}
 
-		private ComboBox AddChoice(string caption, Type enumType)
-		{
-			ComboBox box = AddField(caption, new ComboBox());
-			box.DropDownStyle = ComboBoxStyle.DropDownList;
-			box.Items.AddRange(Enum.GetNames(enumType));
-			return box;
-		}
-
 		public override string InternalTitle
 		{
 			get { return "Serial port"; }

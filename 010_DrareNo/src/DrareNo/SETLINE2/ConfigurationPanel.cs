@@ -69,6 +69,13 @@ namespace DrareNo.SETLINE2 {
 			number.Maximum = maximum;
 			return number;
 		}
+
+		protected ComboBox AddChoice(string caption, Type enumType) {
+			ComboBox box = AddField(caption, new ComboBox());
+			box.DropDownStyle = ComboBoxStyle.DropDownList;
+			box.Items.AddRange(Enum.GetNames(enumType));
+			return box;
+		}
 	}
 
 	/// <summary>
