@@ -1,11 +1,10 @@
-using DrareNo.SETLINE2.Toolkit.Repository;
 using System.Text.RegularExpressions;
 using System.Xml;
 using System.Diagnostics;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
-using DrareNo.SETLINE2.Generic.Report;
+using Generic.Report;
 using System; 
 
 namespace DrareNo.SETLINE2.Devices
@@ -102,7 +101,7 @@ namespace DrareNo.SETLINE2.Devices
 
 			// This default is a fixed folder under the local application data path; a value read
 			// from the configuration file later replaces it.
-			defaultPrimaryBaseDirectory = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\DrareNo\SETLINE2";
+			defaultPrimaryBaseDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DrareNo", "SETLINE2");
 		}
 
 		/// <summary>Returns the menu items specific to that class; adds <see cref="DrareNo.SETLINE2.Devices.AbstractFileReport.saveReportMenuItem" /> and <see cref="DrareNo.SETLINE2.Devices.AbstractFileReport.saveReportAsMenuItem" /> to the ones returned by <see cref="DrareNo.SETLINE2.Devices.AbstractReport.MenuItems" />.</summary>
@@ -781,7 +780,7 @@ namespace DrareNo.SETLINE2.Devices
 			{
 				Group group = m.Groups[1];
 				string keyMatch = group.Value;
-				string placeholder = "{" + path.Substring(group.Index, group.Length) + "}";
+				string placeholder = "{" + keyMatch + "}";
 
 				// A registry value that cannot be cast to string throws here; a null value makes
 				// Replace remove the placeholder.

@@ -6,8 +6,6 @@ namespace DrareNo.SETLINE2.Devices
 	using DrareNo.SETLINE2;
 	using System.Windows.Forms;
 	using System.Xml;
-	using DrareNo.SETLINE2.Generic.Report;
-	using DrareNo.SETLINE2.Toolkit.Repository;
 	using Ionic.Zip;
 
 	/// <summary>Abstract class for most SETLINE2 report classes.</summary>

@@ -4,16 +4,8 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
-using Generic.Device;
 using Generic.Report;
-using DrareNo.BRAND;
-using DrareNo.Resources;
-using DrareNo.SETLINE2.Devices.Base;
-using DrareNo.SETLink2.Hardware.RemoteIOs.REMPU;
-using DrareNo.TOOLKIT;
-using DrareNo.TRANSLATIONS;
 using SL2ITF = DrareNo.SETLINE2.Devices;
-using DrareNo.Controls.Dialogs;
 
 namespace DrareNo.SETLINE2.Devices {
   public class CsvReport : AbstractFileReport {

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 using Generic.Report;
 using TRANSLATIONS;
-using DrareNo.SETLINE2.Toolkit;
 
 namespace DrareNo.SETLINE2.Devices
 {

@@ -312,14 +312,14 @@ namespace DrareNo.SETLINE2.Devices
                 tableRowStyleAttribute.Value = "ro1";
                 tableRowNode.Attributes.Append(tableRowStyleAttribute);
 
-                // The array is as long as the row's value count, and each value lands at its
-                // header column, so the columns used must be exactly 0..Count-1: -1 or a larger
-                // index throws, and an unfilled slot is null when its Title is read.
-                ReportValue[] cells = new ReportValue[row.Values.Count];
+                // One slot per column, each value at its header column; a value with no
+                // matching column (-1) is left out, and an unfilled slot gives an empty cell.
+                ReportValue[] cells = new ReportValue[report.MaxColumnCount];
                 foreach (var value in row.Values)
                 {
                     int index = this.FindColumnIndexOf(value, headers); 
-                    cells[index] = value;
+                    if (index != -1)
+                        cells[index] = value;
                 }
 
                 foreach(var value in cells)
@@ -333,6 +333,8 @@ namespace DrareNo.SETLINE2.Devices
                     var tableCellStyleAttribute = doc.CreateAttribute("table:style-name", XMLNS_TABLE);
                     tableCellStyleAttribute.Value = "ce1";
                     tableCellNode.Attributes.Append(tableCellStyleAttribute);
+                    if (value == null)
+                        continue;
 
                     decimal dValue;
                     // NumberStyles.Any accepts thousands separators, sign, parentheses, exponent

@@ -142,14 +142,14 @@ namespace DrareNo.SETLINE2.Devices
 		}
 
 		private BaseColor StringToColor(string color) {
-			BaseColor res = BaseColor.BLACK;
+			BaseColor res = BaseColor.Black;
 			if (!string.IsNullOrEmpty(color)) {
 				color = color.Trim().ToLower();
 				switch (color) {
-					case "black": res = BaseColor.BLACK; break;
-					case "red": res = BaseColor.RED; break;
-					case "blue": res = BaseColor.BLUE; break;
-					case "green": res = BaseColor.GREEN; break;
+					case "black": res = BaseColor.Black; break;
+					case "red": res = BaseColor.Red; break;
+					case "blue": res = BaseColor.Blue; break;
+					case "green": res = BaseColor.Green; break;
 				}
 			}
 			return res;
@@ -366,8 +366,11 @@ namespace DrareNo.SETLINE2.Devices
             readonly iTextSharp.text.Image imageHeader;
 
 			public MyPageEventHandler() {
-                // Transparent pixels of the brand bitmap are painted white.
-                this.imageHeader = iTextSharp.text.Image.GetInstance(DrareNo.BrandManager.GetBitmap("reportHeader"), BaseColor.WHITE);
+                // The brand bitmap goes in as PNG bytes; its transparent pixels stay transparent.
+                using (MemoryStream png = new MemoryStream()) {
+                    DrareNo.BrandManager.GetBitmap("reportHeader").Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                    this.imageHeader = iTextSharp.text.Image.GetInstance(png.ToArray());
+                }
 			}
 
 			public iTextSharp.text.Image ImageHeader { get { return imageHeader; } }
