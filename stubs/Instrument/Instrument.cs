@@ -15,6 +15,14 @@
 //       read-back float is an ordinary 03 read of the register it names.
 // Any other function is answered with exception 01, an address beyond the image with exception 02,
 // a request whose length or quantity is wrong with exception 03.
+// Load(model) makes it a ZENRETIX ULCOS 900 ("920D0", "900D1", "920D2") or a JALNERIX CUB233 .200
+// ("CUB233.200"): it preloads the identity the detection reads (register 5000: family 94 and
+// firmware index; registers 18-22: letters, serial, product family, relays/outputs byte, firmware)
+// and a factory configuration (4-20 mA input shown 0-100, alarm thresholds, 4-20 mA outputs), then
+// acts as the instrument on its own registers: each read starting at register 0 (the live values)
+// moves the measured value one step along its range and recomputes the displayed value, its
+// min/max, alarm, latch and relay states and the output values from the configuration registers;
+// a write of the command byte (byte 164) clears latched alarm 1 (1) or 2 (2) or resets min/max (5).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,6 +42,18 @@ namespace Stubs
 		/// ModbusToolkit's FloatToBytes / BytesToUShort at offset 2*reg read and preload it.
 		/// </summary>
 		public readonly byte[] Image = new byte[2 * 65536];
+
+		/// <summary>
+		/// Product family (register 20) and relays/outputs byte of each model (bits 2-4 relays, bits
+		/// 0-1 analog outputs).
+		/// </summary>
+		static readonly Dictionary<string, int[]> Models = new Dictionary<string, int[]> {
+			{ "920D0", new[] { 920, 0x08 } }, { "900D1", new[] { 900, 0x01 } },
+			{ "920D2", new[] { 920, 0x0A } }, { "CUB233.200", new[] { 920, 0x0A } } };
+		public const byte Firmware = 112;
+		const int Live = 73, Input = 27, Alarms = 129, Outputs = 99, CommandByte = 164;
+		string model;
+		float direction = 1;
 
 		TcpListener listener;
 		readonly List<Socket> clients = new List<Socket> ();
@@ -107,7 +127,13 @@ namespace Stubs
 					frame.SetLength (0);
 					byte[] reply;
 					lock (Image)
+					{
+						if (model != null && pdu[0] == 3 && pdu.Length == 5 && ModbusToolkit.BytesToUShort (pdu, 1) == 0)
+							Step ();
 						reply = Answer (pdu);
+						if (model != null && pdu[0] != 3)
+							Command ();
+					}
 					client.Send (ModbusToolkit.SerialAdu (adu[0], reply));
 				}
 			}
@@ -188,6 +214,122 @@ namespace Stubs
 			return reply;
 		}
 
+		public float GetFloat (int register)
+		{
+			return ModbusToolkit.BytesToFloat (Image, 2 * register);
+		}
+
+		public void SetFloat (int register, float value)
+		{
+			ModbusToolkit.FloatToBytes (value, Image, 2 * register);
+		}
+
+		/// <summary>
+		/// Preloads the identity and the factory configuration of a model (see the top of the file).
+		/// </summary>
+		public void Load (string name)
+		{
+			int[] m = Models[name];
+			lock (Image)
+			{
+				model = name;
+				Image[10000] = 94;
+				Image[10001] = Firmware;
+				Image[36] = (byte) 'S';
+				Image[37] = (byte) 'B';
+				ModbusToolkit.UShortToBytes (42, Image, 38);
+				ModbusToolkit.UShortToBytes ((ushort) m[0], Image, 40);
+				Image[42] = (byte) m[1];
+				Image[43] = Firmware;
+				Image[2 * Input + 2] = 1;           // 4-20 mA
+				Image[2 * Input + 9] = 1;           // one decimal
+				float[] input = { 4, 20, 0, 100, 0, 0 };
+				for (int i = 0; i < input.Length; i++)
+					SetFloat (Input + 7 + 2 * i, input[i]);
+				for (int a = 0; a < 2; a++)
+				{
+					SetFloat (Alarms + 11 * a + 5, 50 + 25 * a);
+					SetFloat (Alarms + 11 * a + 9, 1);
+					Image[2 * (Alarms + 11 * a)] = 1; // latched
+				}
+				for (int o = 0; o < 2; o++)
+				{
+					float[] output = { 4, 20, 0, 100, 0, 0, 4, 20 };
+					for (int i = 0; i < 4; i++)
+						SetFloat (Outputs + 15 * o + 1 + 2 * i, output[i]);
+					SetFloat (Outputs + 15 * o + 11, output[6]);
+					SetFloat (Outputs + 15 * o + 13, output[7]);
+				}
+				SetFloat (Live + 22, 4);
+				Step ();
+				SetFloat (2, GetFloat (0));
+				SetFloat (4, GetFloat (0));
+			}
+		}
+
+		static float Scale (float v, float fromLow, float fromHigh, float toLow, float toHigh)
+		{
+			return fromHigh == fromLow ? v : toLow + (v - fromLow) * (toHigh - toLow) / (fromHigh - fromLow);
+		}
+
+		/// <summary>
+		/// One step of the measurement: a sixteenth of the input range, turning back at its ends.
+		/// </summary>
+		void Step ()
+		{
+			float low = GetFloat (Input + 7), high = GetFloat (Input + 9);
+			float measured = GetFloat (Live + 22) + direction * (high - low) / 16;
+			if (measured >= Math.Max (low, high) || measured <= Math.Min (low, high))
+				direction = -direction;
+			measured = Math.Min (Math.Max (measured, Math.Min (low, high)), Math.Max (low, high));
+			SetFloat (Live + 22, measured);
+			float shown = Scale (measured, low, high, GetFloat (Input + 11), GetFloat (Input + 13)) + GetFloat (Input + 17);
+			if (Image[2 * 24 + 4] != 0)
+				shown = GetFloat (Live + 24);  // simulation: the simulated value is shown
+			SetFloat (0, shown);
+			SetFloat (2, Math.Min (GetFloat (2), shown));
+			SetFloat (4, Math.Max (GetFloat (4), shown));
+			int states = 2 * Live + 24;
+			for (int a = 0; a < 2; a++)
+			{
+				int block = Alarms + 11 * a;
+				byte bit = (byte) (1 << a);
+				bool on = (Image[states] & bit) != 0;
+				on = on ? shown > GetFloat (block + 5) - GetFloat (block + 9) : shown > GetFloat (block + 5);
+				Image[states] = (byte) (on ? Image[states] | bit : Image[states] & ~bit);
+				if (on && Image[2 * block] != 0)
+					Image[states + 1] |= bit;
+				Image[2 * Live + 20 + a] = (byte) (on || (Image[2 * block + 1] != 0 && (Image[states + 1] & bit) != 0) ? 1 : 0);
+			}
+			for (int o = 0; o < 2; o++)
+			{
+				int block = Outputs + 15 * o;
+				float value = Scale (shown, GetFloat (block + 5), GetFloat (block + 7), GetFloat (block + 1), GetFloat (block + 3));
+				if (Image[2 * block + 18] != 0)
+					value = Math.Min (Math.Max (value, GetFloat (block + 11)), GetFloat (block + 13));
+				SetFloat (Live + 2 * o, value);
+			}
+		}
+
+		/// <summary>
+		/// Carries out the command byte and clears it.
+		/// </summary>
+		void Command ()
+		{
+			switch (Image[CommandByte])
+			{
+				case 1:
+				case 2:
+					Image[2 * Live + 25] &= (byte) ~Image[CommandByte];
+					break;
+				case 5:
+					SetFloat (2, GetFloat (0));
+					SetFloat (4, GetFloat (0));
+					break;
+			}
+			Image[CommandByte] = 0;
+		}
+
 		static byte[] Fault (byte function, byte cause)
 		{
 			return new byte[] { (byte) (function | 0x80), cause };
@@ -197,14 +339,15 @@ namespace Stubs
 	static class Program
 	{
 		/// <summary>
-		/// Instrument.exe [port]: listens on 127.0.0.1:port (0 or none: a free port) and prints the
-		/// port on the first line of its output. It runs until it is killed.
+		/// Instrument.exe [port] [model]: listens on 127.0.0.1:port (0 or none: a free port) and prints
+		/// the port on the first line of its output. It runs until it is killed. The model (920D0,
+		/// 900D1, 920D2, CUB233.200) makes it act as that instrument.
 		/// </summary>
 		static void Main (string[] args)
 		{
 			Instrument instrument = new Instrument ();
-			// The instrument issues add a model argument here (args[1]) that preloads into
-			// instrument.Image the identity registers the detection reads.
+			if (args.Length > 1)
+				instrument.Load (args[1]);
 			instrument.Start (args.Length > 0 ? int.Parse (args[0]) : 0);
 			Console.WriteLine (instrument.Port);
 			Thread.Sleep (Timeout.Infinite);
