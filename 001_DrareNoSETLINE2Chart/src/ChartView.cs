@@ -51,6 +51,13 @@ namespace DrareNo.SETLINE2.Chart {
             }
         }
 
+        /// <summary>
+        /// The icon riding that slider, or null for a slider the control doesn't hold.
+        /// </summary>
+        public ChartViewIcon GetIcon(ChartSlider slider) {
+            return boxes.Find(b => b.Slider == slider) as ChartViewIcon;
+        }
+
         void chartControl_SliderAdded(object sender, EventArgs e) {
             ChartViewIcon icon = new ChartViewIcon((ChartSlider)sender);
             icon.SliderPositionChanged += box_SliderPositionChanged;
