@@ -110,6 +110,8 @@ namespace TRANSLATIONS
         public string inputs(input key)
         {
             ResourceManager manager = new ResourceManager("TRANSLATIONS.Resources.input.resInput", GetType().Assembly);
+            // measuredValue and MEASUREDVALUE differ only in case, which a .resx cannot hold twice.
+            manager.IgnoreCase = true;
             try { return manager.GetString(key.ToString()); }
             finally { manager.ReleaseAllResources(); }
         }

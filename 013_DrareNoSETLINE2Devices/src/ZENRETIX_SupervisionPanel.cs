@@ -84,6 +84,7 @@ namespace DrareNo.SETLINE2.Devices
         {
         }
 
+        [Obsolete]
         protected virtual List<ChartView> GetChartViews()
         {
             return new List<ChartView>();

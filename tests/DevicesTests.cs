@@ -1,0 +1,285 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using DrareNo.SETLINE2;
+using DrareNo.SETLINE2.Devices;
+using Jalnerix.BLOG.Devices;
+using iTextSharp.text.pdf;
+using Xunit;
+using TcpClient = DrareNo.SETLINE2.Devices.TcpClient;
+
+namespace Tests
+{
+    /// <summary>
+    /// The ZENRETIX ULCOS 900 (920D2) and the JALNERIX CUB233 .200 against the instrument stand-in
+    /// loaded as that model, over a TCP/IP client.
+    /// </summary>
+    public class DevicesTests : IDisposable
+    {
+        readonly Stubs.Instrument instrument = new Stubs.Instrument();
+        TcpClient tcp;
+
+        ZENRETIX_ULCOS_900 Offline(bool cub)
+        {
+            instrument.Load(cub ? "CUB233.200" : "920D2");
+            instrument.Start(0);
+            tcp = new TcpClient { DeviceIdentifier = "127.0.0.1:" + instrument.Port, ReadTimeout = 2000, PollingEnabled = false };
+            return cub ? new JALNERIX_CUB233_200() : new ZENRETIX_ULCOS_900();
+        }
+
+        ZENRETIX_ULCOS_900 Online(bool cub)
+        {
+            ZENRETIX_ULCOS_900 device = Offline(cub);
+            device.Connection = tcp;
+            device.Online = true;
+            return device;
+        }
+
+        public void Dispose()
+        {
+            instrument.Stop();
+            DeviceRegistry.UnregisterAll();
+        }
+
+        float Register(int register)
+        {
+            return instrument.GetFloat(register);
+        }
+
+        static string TempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>
+        /// Types value into the editor row of property and tells whether the editor finds it valid.
+        /// </summary>
+        static void Edit(Control editor, InteractiveProperty property, string value)
+        {
+            Control row = Find<Control>(editor, c => c.Name == property.DisplayName && (c is TextBox || c is ComboBox));
+            if (row is ComboBox)
+                ((ComboBox)row).SelectedIndex = int.Parse(value);
+            else
+                row.Text = value;
+        }
+
+        static T Find<T>(Control parent, Func<T, bool> match) where T : Control
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is T && match((T)c))
+                    return (T)c;
+                T inner = Find(c, match);
+                if (inner != null)
+                    return inner;
+            }
+            return null;
+        }
+
+        [Theory, InlineData(false), InlineData(true)]
+        public void OnlineThroughTheChosenConnectionReadsTheConfiguration(bool cub)
+        {
+            ZENRETIX_ULCOS_900 device = Offline(cub);
+            DeviceRegistry.Register(tcp);
+            using (ConfigurationPanel panel = device.GetConfigurationPanel(ZENRETIX_ConnectionSelectionPanel.TITLE))
+            {
+                panel.Populate(device);
+                ComboBox list = Find<ComboBox>(panel, c => true);
+                list.SelectedIndex = list.Items.Cast<string>().ToList().FindIndex(s => s.Contains(tcp.DeviceIdentifier));
+                panel.Validate(device);
+            }
+            Assert.Same(tcp, device.Connection);
+            device.Online = true;
+            Assert.Equal(("SB0042", cub ? ".200" : "920D2", "1.12", 2, 2), (device.SerialNumber, device.Identity.ProductModel, device.Identity.FirmwareVersionProperty.Value, device.AlarmsCount, device.AnalogOutputsCount));
+            Assert.Equal((4m, 20m, 0m, 100m, 1m), (device.LowerCaliber, device.HigherCaliber, device.AnalogInput.FormattedValueLowerLimitProperty.Value, device.AnalogInput.FormattedValueHigherLimitProperty.Value, device.AnalogInput.FormattedValueDecimalsProperty.Value));
+            Assert.Equal("4..20 mA", device.CurrentCaliber.ToString());
+            Assert.Equal(((decimal)Register(134), (decimal)Register(145), (decimal)Register(138)), (device.Alarms[1].AlarmThreshold1Property.Value, device.Alarms[2].AlarmThreshold1Property.Value, device.Alarms[1].HysteresisAmplitudeProperty.Value));
+            Assert.Equal(((decimal)Register(110), (decimal)Register(117)), (device.AnalogOutputs[1].LowerOutputLimitProperty.Value, device.AnalogOutputs[2].OutputHigherCaliberProperty.Value));
+            Activity editor = device.GetActivity(string.Format(ZENRETIX_AlarmRelayEditor.BASE_TITLE, 2));
+            TextBox threshold = Find<TextBox>(editor.ActivityUI, t => t.Name == device.Alarms[2].AlarmThreshold1Property.DisplayName);
+            Assert.Equal(Register(145), float.Parse(threshold.Text));
+            device.Online = false;
+            Assert.False(tcp.Online);
+        }
+
+        [Theory, InlineData(false), InlineData(true)]
+        public void EditorsWriteEachValidFieldAndFlagTheOthers(bool cub)
+        {
+            ZENRETIX_ULCOS_900 device = Online(cub);
+            var input = (ZENRETIX_AnalogInputEditorUI)device.GetActivity(string.Format(ZENRETIX_AnalogInputEditor.BASE_TITLE, 1)).ActivityUI;
+            Edit(input, device.AnalogInput.CurrentCaliberProperty, "0");
+            Edit(input, device.AnalogInput.MeasuredValueLowerCaliberProperty, "2");
+            Edit(input, device.AnalogInput.FormattedValueHigherLimitProperty, "250");
+            input.ApplyToAll();
+            Assert.Equal((0, 2f, 250f), (instrument.Image[2 * 27 + 2], Register(34), Register(40)));
+
+            var alarm = (ZENRETIX_AlarmRelayEditorUI)device.GetActivity(string.Format(ZENRETIX_AlarmRelayEditor.BASE_TITLE, 1)).ActivityUI;
+            Edit(alarm, device.Alarms[1].AlarmThreshold1Property, "60");
+            Edit(alarm, device.Alarms[1].HysteresisAmplitudeProperty, "2.5");
+            Assert.True(alarm.Valid);
+            Edit(alarm, device.Alarms[1].AlarmThreshold2Property, "5000");
+            Assert.False(alarm.Valid);
+            alarm.ApplyToAll();
+            Assert.Equal((60f, 2.5f, 0f), (Register(134), Register(138), Register(136)));
+            Assert.Equal(0m, device.Alarms[1].AlarmThreshold2Property.Value);
+            Assert.False(alarm.Valid);
+
+            var output = (ZENRETIX_AnalogOutputEditorUI)device.GetActivity(string.Format(ZENRETIX_AnalogOutputEditor.BASE_TITLE, 2)).ActivityUI;
+            Edit(output, device.AnalogOutputs[2].OutputLowerCaliberProperty, "6");
+            Edit(output, device.AnalogOutputs[2].OutputHigherCaliberProperty, "18");
+            output.ApplyToAll();
+            Assert.Equal((6f, 18f), (Register(115), Register(117)));
+            device.Online = false;
+        }
+
+        [Theory, InlineData(false), InlineData(true)]
+        public void ConfigurationEditedOfflineIsWrittenGoingOnline(bool cub)
+        {
+            ZENRETIX_ULCOS_900 device = Offline(cub);
+            device.Connection = tcp;
+            device.AnalogInput.FormattedValueHigherLimitProperty.Write(500);
+            device.Alarms[2].AlarmThreshold1Property.Write(40);
+            device.AnalogOutputs[2].OutputLowerCaliberProperty.Write(5);
+            device.Hmi.DisplayContrastProperty.Write(7);
+            Assert.Equal(100f, Register(40));
+            device.ConfigurationDirection = ZENRETIX_ModbusBasedDevice.ConfigDir.SOFTWARE_TO_DEVICE;
+            device.Online = true;
+            Assert.Equal((500f, 40f, 5f, (byte)7), (Register(40), Register(145), Register(115), instrument.Image[51]));
+            device.Online = false;
+        }
+
+        [Theory, InlineData(false), InlineData(true)]
+        public void PollingFollowsTheLiveValuesAndCommandsReachTheInstrument(bool cub)
+        {
+            ZENRETIX_ULCOS_900 device = Online(cub);
+            ZENRETIX_ULCOS_900_AI input = device.AnalogInput;
+            decimal first = input.MeasuredValueProperty.Value;
+            for (int i = 0; i < 20 && !device.Alarms[1].MemorizedAlarmState; i++)
+                device.Poll();
+            Assert.NotEqual(first, input.MeasuredValueProperty.Value);
+            Assert.Equal(((decimal)Register(95), (decimal)Register(0), (decimal)Register(2), (decimal)Register(4)),
+                (input.MeasuredValueProperty.Value, input.FormattedValueProperty.Value, input.FormattedValueMinimumProperty.Value, input.FormattedValueMaximumProperty.Value));
+            Assert.Equal(((decimal)Register(73), (decimal)Register(75)), (device.AnalogOutputs[1].OutputValueProperty.Value, device.AnalogOutputs[2].OutputValueProperty.Value));
+            Assert.True(device.Alarms[1].AlarmState && device.Alarms[1].MemorizedAlarmState && device.Alarms[1].RelayStateProperty.Value);
+
+            device.Alarms[1].MemorizedAlarmState = false;
+            Assert.Equal(0, instrument.Image[2 * 73 + 25] & 1);
+            device.Mapping.ResetInputMinMax(1);
+            Assert.Equal((Register(0), Register(0)), (Register(2), Register(4)));
+            input.Offset -= input.FormattedValueProperty.Value;
+            Assert.Equal(-(float)input.FormattedValueProperty.Value, Register(44));
+            device.Online = false;
+        }
+
+        [Theory, InlineData(false), InlineData(true)]
+        public void SupervisionRecordsBreaksClearsAndExports(bool cub)
+        {
+            ZENRETIX_ULCOS_900 device = Online(cub);
+            var ui = (ZENRETIX_SupervisionUI)device.GetActivity(ZENRETIX_Supervision.BASE_TITLE).ActivityUI;
+            string dir = TempDir();
+            using (var form = new Form { Width = 1100, Height = 800 })
+            {
+                ui.Dock = DockStyle.Fill;
+                form.Controls.Add(ui);
+                form.Show();
+                Find<NumericUpDown>(ui, n => n.DecimalPlaces == 1).Value = 0.1m;
+                ui.StartRecording();
+                Assert.True(ui.IsRecording);
+                DrareNo.SETLINE2.Chart.ChartData measured = Find<DrareNo.SETLINE2.Chart.ChartView>(ui, v => true).ChartControl.Charts[0];
+                for (int i = 0; i < 100 && measured.PointsCount < 3; i++)
+                {
+                    device.Poll();
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                Assert.True(measured.PointsCount >= 3);
+                ui.StopRecording();
+                Assert.True(measured.Last.IsYBlank);
+                using (CsvReport report = new CsvReport())
+                {
+                    ui.Export(report);
+                    string[] csv = File.ReadAllLines(report.ExportToFile(dir), Encoding.UTF8);
+                    Assert.True(csv.Count(l => l.StartsWith(ui.Panel.StartTime.ToString("d"))) >= 3);
+                    Assert.Contains(csv, l => l.Contains(device.Identity.SerialNumberProperty.DisplayName + ";SB0042"));
+                }
+                Find<Button>(ui, b => b.Text == TRANSLATIONS.Trad.GetString("IXL_CLEAR_DATA_CAPTION")).PerformClick();
+                Assert.Equal(0, measured.PointsCount);
+            }
+            Directory.Delete(dir, true);
+            device.Online = false;
+        }
+
+        [Theory, InlineData(false), InlineData(true)]
+        public void SettingsFileRestoresEverySetting(bool cub)
+        {
+            ZENRETIX_ULCOS_900 device = Online(cub);
+            device.Online = false;
+            device.Hmi.DisplayContrastProperty.Update(9);
+            device.AnalogInput.ProcessInputSegmentsProperty.Update(new[] { 4m, 20m }, new[] { 0m, 100m });
+            string file = Path.GetTempFileName();
+            device.Export(file);
+            ZENRETIX_ULCOS_900 copy = cub ? new JALNERIX_CUB233_200() : new ZENRETIX_ULCOS_900();
+            copy.Import(file);
+            File.Delete(file);
+            var stubs = new List<PropertyStub>(device.PropertyStubs) { device };
+            int compared = 0;
+            foreach (PropertyStub ps in stubs)
+            {
+                foreach (InteractiveProperty p in ps.Properties.Where(p => p != device.OnlineProperty && p != device.PicturesProperty))
+                {
+                    string key = ps.GetKeyName(p);
+                    Assert.True(ZENRETIX_FunctionBlock.ToText(p) == ZENRETIX_FunctionBlock.ToText(copy.GetProperty(key)), key);
+                    compared++;
+                }
+            }
+            Assert.True(compared > 60);
+            Assert.Equal("SB0042", copy.SerialNumber);
+        }
+
+        [Theory, InlineData(false), InlineData(true)]
+        public void ConfigurationPrintsIntoCsvAndPdf(bool cub)
+        {
+            ZENRETIX_ULCOS_900 device = Online(cub);
+            string dir = TempDir();
+            using (CsvReport csv = new CsvReport())
+            {
+                device.PrintConfiguration(csv);
+                string text = File.ReadAllText(csv.ExportToFile(dir), Encoding.UTF8);
+                Assert.Contains(device.Identity.SerialNumberProperty.DisplayName + ";SB0042", text);
+                Assert.Contains(device.Alarms[2].AlarmThreshold1Property.DisplayName + ";75", text);
+                Assert.Contains(device.ConfigurationAccessLevelProperty.DisplayName + ";", text);
+                Assert.DoesNotContain(device.ConfigurationAccessProperty.DisplayName + ";", text);
+            }
+            using (PdfReport pdf = new PdfReport())
+            {
+                device.PrintConfiguration(pdf);
+                var reader = new PdfReader(pdf.ExportToFile(dir));
+                string text = string.Concat(Enumerable.Range(1, reader.NumberOfPages).Select(p => Encoding.ASCII.GetString(reader.GetPageContent(p))));
+                reader.Close();
+                Assert.Contains("(SB0042)", text);
+            }
+            Directory.Delete(dir, true);
+            device.Online = false;
+        }
+
+        [Theory, InlineData(false), InlineData(true)]
+        public void GoingOnlineWhereNothingAnswersFailsReadably(bool cub)
+        {
+            ZENRETIX_ULCOS_900 device = Offline(cub);
+            instrument.Stop();
+            device.Connection = tcp;
+            var e = Assert.Throws<DeviceNotFoundException>(() => device.Online = true);
+            Assert.Contains("No reply from", e.Message);
+            Assert.Contains(tcp.DeviceIdentifier, e.Message);
+            Assert.False(device.Online);
+            Assert.False(tcp.Online);
+            Assert.Equal(IOStateLevels.ERROR, device.State);
+        }
+    }
+}
