@@ -159,6 +159,8 @@ namespace Tests
         {
             ZENRETIX_ULCOS_900 device = Online(cub);
             ZENRETIX_ULCOS_900_AI input = device.AnalogInput;
+            int alarmsChanged = 0;
+            device.AlarmsChanged += delegate { alarmsChanged++; };
             decimal first = input.MeasuredValueProperty.Value;
             for (int i = 0; i < 20 && !device.Alarms[1].MemorizedAlarmState; i++)
                 device.Poll();
@@ -167,6 +169,7 @@ namespace Tests
                 (input.MeasuredValueProperty.Value, input.FormattedValueProperty.Value, input.FormattedValueMinimumProperty.Value, input.FormattedValueMaximumProperty.Value));
             Assert.Equal(((decimal)Register(73), (decimal)Register(75)), (device.AnalogOutputs[1].OutputValueProperty.Value, device.AnalogOutputs[2].OutputValueProperty.Value));
             Assert.True(device.Alarms[1].AlarmState && device.Alarms[1].MemorizedAlarmState && device.Alarms[1].RelayStateProperty.Value);
+            Assert.True(alarmsChanged > 0);
 
             device.Alarms[1].MemorizedAlarmState = false;
             Assert.Equal(0, instrument.Image[2 * 73 + 25] & 1);
@@ -280,6 +283,26 @@ namespace Tests
             Assert.False(device.Online);
             Assert.False(tcp.Online);
             Assert.Equal(IOStateLevels.ERROR, device.State);
+        }
+
+        [Fact]
+        public void MappingRefusesForbiddenBytesRetriesAndGivesUp()
+        {
+            ZENRETIX_ULCOS_900 device = Online(false);
+            device.DelayBeforeRetryProperty.Update(0);
+            Assert.Throws<UnsupportedFeatureException>(() => device.Mapping.WriteOneFloat(99, 1));
+            Assert.NotEqual(99f, Register(1));
+            Assert.Throws<DrareNo.ModbusToolkit.ModbusReplyException>(() => device.Mapping.ReadRegisters(65535, 2));
+            device.Online = false;
+
+            var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            silent.Start();
+            tcp.DeviceIdentifier = "127.0.0.1:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port;
+            tcp.ReadTimeout = 200;
+            var e = Assert.Throws<TimeoutException>(() => device.Online = true);
+            Assert.StartsWith("No reply from " + tcp.DeviceIdentifier, e.Message);
+            Assert.False(device.Online || tcp.Online);
+            silent.Stop();
         }
     }
 }

@@ -107,7 +107,7 @@ namespace DrareNo.SETLINE2.Devices
             bool all = true;
             foreach (ZENRETIX_PropertyRow row in rows)
             {
-                row.Control.BackColor = row.Valid ? SystemColors.Window : InvalidColor;
+                row.Control.BackColor = row.Valid ? Color.Empty : InvalidColor;
                 all &= row.Valid;
             }
             if (all != valid)

@@ -83,21 +83,28 @@ namespace DrareNo.SETLINE2.Devices
         }
 
         /// <summary>
-        /// Updates the property from its settings file text.
+        /// Updates the property from its settings file text (or writes it, as an edit).
         /// </summary>
-        internal static void FromText(InteractiveProperty p, string text)
+        internal static void FromText(InteractiveProperty p, string text, bool write)
         {
             if (p is InteractiveDecimal)
-                ((InteractiveDecimal)p).Update(decimal.Parse(text, CultureInfo.InvariantCulture));
+            {
+                decimal v = decimal.Parse(text, CultureInfo.InvariantCulture);
+                if (write) ((InteractiveDecimal)p).Write(v); else ((InteractiveDecimal)p).Update(v);
+            }
             else if (p is InteractiveBoolean)
-                ((InteractiveBoolean)p).Update(bool.Parse(text));
+            {
+                if (write) ((InteractiveBoolean)p).Write(bool.Parse(text)); else ((InteractiveBoolean)p).Update(bool.Parse(text));
+            }
             else if (p is InteractiveString)
-                ((InteractiveString)p).Update(text);
+            {
+                if (write) ((InteractiveString)p).Write(text); else ((InteractiveString)p).Update(text);
+            }
             else
             {
                 decimal[] x, y;
                 ParseTable(text, out x, out y);
-                ((InteractiveTable)p).Update(x, y);
+                if (write) ((InteractiveTable)p).Write(x, y); else ((InteractiveTable)p).Update(x, y);
             }
         }
 

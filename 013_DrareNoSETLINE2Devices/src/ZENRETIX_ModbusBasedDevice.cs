@@ -69,34 +69,31 @@ namespace DrareNo.SETLINE2.Devices
                 hmi = CreateHmi(this);
                 Link(hmi);
             }
-            AnalogInputs = new ZENRETIX_Input[MaxAnalogInputs + 1];
-            for (int i = 1; i <= MaxAnalogInputs; i++)
-            {
-                AnalogInputs[i] = CreateAnalogInput(this, i);
-                Link(AnalogInputs[i]);
-            }
-            Alarms = new ZENRETIX_AlarmRelay[MaxAlarms + 1];
+            AnalogInputs = CreateChannels(MaxAnalogInputs, CreateAnalogInput);
+            Alarms = CreateChannels(MaxAlarms, CreateAlarmRelay);
             for (int i = 1; i <= MaxAlarms; i++)
             {
-                Alarms[i] = CreateAlarmRelay(this, i);
-                Link(Alarms[i]);
                 Alarms[i].AlarmStateProperty.PropertyUpdated += Alarm_PropertyChanged;
                 Alarms[i].MemorizedAlarmStateProperty.PropertyUpdated += Alarm_PropertyChanged;
                 Alarms[i].MemorizedAlarmStateProperty.PropertyWritten += Alarm_PropertyChanged;
             }
-            AnalogOutputs = new ZENRETIX_AnalogOutput[MaxAnalogOutputs + 1];
-            for (int i = 1; i <= MaxAnalogOutputs; i++)
-            {
-                AnalogOutputs[i] = CreateAnalogOutput(this, i);
-                Link(AnalogOutputs[i]);
-            }
-            DiscreteOutputs = new ZENRETIX_DiscreteOutput[MaxDiscreteOutputs + 1];
-            for (int i = 1; i <= MaxDiscreteOutputs; i++)
-            {
-                DiscreteOutputs[i] = CreateDiscreteOutput(this, i);
-                Link(DiscreteOutputs[i]);
-            }
+            AnalogOutputs = CreateChannels(MaxAnalogOutputs, CreateAnalogOutput);
+            DiscreteOutputs = CreateChannels(MaxDiscreteOutputs, CreateDiscreteOutput);
             mapping = CreateMapping();
+        }
+
+        /// <summary>
+        /// Channels 1..max (index 0 unused), each linked to the device.
+        /// </summary>
+        private T[] CreateChannels<T>(int max, Func<ZENRETIX_ModbusBasedDevice, int, T> create) where T : ZENRETIX_FunctionBlock
+        {
+            T[] channels = new T[max + 1];
+            for (int i = 1; i <= max; i++)
+            {
+                channels[i] = create(this, i);
+                Link(channels[i]);
+            }
+            return channels;
         }
 
         private T Own<T>(string key, T property, string description) where T : InteractiveProperty
@@ -436,7 +433,7 @@ namespace DrareNo.SETLINE2.Devices
                 InteractiveProperty p = GetProperty(input.GetAttribute("key"));
                 string text = input.ReadString();
                 if (p != null)
-                    ZENRETIX_FunctionBlock.FromText(p, text);
+                    ZENRETIX_FunctionBlock.FromText(p, text, false);
             }
             else
             {

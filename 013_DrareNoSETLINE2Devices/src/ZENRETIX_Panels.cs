@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Windows.Forms;
-using TRANSLATIONS;
 
 namespace DrareNo.SETLINE2.Devices
 {
@@ -12,8 +11,18 @@ namespace DrareNo.SETLINE2.Devices
     /// </summary>
     public abstract class ZENRETIX_SettingsPanel : ConfigurationPanel
     {
-        protected static readonly Trad trad = new Trad(System.Threading.Thread.CurrentThread.CurrentUICulture);
+        private readonly string title;
         private List<ZENRETIX_PropertyRow> rows;
+
+        protected ZENRETIX_SettingsPanel(string title)
+        {
+            this.title = title;
+        }
+
+        public override string InternalTitle
+        {
+            get { return title; }
+        }
 
         protected abstract InteractiveProperty[] Settings(ZENRETIX_ModbusBasedDevice device);
 
@@ -53,15 +62,16 @@ namespace DrareNo.SETLINE2.Devices
         private readonly List<InteractiveStream> streams = new List<InteractiveStream>();
 
         public ZENRETIX_ConnectionSelectionPanel(params Type[] connectionTypes)
+            : this(TITLE, connectionTypes)
+        {
+        }
+
+        protected ZENRETIX_ConnectionSelectionPanel(string title, Type[] connectionTypes)
+            : base(title)
         {
             this.connectionTypes = connectionTypes;
             connectionBox = AddField(TITLE, new ComboBox());
             connectionBox.DropDownStyle = ComboBoxStyle.DropDownList;
-        }
-
-        public override string InternalTitle
-        {
-            get { return TITLE; }
         }
 
         protected override InteractiveProperty[] Settings(ZENRETIX_ModbusBasedDevice device)
@@ -122,13 +132,6 @@ namespace DrareNo.SETLINE2.Devices
             ((ZENRETIX_ModbusBasedDevice)ps).Connection = chosen;
         }
 
-        /// <summary>
-        /// Chooses the connection offered under that display name (as a user picks it in the list).
-        /// </summary>
-        public void Select(InteractiveStream stream)
-        {
-            connectionBox.SelectedIndex = streams.IndexOf(stream);
-        }
     }
 
     /// <summary>
@@ -140,13 +143,8 @@ namespace DrareNo.SETLINE2.Devices
         public new const string TITLE = "Modbus";
 
         public ZENRETIX_ModbusPanel()
-            : base(typeof(SerialPort))
+            : base(TITLE, new Type[] { typeof(SerialPort) })
         {
-        }
-
-        public override string InternalTitle
-        {
-            get { return TITLE; }
         }
 
         protected override InteractiveProperty[] Settings(ZENRETIX_ModbusBasedDevice device)
@@ -162,9 +160,9 @@ namespace DrareNo.SETLINE2.Devices
     {
         public const string TITLE = "Miscellaneous";
 
-        public override string InternalTitle
+        public ZENRETIX_MiscPanel()
+            : base(TITLE)
         {
-            get { return TITLE; }
         }
 
         protected override InteractiveProperty[] Settings(ZENRETIX_ModbusBasedDevice device)
@@ -180,9 +178,9 @@ namespace DrareNo.SETLINE2.Devices
     {
         public const string TITLE = "Remapping";
 
-        public override string InternalTitle
+        public ZENRETIX_RemappingPanel()
+            : base(TITLE)
         {
-            get { return TITLE; }
         }
 
         protected override InteractiveProperty[] Settings(ZENRETIX_ModbusBasedDevice device)
@@ -198,9 +196,9 @@ namespace DrareNo.SETLINE2.Devices
     {
         public const string TITLE = "Comment";
 
-        public override string InternalTitle
+        public ZENRETIX_CommentPanel()
+            : base(TITLE)
         {
-            get { return TITLE; }
         }
 
         protected override InteractiveProperty[] Settings(ZENRETIX_ModbusBasedDevice device)
@@ -217,9 +215,9 @@ namespace DrareNo.SETLINE2.Devices
     {
         public const string TITLE = "HMI";
 
-        public override string InternalTitle
+        public UlcosHmiPanel()
+            : base(TITLE)
         {
-            get { return TITLE; }
         }
 
         protected override InteractiveProperty[] Settings(ZENRETIX_ModbusBasedDevice device)

@@ -140,7 +140,7 @@ namespace DrareNo.SETLINE2.Devices
 
         partial void AddExportButton(FlowLayoutPanel bar)
         {
-            bar.Controls.Add(Button(Trad.GetString("APP_FILES") + "...", ExportButton_Click));
+            bar.Controls.Add(Button("Export...", ExportButton_Click));
         }
 
         private void ExportButton_Click(object sender, EventArgs e)

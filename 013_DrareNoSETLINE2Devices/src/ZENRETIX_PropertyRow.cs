@@ -154,21 +154,8 @@ namespace DrareNo.SETLINE2.Devices
         /// </summary>
         public void Store()
         {
-            if (!Changed)
-                return;
-            string text = Edit;
-            if (Property is InteractiveDecimal)
-                ((InteractiveDecimal)Property).Write(decimal.Parse(text, CultureInfo.InvariantCulture));
-            else if (Property is InteractiveBoolean)
-                ((InteractiveBoolean)Property).Write(bool.Parse(text));
-            else if (Property is InteractiveString)
-                ((InteractiveString)Property).Write(text);
-            else
-            {
-                decimal[] x, y;
-                ZENRETIX_FunctionBlock.ParseTable(text, out x, out y);
-                ((InteractiveTable)Property).Write(x, y);
-            }
+            if (Changed)
+                ZENRETIX_FunctionBlock.FromText(Property, Edit, true);
         }
     }
 }

@@ -36,9 +36,9 @@ namespace DrareNo.SETLINE2.Devices
             bar.Controls.Add(recordButton);
             bar.Controls.Add(Button(Trad.GetString("IXL_CLEAR_DATA_CAPTION"), delegate { panel.Clear(); }));
             AddExportButton(bar);
-            bar.Controls.Add(Caption("s"));
+            bar.Controls.Add(Caption("Period (s)"));
             bar.Controls.Add(periodBox);
-            bar.Controls.Add(Caption(Trad.GetString("IXL_ELAPSED_TIME") + " (s)"));
+            bar.Controls.Add(Caption("Window (s)"));
             bar.Controls.Add(windowBox);
             Controls.Add(panel);
             Controls.Add(bar);
