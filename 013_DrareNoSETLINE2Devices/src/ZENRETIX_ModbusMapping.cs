@@ -221,6 +221,11 @@ namespace DrareNo.SETLINE2.Devices
             return ModbusToolkit.BytesToUShort(ReadRegisters(register, 1), 0);
         }
 
+        protected static decimal InflateValue(decimal value, byte unit, byte decimals)
+        {
+            return ZENRETIX_Mapping.InflateValue(value, unit, decimals);
+        }
+
         /// <summary>
         /// Puts value in the ULCOS deflated form: the most decimals (up to maxDecimals) with which
         /// the rounded mantissa stays within min..max, in units or, up to maxUnit, in thousands (unit

@@ -265,11 +265,11 @@ namespace DrareNo.SETLINE2.Devices
         private readonly ScalableValue value;
         private readonly ScalableValue minimum;
         private readonly ScalableValue maximum;
-        protected ChartSlider minimumSlider;
-        protected ChartSlider maximumSlider;
-        protected ChartViewIcon minIcon;
-        protected ChartViewIcon maxIcon;
-        protected ChartBand minMaxBand;
+        protected internal ChartSlider minimumSlider;
+        protected internal ChartSlider maximumSlider;
+        protected internal ChartViewIcon minIcon;
+        protected internal ChartViewIcon maxIcon;
+        protected internal ChartBand minMaxBand;
 
         public SupervInputPrototype(ScalableValue value)
         {
