@@ -267,6 +267,17 @@ namespace Tests
                 reader.Close();
                 Assert.Contains("(SB0042)", text);
             }
+            using (var merged = new NullFileReport())
+            using (var read = new NullFileReport())
+            using (var blank = new NullFileReport())
+            {
+                device.PrintConfiguration(read);
+                new ZENRETIX_ULCOS_900().PrintConfiguration(blank);
+                ZENRETIX_ModbusBasedDevice.MergeConfigurations(merged, read, blank);
+                ReportGroup serial = merged.GetTable(ZENRETIX_ModbusBasedDevice.PRINT_CONFIG_TABLE_NAME).FindRowByContent("^" + device.Identity.SerialNumberProperty.DisplayName + "$");
+                Assert.Equal(("SB0042", ""), (serial.GetValue("value1"), serial.GetValue("value2")));
+                Assert.NotEqual(System.Drawing.Color.Empty, serial.Values[0].BackColor);
+            }
             Directory.Delete(dir, true);
             device.Online = false;
         }
