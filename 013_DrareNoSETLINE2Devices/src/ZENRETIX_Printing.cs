@@ -1,7 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
-using System.Windows.Forms;
 using TRANSLATIONS;
 
 namespace DrareNo.SETLINE2.Devices
@@ -114,48 +112,6 @@ namespace DrareNo.SETLINE2.Devices
             row.SetValue(ZENRETIX_FunctionBlock.PARAMETER, source.GetValue(ZENRETIX_FunctionBlock.PARAMETER), color);
             row.SetValue(FIRST, value1, color);
             row.SetValue(SECOND, value2, color);
-        }
-    }
-
-    public partial class ZENRETIX_SupervisionPanel
-    {
-        /// <summary>
-        /// Puts the recording (a "charts" table) and the configuration into the report.
-        /// </summary>
-        public virtual void GenerateReport(AbstractFileReport report, DateTime startTime)
-        {
-            device.PrintConfiguration(report);
-        }
-    }
-
-    public partial class ZENRETIX_SupervisionUI
-    {
-        /// <summary>
-        /// Puts the recording and the configuration into report.
-        /// </summary>
-        public void Export(AbstractFileReport report)
-        {
-            panel.GenerateReport(report, panel.StartTime);
-        }
-
-        partial void AddExportButton(FlowLayoutPanel bar)
-        {
-            bar.Controls.Add(Button("Export...", ExportButton_Click));
-        }
-
-        private void ExportButton_Click(object sender, EventArgs e)
-        {
-            using (SaveFileDialog dialog = new SaveFileDialog())
-            {
-                dialog.Filter = "CSV (*.csv)|*.csv";
-                if (dialog.ShowDialog() != DialogResult.OK)
-                    return;
-                using (CsvReport report = new CsvReport())
-                {
-                    Export(report);
-                    report.ExportToFile(Path.GetDirectoryName(dialog.FileName), Path.GetFileName(dialog.FileName));
-                }
-            }
         }
     }
 }

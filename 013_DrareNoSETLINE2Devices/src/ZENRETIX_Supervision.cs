@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 using TRANSLATIONS;
 
@@ -9,7 +10,7 @@ namespace DrareNo.SETLINE2.Devices
     /// The supervision page of a device: its model's supervision panel under a tool bar to record
     /// (every period, the last window seconds shown), break, clear and export the recording.
     /// </summary>
-    public partial class ZENRETIX_SupervisionUI : UserControl
+    public class ZENRETIX_SupervisionUI : UserControl
     {
         private readonly ZENRETIX_SupervisionPanel panel;
         private readonly NumericUpDown periodBox = new NumericUpDown();
@@ -35,7 +36,7 @@ namespace DrareNo.SETLINE2.Devices
             recordButton.Click += delegate { if (IsRecording) StopRecording(); else StartRecording(); };
             bar.Controls.Add(recordButton);
             bar.Controls.Add(Button(Trad.GetString("IXL_CLEAR_DATA_CAPTION"), delegate { panel.Clear(); }));
-            AddExportButton(bar);
+            bar.Controls.Add(Button("Export...", ExportButton_Click));
             bar.Controls.Add(Caption("Period (s)"));
             bar.Controls.Add(periodBox);
             bar.Controls.Add(Caption("Window (s)"));
@@ -43,11 +44,6 @@ namespace DrareNo.SETLINE2.Devices
             Controls.Add(panel);
             Controls.Add(bar);
         }
-
-        /// <summary>
-        /// The button exporting the recording (ZENRETIX_Printing.cs).
-        /// </summary>
-        partial void AddExportButton(FlowLayoutPanel bar);
 
         private static Button Button(string text, EventHandler click)
         {
@@ -97,6 +93,29 @@ namespace DrareNo.SETLINE2.Devices
             recordButton.Text = Trad.GetString(IsRecording ? "IXL_STOP_RECORDING" : "IXL_START_RECORDING");
             if (RecordingChanged != null)
                 RecordingChanged(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Puts the recording and the configuration into report.
+        /// </summary>
+        public void Export(AbstractFileReport report)
+        {
+            panel.GenerateReport(report, panel.StartTime);
+        }
+
+        private void ExportButton_Click(object sender, EventArgs e)
+        {
+            using (SaveFileDialog dialog = new SaveFileDialog())
+            {
+                dialog.Filter = "CSV (*.csv)|*.csv";
+                if (dialog.ShowDialog() != DialogResult.OK)
+                    return;
+                using (CsvReport report = new CsvReport())
+                {
+                    Export(report);
+                    report.ExportToFile(Path.GetDirectoryName(dialog.FileName), Path.GetFileName(dialog.FileName));
+                }
+            }
         }
 
         protected override void Dispose(bool disposing)

@@ -12,7 +12,7 @@ namespace DrareNo.SETLINE2.Devices
     /// seconds elapsed since the start; Stop leaves a break in the charts, Clear empties them and
     /// starts the time again.
     /// </summary>
-    public partial class ZENRETIX_SupervisionPanel : UserControl
+    public class ZENRETIX_SupervisionPanel : UserControl
     {
         protected readonly ZENRETIX_ModbusBasedDevice device;
         private readonly Timer timer = new Timer();
@@ -137,6 +137,14 @@ namespace DrareNo.SETLINE2.Devices
                     height += c.Height + c.Margin.Vertical;
             }
             panel.Height = height;
+        }
+
+        /// <summary>
+        /// Puts the recording (a "charts" table) and the configuration into the report.
+        /// </summary>
+        public virtual void GenerateReport(AbstractFileReport report, DateTime startTime)
+        {
+            device.PrintConfiguration(report);
         }
 
         protected virtual void DisposeCharts()
