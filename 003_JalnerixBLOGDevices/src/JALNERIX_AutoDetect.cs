@@ -69,8 +69,10 @@ namespace Jalnerix.BLOG.Devices
             {
                 case 94:
                     return IdentifyTelisUlcos(identifiers);
+#if JALNERIX_CUBIX
                 case 96:
                     return IdentifyXalis(identifiers);
+#endif
             }
             return null;
         }
@@ -87,6 +89,7 @@ namespace Jalnerix.BLOG.Devices
             return null;
         }
 
+#if JALNERIX_CUBIX
         private ZENRETIX_ModbusBasedDevice IdentifyXalis(List<byte[]> identifiers)
         {
             ushort type = ModbusToolkit.BytesToUShort(identifiers[2], 4);
@@ -94,6 +97,7 @@ namespace Jalnerix.BLOG.Devices
                 return IdentifyCubix(identifiers);
             return null;
         }
+#endif
 
         private ZENRETIX_ModbusBasedDevice IdentifyCub233200(List<byte[]> identifiers)
         {
@@ -136,6 +140,7 @@ namespace Jalnerix.BLOG.Devices
             return null;
         }
 
+#if JALNERIX_CUBIX
         private ZENRETIX_ModbusBasedDevice IdentifyCubix(List<byte[]> identifiers)
         {
             byte typeConfigurationIndex = identifiers[0][1];
@@ -171,5 +176,6 @@ namespace Jalnerix.BLOG.Devices
 
             return null;
         }
+#endif
     }
 }

@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using DrareNo.SETLINE2;
 using DrareNo.SETLINE2.Devices;
-using DEVICES;
 
 namespace DrareNo.IXLOG
 {

@@ -79,8 +79,12 @@ namespace DrareNo.IXLOG
             // 
             resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+#if JALNERIX_TOP_281P
             this.Controls.Add(this.JalnerixTOP281P);
+#endif
+#if JALNERIX_CUBIX
             this.Controls.Add(this.jalnerixCubix);
+#endif
             this.Controls.Add(this.jalnerixCub233200);
             this.Controls.Add(this.label1);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
@@ -107,18 +111,22 @@ namespace DrareNo.IXLOG
 
         private void jalnerixCubix_Click(object sender, EventArgs e)
         {
+#if JALNERIX_CUBIX
             selectedModel = new JALNERIX_CUBIX();
             selectedModel.Identity.ProductModel = "V1";
             this.DialogResult = DialogResult.OK;
             this.Close();
+#endif
         }
 
         private void JalnerixTOP281P_Click(object sender, EventArgs e)
         {
+#if JALNERIX_TOP_281P
             selectedModel = new JALNERIX_TOP_281P();
             selectedModel.Identity.ProductModel = "281P";
             this.DialogResult = DialogResult.OK;
             this.Close();
+#endif
         }
 
         #endregion Methods

@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using DrareNo.SETLINE2;
+using DrareNo.SETLINE2.Devices;
+using TRANSLATIONS;
+
+namespace DrareNo.IXLOG
+{
+	/// <summary>
+	/// Simulation of the instrument's inputs: per counted input, its simulation switch and the
+	/// simulated value (Apply writes the valid edits, which go to the instrument), beside the value
+	/// it shows now, refreshed twice a second while the welcome page polls the live values.
+	/// </summary>
+	public class SimulationValueDialog : Form
+	{
+		private readonly List<ZENRETIX_PropertyRow> rows = new List<ZENRETIX_PropertyRow>();
+		private readonly Timer timer = new Timer();
+
+		public SimulationValueDialog(Form owner, ZENRETIX_ModbusBasedDevice device)
+		{
+			Owner = owner;
+			Text = Trad.GetString(device.SimulationIsPilotage ? "ZENRETIX_PILOTAGE" : "ZENRETIX_SIMULATION");
+			TableLayoutPanel grid = new TableLayoutPanel();
+			grid.ColumnCount = 4;
+			grid.AutoSize = true;
+			grid.Dock = DockStyle.Top;
+			grid.Padding = new Padding(8);
+			for (int i = 1; i <= device.AnalogInputsCount; i++)
+			{
+				ZENRETIX_Input input = device.AnalogInputs[i];
+				Label live = new Label();
+				live.AutoSize = true;
+				grid.Controls.Add(Caption(input.DisplayName));
+				grid.Controls.Add(Row(input.SimulationEnabledProperty));
+				grid.Controls.Add(Row(input.SimulatedValueProperty));
+				grid.Controls.Add(live);
+				timer.Tick += delegate { live.Text = string.Format("{0} {1}", input.FormattedValueProperty.Value, input.DisplayUnitString); };
+			}
+			Button apply = ControlRows.Button(Trad.GetString("APP_WRITE"), delegate { rows.ForEach(r => r.Store()); });
+			Button close = ControlRows.Button("Close", Close);
+			FlowLayoutPanel buttons = ControlRows.Build(apply, close);
+			Controls.Add(buttons);
+			Controls.Add(grid);
+			CancelButton = close;
+			AutoSize = true;
+			AutoSizeMode = AutoSizeMode.GrowAndShrink;
+			FormBorderStyle = FormBorderStyle.FixedToolWindow;
+			StartPosition = FormStartPosition.CenterParent;
+			timer.Interval = 500;
+			timer.Start();
+			FormClosed += delegate { timer.Dispose(); };
+		}
+
+		private static Label Caption(string text)
+		{
+			Label label = new Label();
+			label.Text = text;
+			label.AutoSize = true;
+			label.Anchor = AnchorStyles.Left;
+			return label;
+		}
+
+		private Control Row(InteractiveProperty property)
+		{
+			ZENRETIX_PropertyRow row = new ZENRETIX_PropertyRow(property);
+			row.Load();
+			rows.Add(row);
+			return row.Control;
+		}
+	}
+}
