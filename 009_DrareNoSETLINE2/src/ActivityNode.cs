@@ -11,8 +11,8 @@ namespace DrareNo.SETLINE2
 		{
 			activity = a;
 			Text = a.InstanceTitle;
-			ImageKey = "testDeviceNode";
-			SelectedImageKey = "testDeviceNode";
+			ImageKey = "fileNode";
+			SelectedImageKey = "fileNode";
 		}
 		
 		/// <summary>

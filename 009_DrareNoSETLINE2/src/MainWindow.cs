@@ -378,9 +378,11 @@ namespace DrareNo.SETLINE2 {
 				if (tab != null) {
 					// The tab is removed and disposed later on the UI thread. A caller that
 					// searches the tabs straight after this method returns can still find it. The
-					// activity itself is disposed now when closeToKill is set.
+					// activity itself is disposed now when closeToKill is set; its UI is taken out
+					// of the tab first, since the activity can be opened again.
 					tabControl1.BeginInvoke(new MethodInvoker(() => {
 						tabControl1.TabPages.Remove(tab);
+						tab.Controls.Clear();
 						tab.Dispose();
 					}));
 				}
@@ -642,12 +644,12 @@ namespace DrareNo.SETLINE2 {
 
 			// The dashboard is searched for in the workspace, not in the tabs, and an existing one
 			// is reused.
-			List<Activity> found = workspace.FindActivities("script_dashboard", null);
+			List<Activity> found = workspace.FindActivities(null, ScriptDashboard.ACTIVITY_NAME);
 			ScriptDashboard sd;
 
 			if (found.Count > 0) {
 				sd = (ScriptDashboard)found[0];
-				BringActivityToFront(sd);
+				OpenActivity(sd);
 				return sd;
 			}
 
@@ -914,7 +916,7 @@ namespace DrareNo.SETLINE2 {
 					sw.Close();
 				}
 				File.Copy(tempFilePath, path, true);
-				fileStatusLabel.Text = path;
+				FileStatus = path;
 
 				UpdateMostRecentlyUsedWorkspaces(path);
 			}
@@ -1039,7 +1041,17 @@ namespace DrareNo.SETLINE2 {
                         a = new ModbusMaster();
                         break;
                     case "welcome":
+                    case "script_console":
+                    case "can_dispatcher":
+                    case "language":
+                        // Saved without what they belong to (a device, the window): not reloaded.
                         continue;
+                    case "stream_sink":
+                        a = new StreamSink();
+                        break;
+                    case "dummy":
+                        a = new DummyActivity();
+                        break;
                     case "script_editor":
                         a = new ScriptEditor();
                         break;

@@ -9,7 +9,6 @@ using System.Security;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
-using SL2;
 
 namespace DrareNo.SETLINE2
 {
@@ -298,7 +297,7 @@ namespace DrareNo.SETLINE2
 			}
 
 			Fenvotro.Drawing.Drawing2D.RoundedRectangle rr = new Fenvotro.Drawing.Drawing2D.RoundedRectangle(
-				0, 0, w, h, Fenvotro.Drawing.Drawing2D.RoundedCorner.AllCorners, Math.Min(w, h) / 3);
+				0, 0, w, h, Fenvotro.Drawing.Drawing2D.RoundedCorner.All, Math.Min(w, h) / 3);
 			GraphicsPath gPath = rr.ToGraphicsPath();
 
 			g.FillPath(backgroundBrush, gPath);

@@ -1,5 +1,3 @@
-using SL2_Itf;
-
 namespace DrareNo.SETLINE2
 {
   /// <summary>

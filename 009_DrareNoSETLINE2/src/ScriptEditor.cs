@@ -152,8 +152,7 @@ namespace DrareNo.SETLINE2
         private static void AddAssembly(CompilerParameters p, string name)
         {
             string dir = Path.GetDirectoryName(Application.ExecutablePath);
-            if (!dir.EndsWith("\\")) dir += "\\";
-            dir += name;
+            dir = Path.Combine(dir, name);
             // DLLs missing next to the executable are skipped silently. Scripts that use their
             // types then fail with compiler errors instead.
             if (File.Exists(dir))
@@ -259,7 +258,7 @@ namespace DrareNo.SETLINE2
 
         public static CompilerResults CompileScript(string[] sourceCode)
         {
-            CodeDomProvider codeProvider = CodeDomProvider.CreateProvider("VisualBasic");
+            CodeDomProvider codeProvider = new VBScriptCodeProvider();
             CompilerParameters compilParams = new CompilerParameters();
             compilParams.GenerateExecutable = false;
             // The compiled assembly is loaded into the current AppDomain and cannot be unloaded.
@@ -280,7 +279,7 @@ namespace DrareNo.SETLINE2
             AddAssembly(compilParams, "FTDI.dll");
             AddAssembly(compilParams, "FTD2XX_NET.dll");
             AddAssembly(compilParams, "LIBUSB1wrapper.dll");
-            AddAssembly(compilParams, "DRARENO.dll");
+            compilParams.ReferencedAssemblies.Add(typeof(ScriptEditor).Assembly.Location); // the program's one library
             AddAssembly(compilParams, "JMCONTROL.dll");
             AddAssembly(compilParams, "ULCOS.dll");
             AddAssembly(compilParams, "XALIS.dll");

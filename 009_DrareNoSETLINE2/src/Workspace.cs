@@ -10,12 +10,10 @@ using DrareNo.SETLINE2.Treeview;
 
 using TRANSLATIONS;
 using System.Reflection;
-using IonicStreamSinks;
 using System.Security.Permissions;
 using DrareNo.SETLINE2;
 using DrareNo.SETLINE2.Devices;
 using System.Drawing;
-using Microsoft.Win32;
 
 namespace DrareNo.SETLINE2
 {
@@ -421,6 +419,11 @@ namespace DrareNo.SETLINE2
             foreach (TreeNode deviceNode in deviceNodes)
             {
                 RemoveDeviceNodes(deviceNode);
+            }
+            // The previous workspace's activities go too.
+            foreach (Activity a in FindActivities())
+            {
+                Remove(a);
             }
         }
 
@@ -1082,6 +1085,8 @@ namespace DrareNo.SETLINE2
 
 		private void treeView1_RightClick(object sender, MouseEventArgs mea) {
 			TreeNode tn = treeView1.GetNodeAt(mea.X, mea.Y);
+			// The menus act on the selected node: the right-clicked one.
+			treeView1.SelectedNode = tn;
 			// The devices root itself can't be removed, so Remove is hidden there and shown for
 			// device folders, which share this menu.
 			if(tn == devicesTreeRoot) {
