@@ -21,7 +21,7 @@ namespace Tests
 {
     public class CoreTests
     {
-        static int FreePort()
+        internal static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();

@@ -134,21 +134,23 @@ namespace DrareNo.SETLINE2
 		}
 
 		/// <summary>
-		/// Marks the whole line (from 1) the column is on.
+		/// Writes the whole line (from 1) the column is on in that colour (its text: Mono's
+		/// RichTextBox draws no back colour) and puts the caret there.
 		/// </summary>
 		public void Highlight(int line, int col, Color color)
 		{
 			if (line < 1 || line > scriptBox.Lines.Length)
 				return;
-			scriptBox.Select(scriptBox.GetFirstCharIndexFromLine(line - 1), scriptBox.Lines[line - 1].Length);
-			scriptBox.SelectionBackColor = color;
-			scriptBox.Select(scriptBox.GetFirstCharIndexFromLine(line - 1) + Math.Max(col - 1, 0), 0);
+			int start = scriptBox.GetFirstCharIndexFromLine(line - 1);
+			scriptBox.Select(start, scriptBox.Lines[line - 1].Length);
+			scriptBox.SelectionColor = color;
+			scriptBox.Select(start + Math.Max(col - 1, 0), 0);
 		}
 
 		public void UnHighlight()
 		{
 			scriptBox.SelectAll();
-			scriptBox.SelectionBackColor = scriptBox.BackColor;
+			scriptBox.SelectionColor = scriptBox.ForeColor;
 			scriptBox.Select(0, 0);
 		}
 

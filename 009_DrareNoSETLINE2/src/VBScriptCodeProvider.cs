@@ -40,7 +40,7 @@ namespace DrareNo.SETLINE2
 				foreach (Diagnostic d in emitted.Diagnostics.Where(d => d.Severity == DiagnosticSeverity.Error))
 				{
 					LinePosition at = d.Location.GetLineSpan().StartLinePosition;
-					results.Errors.Add(new CompilerError(null, at.Line + 1, at.Character + 1, d.Id, d.GetMessage()));
+					results.Errors.Add(new CompilerError("script", at.Line + 1, at.Character + 1, d.Id, d.GetMessage()));
 				}
 				if (emitted.Success)
 				{
