@@ -16,6 +16,11 @@ namespace Tests
 {
     public class ScriptTests
     {
+        public ScriptTests()
+        {
+            DrareNo.RegistryToolkit.BaseKey = @"Software\DrareNo\SETLINE2 tests";   // script views keep their last input there
+        }
+
         internal static void Pump(Func<bool> done, int seconds = 30, Func<string> why = null)
         {
             for (int i = 0; i < seconds * 100 && !done(); i++) { Application.DoEvents(); Thread.Sleep(10); }

@@ -23,6 +23,8 @@ namespace Tests
         /// </summary>
         static MainWindow Start(string workspace = null, string culture = null)
         {
+            // as on the program's main thread: what the window posts to itself comes back on this thread
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             MainWindow w = Setline2.Create("SETLINE2 tests", new CommandLineArguments { Workspace = workspace, Culture = culture });
             w.WindowState = FormWindowState.Normal;
             w.Show();
@@ -167,7 +169,7 @@ namespace Tests
                 RightClick(w, NodeOf(w, io));
                 Choose(w.Workspace, "onlineToolStripMenuItem");
                 Assert.True(io.Online);
-                Pump(() => status.Items[1].Text == "[ Online (1) ]", 5);
+                Pump(() => status.Items[1].Text == "[ Online (1) ]", 5, () => status.Items[1].Text + " " + string.Join(",", DeviceRegistry.FindAllDevices().Where(d => d.Online).Select(d => d.DisplayName)));
                 RightClick(w, NodeOf(w, io));
                 Choose(w.Workspace, "onlineToolStripMenuItem");
                 Pump(() => !io.Online && status.Items[1].Text == "[ Offline ]", 5);
@@ -207,9 +209,13 @@ namespace Tests
                 }
                 Assert.Equal(new[] { typeof(ScriptDashboard), typeof(ScriptEditor), typeof(FacadeEditor), typeof(ModbusMaster), typeof(CalibrationUtility), typeof(StreamSink), typeof(LcdStream), typeof(DummyActivity) }, opened.ToArray());
 
+                TabControl tabs = Field<TabControl>(w, "tabControl1");
+                w.BringActivityToFront(w.FindActivities("Script Dashboard", null)[0]);
+                System.Drawing.Rectangle dummyTab = tabs.GetTabRect(tabs.TabCount - 1);   // menus act on the right-clicked tab
+                Call(w, "tabControl1_Click", tabs, new MouseEventArgs(MouseButtons.Right, 1, dummyTab.X + 3, dummyTab.Y + 3, 0));
                 WhenShown(f => f is TextInputDialog, f => Answer(f, "Bench dummy"));
                 Choose(w, "renameThisActivityToolStripMenuItem");
-                Assert.Equal("Bench dummy", w.SelectedTab.Text);
+                Assert.Equal(("Bench dummy", "Bench dummy"), (w.SelectedTab.Text, tabs.TabPages[tabs.TabCount - 1].Text));
                 Assert.Contains("Bench dummy", Root(w, 2).Nodes.Cast<TreeNode>().Select(n => n.Text));
 
                 ScriptDashboard dashboard = w.FindActivities("Script Dashboard", null).OfType<ScriptDashboard>().Single();

@@ -315,6 +315,8 @@ namespace DrareNo.SETLINE2 {
 			if (me.Button == MouseButtons.Right) {
 				for (int i = 0; i < tabControl1.TabCount; i++) {
 					if (tabControl1.GetTabRect(i).Contains(me.Location)) {
+						// The menu acts on the selected tab: the right-clicked one.
+						tabControl1.SelectedIndex = i;
 						if (tabControl1.TabPages[i] is ActivityTab) {
 							renameThisActivityToolStripMenuItem.Enabled = true;
 						}

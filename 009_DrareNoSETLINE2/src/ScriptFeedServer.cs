@@ -35,8 +35,9 @@ namespace DrareNo.SETLINE2
 		}
 
 		/// <summary>
-		/// Waits for the next client. While the server can't listen (the port is taken) or a
-		/// connection fails, it tries again a second later: it never throws.
+		/// Waits for the next client. While the server can't listen (the port is taken), a
+		/// connection fails or the wait is interrupted, it tries again a second later: it never
+		/// throws.
 		/// </summary>
 		public override TcpClient Accept()
 		{
@@ -55,7 +56,15 @@ namespace DrareNo.SETLINE2
 				}
 				catch
 				{
-					Thread.Sleep(1000);
+					// An editor going away interrupts its feed thread: that thread waits here
+					// for a client again.
+					try
+					{
+						Thread.Sleep(1000);
+					}
+					catch (ThreadInterruptedException)
+					{
+					}
 				}
 			}
 		}
