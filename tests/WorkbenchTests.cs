@@ -19,12 +19,24 @@ namespace Tests
     public class WorkbenchTests
     {
         /// <summary>
+        /// Posts come back on the thread that made it, as on the program's one UI thread (Mono's
+        /// WinForms context, which controls install, posts to the thread that first made one:
+        /// another test's).
+        /// </summary>
+        class ThisThread : SynchronizationContext
+        {
+            readonly Control marshal = new Control();
+            public ThisThread() { marshal.CreateControl(); }
+            public override void Post(SendOrPostCallback d, object state) { marshal.BeginInvoke(d, state); }
+        }
+
+        /// <summary>
         /// The workbench as the SETLINE2 start makes it, under its own registry key.
         /// </summary>
         static MainWindow Start(string workspace = null, string culture = null)
         {
-            // as on the program's main thread: what the window posts to itself comes back on this thread
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            SynchronizationContext.SetSynchronizationContext(new ThisThread());
             MainWindow w = Setline2.Create("SETLINE2 tests", new CommandLineArguments { Workspace = workspace, Culture = culture });
             w.WindowState = FormWindowState.Normal;
             w.Show();
