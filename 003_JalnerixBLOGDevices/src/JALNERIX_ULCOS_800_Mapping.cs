@@ -1,5 +1,4 @@
 using DrareNo;
-using DrareNo.XalisNetwork;
 using DrareNo.SETLINE2;
 using DrareNo.SETLINE2.Devices;
 

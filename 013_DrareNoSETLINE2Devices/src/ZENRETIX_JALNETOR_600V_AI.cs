@@ -6,14 +6,11 @@ using System.Resources;
 
 using DrareNo;
 using DrareNo.SETLINE2;
-using DrareNo.SETLINE2.Toolkit;
-using DrareNo.SETLINE2.Drawing;
-using DrareNo.SETLINE2.Startup;
 using TRANSLATIONS;
 
 namespace DrareNo.SETLINE2.Devices
 {
-	public class ZENRETIX_JALNETOR_600V_AI: ZENRETIX_JALNETOR_600I_AI
+	public class ZENRETIX_JALNETOR_600V_AI: ZENRETIX_ULCOS_600I_AI
 	{
 		public ZENRETIX_JALNETOR_600V_AI(ZENRETIX_ModbusBasedDevice parent, int id)
 			:base(parent,id)

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using DrareNo.SETLINE2;
-using DrareNo.SETLINE2.Peripherals;
 using TRANSLATIONS;
 using DrareNo.SETLINE2.Devices;
 using SL2_ITF;
@@ -142,7 +141,7 @@ namespace DrareNo.SETLINE2.Devices
 
 		#endregion pas de détection par exces - defaut
 
-		protected override void  PrintConfig(TOOLKIT.Reporting.AbstractReport report)
+		protected override void  PrintConfig(AbstractReport report)
 		{
 			
 		}

@@ -1,8 +1,6 @@
 using System;
 using System.Text;
 
-using DrareNo.FTDI;
-using DrareNo.FTDI.Native;
 using DrareNo.SETLINE2;
 
 namespace DrareNo.SETLINE2.Devices

@@ -1,11 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using DrareNo.SETLINE2.ADInput;
-using DrareNo.SETLINE2.ADInput.Decimal;
-using DrareNo.SETLINE2.Alarm;
-using DrareNo.SETLINE2.Communications;
-using DrareNo.SETLINE2.Expansion;
 
 using DrareNo;
 

@@ -1,4 +1,3 @@
-using DrareNo.Communication.Modbus;
 
 namespace DrareNo.SETLINE2.Devices
 {

@@ -5,17 +5,9 @@ using System.IO;
 using System.Drawing;
 
 using System.Xml;
-using DrareNo.Input;
 
 using FTDI;
 using DrareNo.SETLINE2;
-using org.velvavel.dotnet.iec870;
-using org.velvavel.dotnet.iec870.extension;
-using DrareNo.Input.Network;
-using org.velvavel.dotnet.iec870_101;
-using org.velvavel.dotnet.fieldbus;
-using org.velvavel.dotnet.uic557;
-using org.velvavel.dotnet.extension.component;
 
 namespace DrareNo.SETLINE2.Devices
 {

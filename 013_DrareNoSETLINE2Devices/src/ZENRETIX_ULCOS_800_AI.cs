@@ -1,10 +1,6 @@
 using System;
 	using DrareNo.SETLINE2;
-using DrareNo.Protocols;
-using DrareNo.Serial;
-using DrareNo.SETLINE2.Common;
 
-using DrareNo.Modbus;
 
 namespace DrareNo.SETLINE2.Devices
 {
