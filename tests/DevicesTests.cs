@@ -23,25 +23,51 @@ namespace Tests
         readonly Stubs.Instrument instrument = new Stubs.Instrument();
         TcpClient tcp;
 
-        ZENRETIX_ULCOS_900 Offline(bool cub)
+        /// <summary>
+        /// The device class of a stand-in model (920D2, CUB233.200, 820F2, 620I2, 620V2).
+        /// </summary>
+        static ZENRETIX_ModbusBasedDevice New(string model)
         {
-            instrument.Load(cub ? "CUB233.200" : "920D2");
-            instrument.Start(0);
-            tcp = new TcpClient { DeviceIdentifier = "127.0.0.1:" + instrument.Port, ReadTimeout = 2000, PollingEnabled = false };
-            return cub ? new JALNERIX_CUB233_200() : new ZENRETIX_ULCOS_900();
+            switch (model[3])
+            {
+                case '2': return new JALNERIX_CUB233_200();
+                case 'D': return new ZENRETIX_ULCOS_900();
+                case 'F': return new ZENRETIX_ULCOS_800();
+                case 'I': return new ZENRETIX_ULCOS_600I();
+                default: return new ZENRETIX_ULCOS_600V();
+            }
         }
 
-        ZENRETIX_ULCOS_900 Online(bool cub)
+        ZENRETIX_ModbusBasedDevice Offline(string model)
         {
-            ZENRETIX_ULCOS_900 device = Offline(cub);
+            instrument.Load(model);
+            instrument.Start(0);
+            tcp = new TcpClient { DeviceIdentifier = "127.0.0.1:" + instrument.Port, ReadTimeout = 2000, PollingEnabled = false };
+            return New(model);
+        }
+
+        ZENRETIX_ModbusBasedDevice Online(string model)
+        {
+            ZENRETIX_ModbusBasedDevice device = Offline(model);
             device.Connection = tcp;
             device.Online = true;
             return device;
         }
 
+        ZENRETIX_ULCOS_900 Offline(bool cub)
+        {
+            return (ZENRETIX_ULCOS_900)Offline(cub ? "CUB233.200" : "920D2");
+        }
+
+        ZENRETIX_ULCOS_900 Online(bool cub)
+        {
+            return (ZENRETIX_ULCOS_900)Online(cub ? "CUB233.200" : "920D2");
+        }
+
         public void Dispose()
         {
-            instrument.Stop();
+            if (tcp != null)
+                instrument.Stop();
             DeviceRegistry.UnregisterAll();
         }
 
@@ -180,10 +206,10 @@ namespace Tests
             device.Online = false;
         }
 
-        [Theory, InlineData(false), InlineData(true)]
-        public void SupervisionRecordsBreaksClearsAndExports(bool cub)
+        [Theory, InlineData("920D2"), InlineData("CUB233.200"), InlineData("820F2"), InlineData("620I2"), InlineData("620V2")]
+        public void SupervisionRecordsBreaksClearsAndExports(string model)
         {
-            ZENRETIX_ULCOS_900 device = Online(cub);
+            ZENRETIX_ModbusBasedDevice device = Online(model);
             var ui = (ZENRETIX_SupervisionUI)device.GetActivity(ZENRETIX_Supervision.BASE_TITLE).ActivityUI;
             string dir = TempDir();
             using (var form = new Form { Width = 1100, Height = 800 })
@@ -218,16 +244,23 @@ namespace Tests
             device.Online = false;
         }
 
-        [Theory, InlineData(false), InlineData(true)]
-        public void SettingsFileRestoresEverySetting(bool cub)
+        [Theory, InlineData("920D2"), InlineData("CUB233.200"), InlineData("820F2"), InlineData("620I2"), InlineData("620V2")]
+        public void SettingsFileRestoresEverySetting(string model)
         {
-            ZENRETIX_ULCOS_900 device = Online(cub);
+            ZENRETIX_ModbusBasedDevice device = Online(model);
             device.Online = false;
             device.Hmi.DisplayContrastProperty.Update(9);
-            device.AnalogInput.ProcessInputSegmentsProperty.Update(new[] { 4m, 20m }, new[] { 0m, 100m });
+            ((ZENRETIX_ScalableInput)device.AnalogInputs[1]).ProcessInputSegmentsProperty.Update(new[] { 4m, 20m }, new[] { 0m, 100m });
+            AssertSameSettings(device, New(model));
+        }
+
+        /// <summary>
+        /// Saves device to a settings file, loads it into copy and compares every setting.
+        /// </summary>
+        static void AssertSameSettings(ZENRETIX_ModbusBasedDevice device, ZENRETIX_ModbusBasedDevice copy)
+        {
             string file = Path.GetTempFileName();
             device.Export(file);
-            ZENRETIX_ULCOS_900 copy = cub ? new JALNERIX_CUB233_200() : new ZENRETIX_ULCOS_900();
             copy.Import(file);
             File.Delete(file);
             var stubs = new List<PropertyStub>(device.PropertyStubs) { device };
@@ -242,7 +275,7 @@ namespace Tests
                 }
             }
             Assert.True(compared > 60);
-            Assert.Equal("SB0042", copy.SerialNumber);
+            Assert.Equal(device.SerialNumber, copy.SerialNumber);
         }
 
         [Theory, InlineData(false), InlineData(true)]
@@ -315,5 +348,140 @@ namespace Tests
             Assert.False(device.Online || tcp.Online);
             silent.Stop();
         }
+
+        #region ULCOS 800, 600I, 600V, JALNERIX ULCOS 800, TOP 281P (issue 11)
+
+        // The ULCOS 600 blocks lie 24 registers above the ULCOS 800 / 900 ones (product 24 / 48,
+        // live 73 / 97, alarms 129 / 153, outputs 99 / 123, command byte 164 / 212).
+        static int Shift(string model)
+        {
+            return model[3] == 'I' || model[3] == 'V' ? 24 : 0;
+        }
+
+        [Theory, InlineData("920D2"), InlineData("820F2"), InlineData("620I2"), InlineData("620V2")]
+        public void DetectionMakesTheModelOnTheConnection(string model)
+        {
+            Offline(model).Dispose();
+            new ZENRETIX_ULCOS_AutoDetect().AutoDetect2Helper(typeof(TcpClient), new List<InteractiveObject> { tcp }, null);
+            var device = (ZENRETIX_ModbusBasedDevice)Assert.Single(DeviceRegistry.FindDevicesOfType(typeof(ZENRETIX_ModbusBasedDevice), false));
+            Assert.Equal((New(model).GetType(), model, "SB0042", 112m), (device.GetType(), device.Identity.ProductModel, device.SerialNumber, device.Identity.FirmwareIndex));
+            Assert.Same(tcp, device.Connection);
+            Assert.False(tcp.Online);
+        }
+
+        // Factory configuration of the stand-in: display high limit, alarm thresholds, hysteresis
+        // (the 600 holds them deflated: 600V 20000 as [1][2][2000]).
+        [Theory, InlineData("820F2", 100, 50, 75, 1), InlineData("620I2", 250, 125, 187.5, 2.5), InlineData("620V2", 20000, 10000, 15000, 200)]
+        public void OnlineReadsTheConfigurationTheInstrumentHolds(string model, double limit, double threshold1, double threshold2, double hysteresis)
+        {
+            ZENRETIX_ModbusBasedDevice device = Online(model);
+            Assert.Equal((model, "1.12", 2, 2), (device.Identity.ProductModel, device.Identity.FirmwareVersionProperty.Value, device.AlarmsCount, device.AnalogOutputsCount));
+            Assert.Equal(((decimal)limit, (decimal)limit, 20m), (device.AnalogInputs[1].FormattedValueHigherLimitProperty.Value, device.AnalogOutputs[2].HigherInputProperty.Value, device.AnalogOutputs[1].OutputHigherCaliberProperty.Value));
+            Assert.Equal(((decimal)threshold1, (decimal)hysteresis), (device.Alarms[1].AlarmThreshold1Property.Value, device.Alarms[2].HysteresisAmplitudeProperty.Value));
+            Activity editor = device.GetActivity(string.Format(ZENRETIX_AlarmRelayEditor.BASE_TITLE, 2));
+            TextBox threshold = Find<TextBox>(editor.ActivityUI, t => t.Name == device.Alarms[2].AlarmThreshold1Property.DisplayName);
+            Assert.Equal(threshold2, double.Parse(threshold.Text));
+            device.Online = false;
+        }
+
+        [Theory, InlineData("820F2", 60), InlineData("620I2", 150), InlineData("620V2", 12000)]
+        public void EditsReachTheInstrumentFieldByFieldAndWhole(string model, double value)
+        {
+            ZENRETIX_ModbusBasedDevice device = Online(model);
+            int shift = Shift(model);
+            device.Alarms[2].AlarmThreshold1Property.Write((decimal)value);
+            device.Alarms[1].HysteresisAmplitudeProperty.Write((decimal)value / 10);
+            Assert.Equal(((float)value, (float)value / 10), (instrument.Setting(140 + shift, 10), instrument.Setting(129 + shift, 18)));
+
+            device.Online = false;
+            device.Hmi.DisplayContrastProperty.Write(7);
+            device.Alarms[1].AlarmThreshold1Property.Write((decimal)value / 2);
+            device.AnalogOutputs[2].OutputLowerCaliberProperty.Write(5);
+            Assert.Equal(0, instrument.Image[2 * (24 + shift) + 3]);
+            device.ConfigurationDirection = ZENRETIX_ModbusBasedDevice.ConfigDir.SOFTWARE_TO_DEVICE;
+            device.Online = true;
+            Assert.Equal(((byte)7, (float)value / 2, 5f, (float)value), (instrument.Image[2 * (24 + shift) + 3], instrument.Setting(129 + shift, 10), instrument.GetFloat(114 + shift + 1), instrument.Setting(140 + shift, 10)));
+            device.Online = false;
+        }
+
+        [Theory, InlineData("820F2"), InlineData("620I2"), InlineData("620V2")]
+        public void PollingFollowsTheLiveValuesAndCommandsReachTheUlcos(string model)
+        {
+            ZENRETIX_ModbusBasedDevice device = Online(model);
+            int live = 73 + Shift(model);
+            ZENRETIX_Input input = device.AnalogInputs[1];
+            for (int i = 0; i < 20 && !device.Alarms[1].MemorizedAlarmState; i++)
+                device.Poll();
+            Assert.Equal(((decimal)Register(0), (decimal)Register(2), (decimal)Register(4)), (input.FormattedValueProperty.Value, input.FormattedValueMinimumProperty.Value, input.FormattedValueMaximumProperty.Value));
+            Assert.Equal(((decimal)Register(live), (decimal)Register(live + 2)), (device.AnalogOutputs[1].OutputValueProperty.Value, device.AnalogOutputs[2].OutputValueProperty.Value));
+            Assert.True(device.Alarms[1].AlarmState && device.Alarms[1].MemorizedAlarmState && device.Alarms[1].RelayStateProperty.Value);
+            ZENRETIX_ULCOS_800 ulcos800 = device as ZENRETIX_ULCOS_800;
+            if (ulcos800 != null)
+            {
+                Assert.Equal((decimal)Register(95) / 1000, input.MeasuredValueProperty.Value);
+                Assert.Equal(ZENRETIX_ULCOS_800.Keys.NONE, ulcos800.GetPressedKey());
+                instrument.Image[2 * Stubs.Instrument.KeyRegister] = 15;
+                Assert.Equal(ZENRETIX_ULCOS_800.Keys.ENTER, ulcos800.GetPressedKey());
+            }
+            else
+                Assert.Equal((decimal)Register(6), ((ZENRETIX_ULCOS_600I)device).FrequencyInput.FormattedValueProperty.Value);
+
+            device.Alarms[1].MemorizedAlarmState = false;
+            Assert.Equal(0, instrument.Image[2 * live + 25] & 1);
+            device.Mapping.ResetInputMinMax(1);
+            Assert.Equal((Register(0), Register(0)), (Register(2), Register(4)));
+            device.Online = false;
+        }
+
+        [Fact]
+        public void JalnerixUlcos800OffersTheIccubCablesPlugged()
+        {
+            var device = new JALNERIX_ULCOS_800();
+            Func<List<string>> offered = () =>
+            {
+                using (ConfigurationPanel panel = device.GetConfigurationPanel(ZENRETIX_ConnectionSelectionPanel.TITLE))
+                {
+                    panel.Populate(device);
+                    ComboBox list = Find<ComboBox>(panel, c => true);
+                    if (list.Items.Count > 0)
+                        list.SelectedIndex = 0;
+                    panel.Validate(device);
+                    return list.Items.Cast<string>().ToList();
+                }
+            };
+            Environment.SetEnvironmentVariable("FTD2XX_SIMULATED_DEVICES", "");
+            Assert.Empty(offered());
+            Assert.Null(device.Connection);
+            Environment.SetEnvironmentVariable("FTD2XX_SIMULATED_DEVICES", "IC8:IC CUB233.205;UL8:ULCOS 100");
+            Assert.Contains("(IC8)", Assert.Single(offered()));
+            Assert.Equal("IC8", Assert.IsType<JALNERIX_ICCUB_Usb>(device.Connection).DeviceIdentifier);
+            Environment.SetEnvironmentVariable("FTD2XX_SIMULATED_DEVICES", "");
+        }
+
+        [Fact]
+        public void Top281PMadeOfflineIsEditedSavedAndLoadedBack()
+        {
+            var device = new JALNERIX_TOP_281P();
+            device.Identity.ProductModel = "281P";
+            using (ConfigurationPanel misc = device.GetConfigurationPanel(ZENRETIX_MiscPanel.TITLE))
+            using (ConfigurationPanel hmi = device.GetConfigurationPanel(UlcosHmiPanel.TITLE))
+            {
+                misc.Populate(device);
+                hmi.Populate(device);
+                Edit(misc, device.ConfigurationAccessLevelProperty, "1");
+                Edit(hmi, device.Hmi.DisplayContrastProperty, "12");
+                misc.Validate(device);
+                hmi.Validate(device);
+            }
+            var alarm = (ZENRETIX_AlarmRelayEditorUI)device.GetActivity(string.Format(ZENRETIX_AlarmRelayEditor.BASE_TITLE, 2)).ActivityUI;
+            Edit(alarm, device.Alarms[2].AlarmThreshold1Property, "33");
+            alarm.ApplyToAll();
+            Assert.Equal((1, 12m, 33m, 2, 2), (device.ConfigurationAccessLevelProperty.Index, device.Hmi.DisplayContrastProperty.Value, device.Alarms[2].AlarmThreshold1Property.Value, device.AlarmsCount, device.AnalogOutputsCount));
+            var copy = new JALNERIX_TOP_281P();
+            AssertSameSettings(device, copy);
+            Assert.Equal(("281P", 33m), (copy.Identity.ProductModel, copy.Alarms[2].AlarmThreshold1Property.Value));
+        }
+
+        #endregion
     }
 }

@@ -69,31 +69,34 @@ namespace DrareNo.SETLINE2.Devices
                 hmi = CreateHmi(this);
                 Link(hmi);
             }
-            AnalogInputs = CreateChannels(MaxAnalogInputs, CreateAnalogInput);
-            Alarms = CreateChannels(MaxAlarms, CreateAlarmRelay);
+            AnalogInputs = new ZENRETIX_Input[MaxAnalogInputs + 1];
+            CreateChannels(AnalogInputs, CreateAnalogInput);
+            Alarms = new ZENRETIX_AlarmRelay[MaxAlarms + 1];
+            CreateChannels(Alarms, CreateAlarmRelay);
             for (int i = 1; i <= MaxAlarms; i++)
             {
                 Alarms[i].AlarmStateProperty.PropertyUpdated += Alarm_PropertyChanged;
                 Alarms[i].MemorizedAlarmStateProperty.PropertyUpdated += Alarm_PropertyChanged;
                 Alarms[i].MemorizedAlarmStateProperty.PropertyWritten += Alarm_PropertyChanged;
             }
-            AnalogOutputs = CreateChannels(MaxAnalogOutputs, CreateAnalogOutput);
-            DiscreteOutputs = CreateChannels(MaxDiscreteOutputs, CreateDiscreteOutput);
+            AnalogOutputs = new ZENRETIX_AnalogOutput[MaxAnalogOutputs + 1];
+            CreateChannels(AnalogOutputs, CreateAnalogOutput);
+            DiscreteOutputs = new ZENRETIX_DiscreteOutput[MaxDiscreteOutputs + 1];
+            CreateChannels(DiscreteOutputs, CreateDiscreteOutput);
             mapping = CreateMapping();
         }
 
         /// <summary>
-        /// Channels 1..max (index 0 unused), each linked to the device.
+        /// Fills channels 1..max (index 0 unused), each linked to the device, in order: a channel may
+        /// read the ones made before it (the ULCOS 600 frequency input follows input 1).
         /// </summary>
-        private T[] CreateChannels<T>(int max, Func<ZENRETIX_ModbusBasedDevice, int, T> create) where T : ZENRETIX_FunctionBlock
+        private void CreateChannels<T>(T[] channels, Func<ZENRETIX_ModbusBasedDevice, int, T> create) where T : ZENRETIX_FunctionBlock
         {
-            T[] channels = new T[max + 1];
-            for (int i = 1; i <= max; i++)
+            for (int i = 1; i < channels.Length; i++)
             {
                 channels[i] = create(this, i);
                 Link(channels[i]);
             }
-            return channels;
         }
 
         private T Own<T>(string key, T property, string description) where T : InteractiveProperty

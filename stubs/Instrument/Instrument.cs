@@ -15,14 +15,21 @@
 //       read-back float is an ordinary 03 read of the register it names.
 // Any other function is answered with exception 01, an address beyond the image with exception 02,
 // a request whose length or quantity is wrong with exception 03.
-// Load(model) makes it a ZENRETIX ULCOS 900 ("920D0", "900D1", "920D2") or a JALNERIX CUB233 .200
-// ("CUB233.200"): it preloads the identity the detection reads (register 5000: family 94 and
-// firmware index; registers 18-22: letters, serial, product family, relays/outputs byte, firmware)
-// and a factory configuration (4-20 mA input shown 0-100, alarm thresholds, 4-20 mA outputs), then
-// acts as the instrument on its own registers: each read starting at register 0 (the live values)
-// moves the measured value one step along its range and recomputes the displayed value, its
-// min/max, alarm, latch and relay states and the output values from the configuration registers;
-// a write of the command byte (byte 164) clears latched alarm 1 (1) or 2 (2) or resets min/max (5).
+// Load(model) makes it a ZENRETIX ULCOS 900 ("920D0", "900D1", "920D2"), a JALNERIX CUB233 .200
+// ("CUB233.200"), a ZENRETIX ULCOS 800 ("820F0", "800F1", "820F2"), ULCOS 600I ("620I0", "600I1",
+// "620I2") or ULCOS 600V ("620V0", "600V1", "620V2"): it preloads the identity the detection reads
+// (register 5000: family 94 and firmware index; the identity block, registers 18-22 for the 900,
+// CUB233 and 800, 42-46 for the 600: letters, serial, product family, relays/outputs byte (bit 5:
+// voltage input), firmware) and a factory configuration (a 4-20 mA input shown 0-100 on the 900, a
+// 10 kHz frequency input shown 0-100 on the 800, a 0-5 A input shown 0-250 A on the 600I, a
+// 0-500 V input shown 0-20 kV on the 600V; alarm thresholds at half and three quarters of the
+// display, 4-20 mA outputs), then acts as the instrument on its own registers: each read starting
+// at register 0 (the live values) moves the measured value one step along its range and recomputes
+// the displayed value, its min/max, alarm, latch and relay states and the output values from the
+// configuration registers; a write of the command byte (byte 164; 212 on the 600) clears latched
+// alarm 1 (1) or 2 (2) or resets min/max (5). The 600 keeps its thresholds, display limit and
+// output input range deflated: [unit (1 = thousands)][decimals][int16 mantissa]. The 800 shows its
+// pressed key in the high byte of register 77 (31: none).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,15 +51,35 @@ namespace Stubs
 		public readonly byte[] Image = new byte[2 * 65536];
 
 		/// <summary>
-		/// Product family (register 20) and relays/outputs byte of each model (bits 2-4 relays, bits
-		/// 0-1 analog outputs).
+		/// A model: identity (product family; relays/outputs byte: bits 2-4 relays, bits 0-1 analog
+		/// outputs, bit 5 voltage input) and where its blocks lie (registers; the 600's display limit
+		/// as a byte of the input block). Decimals: settings deflated (600) rather than floats.
 		/// </summary>
-		static readonly Dictionary<string, int[]> Models = new Dictionary<string, int[]> {
-			{ "920D0", new[] { 920, 0x08 } }, { "900D1", new[] { 900, 0x01 } },
-			{ "920D2", new[] { 920, 0x0A } }, { "CUB233.200", new[] { 920, 0x0A } } };
+		sealed class Model
+		{
+			public int Family, Io, Identity = 18, Product = 24, Input = 27, Live = 73, Alarms = 129, Outputs = 99, CommandByte = 164, Limit;
+			public bool Deflated;
+			public float[] Range;                // measured range and display of the factory configuration
+
+			public static Model Ulcos900 (int family, int io) { return new Model { Family = family, Io = io, Range = new float[] { 4, 20, 0, 100 } }; }
+			public static Model Ulcos800 (int family, int io) { return new Model { Family = family, Io = io, Range = new float[] { 0, 10000, 0, 100 } }; }
+			public static Model Ulcos600 (int family, int io)
+			{
+				bool voltage = (io & 0x20) != 0;
+				return new Model { Family = family, Io = io, Identity = 42, Product = 48, Input = 52, Live = 97, Alarms = 153, Outputs = 123, CommandByte = 212,
+					Deflated = true, Limit = voltage ? 12 : 2, Range = voltage ? new float[] { 0, 500, 0, 20000 } : new float[] { 0, 5, 0, 250 } };
+			}
+		}
+
+		static readonly Dictionary<string, Model> Models = new Dictionary<string, Model> {
+			{ "920D0", Model.Ulcos900 (920, 0x08) }, { "900D1", Model.Ulcos900 (900, 0x01) },
+			{ "920D2", Model.Ulcos900 (920, 0x0A) }, { "CUB233.200", Model.Ulcos900 (920, 0x0A) },
+			{ "820F0", Model.Ulcos800 (820, 0x08) }, { "800F1", Model.Ulcos800 (800, 0x01) }, { "820F2", Model.Ulcos800 (820, 0x0A) },
+			{ "620I0", Model.Ulcos600 (620, 0x08) }, { "600I1", Model.Ulcos600 (600, 0x01) }, { "620I2", Model.Ulcos600 (620, 0x0A) },
+			{ "620V0", Model.Ulcos600 (620, 0x28) }, { "600V1", Model.Ulcos600 (600, 0x21) }, { "620V2", Model.Ulcos600 (620, 0x2A) } };
 		public const byte Firmware = 112;
-		const int Live = 73, Input = 27, Alarms = 129, Outputs = 99, CommandByte = 164;
-		string model;
+		public const int KeyRegister = 77;
+		Model m;
 		float direction = 1;
 
 		TcpListener listener;
@@ -128,10 +155,10 @@ namespace Stubs
 					byte[] reply;
 					lock (Image)
 					{
-						if (model != null && pdu[0] == 3 && pdu.Length == 5 && ModbusToolkit.BytesToUShort (pdu, 1) == 0)
+						if (m != null && pdu[0] == 3 && pdu.Length == 5 && ModbusToolkit.BytesToUShort (pdu, 1) == 0)
 							Step ();
 						reply = Answer (pdu);
-						if (model != null && pdu[0] != 3)
+						if (m != null && pdu[0] != 3)
 							Command ();
 					}
 					client.Send (ModbusToolkit.SerialAdu (adu[0], reply));
@@ -225,42 +252,95 @@ namespace Stubs
 		}
 
 		/// <summary>
+		/// A setting at byte offset of the block at register: a float, or deflated on the 600.
+		/// </summary>
+		public float Setting (int register, int offset)
+		{
+			int b = 2 * register + offset;
+			if (!m.Deflated)
+				return ModbusToolkit.BytesToFloat (Image, b);
+			return (float) (ModbusToolkit.BytesToShort (Image, b + 2) * (Image[b] == 1 ? 1000 : 1) / Math.Pow (10, Image[b + 1]));
+		}
+
+		/// <summary>
+		/// Stores a setting; deflated, it takes the most decimals (up to 3) that keep the mantissa
+		/// within 9999, in units, else in thousands.
+		/// </summary>
+		void SetSetting (int register, int offset, float value)
+		{
+			int b = 2 * register + offset;
+			if (!m.Deflated)
+			{
+				ModbusToolkit.FloatToBytes (value, Image, b);
+				return;
+			}
+			for (int unit = 0; unit <= 1; unit++)
+				for (int decimals = 3; decimals >= 0; decimals--)
+				{
+					double mantissa = Math.Round (value / (unit == 1 ? 1000 : 1) * Math.Pow (10, decimals));
+					if (mantissa >= -1999 && mantissa <= 9999)
+					{
+						Image[b] = (byte) unit;
+						Image[b + 1] = (byte) decimals;
+						ModbusToolkit.ShortToBytes ((short) mantissa, Image, b + 2);
+						return;
+					}
+				}
+		}
+
+		/// <summary>
 		/// Preloads the identity and the factory configuration of a model (see the top of the file).
 		/// </summary>
 		public void Load (string name)
 		{
-			int[] m = Models[name];
 			lock (Image)
 			{
-				model = name;
+				m = Models[name];
 				Image[10000] = 94;
 				Image[10001] = Firmware;
-				Image[36] = (byte) 'S';
-				Image[37] = (byte) 'B';
-				ModbusToolkit.UShortToBytes (42, Image, 38);
-				ModbusToolkit.UShortToBytes ((ushort) m[0], Image, 40);
-				Image[42] = (byte) m[1];
-				Image[43] = Firmware;
-				Image[2 * Input + 2] = 1;           // 4-20 mA
-				Image[2 * Input + 9] = 1;           // one decimal
-				float[] input = { 4, 20, 0, 100, 0, 0 };
-				for (int i = 0; i < input.Length; i++)
-					SetFloat (Input + 7 + 2 * i, input[i]);
+				int id = 2 * m.Identity;
+				Image[id] = (byte) 'S';
+				Image[id + 1] = (byte) 'B';
+				ModbusToolkit.UShortToBytes (42, Image, id + 2);
+				ModbusToolkit.UShortToBytes ((ushort) m.Family, Image, id + 4);
+				Image[id + 6] = (byte) m.Io;
+				Image[id + 7] = Firmware;
+				if (m.Deflated)
+				{
+					Image[2 * m.Input + (m.Limit == 2 ? 0 : 18)] = 1;   // external transformer
+					Image[2 * m.Input + (m.Limit == 2 ? 1 : 19)] = (byte) (m.Limit == 2 ? 1 : 4);   // 0-5 A, 0-500 V
+					SetFloat (m.Input + 14, m.Range[1]);
+					ModbusToolkit.ShortToBytes ((short) m.Range[1], Image, 2 * m.Input + 16);
+					SetSetting (m.Input, m.Limit, m.Range[3]);
+					SetFloat (6, 50);                // the frequency input
+				}
+				else
+				{
+					Image[2 * m.Input + 2] = 1;     // 4-20 mA (900), 10 kHz (800)
+					Image[2 * m.Input + 9] = 1;     // one decimal
+					float[] input = { m.Range[0], m.Range[1], m.Range[2], m.Range[3], 0, 0 };
+					for (int i = 0; i < input.Length; i++)
+						SetFloat (m.Input + 7 + 2 * i, input[i]);
+				}
+				if (m.Family == 800 || m.Family == 820)
+					Image[2 * KeyRegister] = 31;
 				for (int a = 0; a < 2; a++)
 				{
-					SetFloat (Alarms + 11 * a + 5, 50 + 25 * a);
-					SetFloat (Alarms + 11 * a + 9, 1);
-					Image[2 * (Alarms + 11 * a)] = 1; // latched
+					SetSetting (m.Alarms + 11 * a, 10, m.Range[3] * (2 + a) / 4);
+					SetSetting (m.Alarms + 11 * a, 18, m.Range[3] / 100);
+					Image[2 * (m.Alarms + 11 * a)] = 1; // latched
 				}
 				for (int o = 0; o < 2; o++)
 				{
-					float[] output = { 4, 20, 0, 100, 0, 0, 4, 20 };
-					for (int i = 0; i < 4; i++)
-						SetFloat (Outputs + 15 * o + 1 + 2 * i, output[i]);
-					SetFloat (Outputs + 15 * o + 11, output[6]);
-					SetFloat (Outputs + 15 * o + 13, output[7]);
+					int block = m.Outputs + 15 * o;
+					SetFloat (block + 1, 4);
+					SetFloat (block + 3, 20);
+					SetSetting (block, 10, m.Range[2]);
+					SetSetting (block, 14, m.Range[3]);
+					SetFloat (block + 11, 4);
+					SetFloat (block + 13, 20);
 				}
-				SetFloat (Live + 22, 4);
+				SetFloat (m.Live + 22, m.Range[0]);
 				Step ();
 				SetFloat (2, GetFloat (0));
 				SetFloat (4, GetFloat (0));
@@ -277,37 +357,38 @@ namespace Stubs
 		/// </summary>
 		void Step ()
 		{
-			float low = GetFloat (Input + 7), high = GetFloat (Input + 9);
-			float measured = GetFloat (Live + 22) + direction * (high - low) / 16;
+			float low = m.Deflated ? 0 : GetFloat (m.Input + 7), high = m.Deflated ? GetFloat (m.Input + 14) : GetFloat (m.Input + 9);
+			float measured = GetFloat (m.Live + 22) + direction * (high - low) / 16;
 			if (measured >= Math.Max (low, high) || measured <= Math.Min (low, high))
 				direction = -direction;
 			measured = Math.Min (Math.Max (measured, Math.Min (low, high)), Math.Max (low, high));
-			SetFloat (Live + 22, measured);
-			float shown = Scale (measured, low, high, GetFloat (Input + 11), GetFloat (Input + 13)) + GetFloat (Input + 17);
-			if (Image[2 * 24 + 4] != 0)
-				shown = GetFloat (Live + 24);  // simulation: the simulated value is shown
+			SetFloat (m.Live + 22, measured);
+			float shown = m.Deflated ? Scale (measured, low, high, 0, Setting (m.Input, m.Limit))
+				: Scale (measured, low, high, GetFloat (m.Input + 11), GetFloat (m.Input + 13)) + GetFloat (m.Input + 17);
+			if ((Image[2 * m.Product + 4] & 1) != 0)
+				shown = GetFloat (m.Live + 24);  // simulation: the simulated value is shown
 			SetFloat (0, shown);
 			SetFloat (2, Math.Min (GetFloat (2), shown));
 			SetFloat (4, Math.Max (GetFloat (4), shown));
-			int states = 2 * Live + 24;
+			int states = 2 * m.Live + 24;
 			for (int a = 0; a < 2; a++)
 			{
-				int block = Alarms + 11 * a;
+				int block = m.Alarms + 11 * a;
 				byte bit = (byte) (1 << a);
 				bool on = (Image[states] & bit) != 0;
-				on = on ? shown > GetFloat (block + 5) - GetFloat (block + 9) : shown > GetFloat (block + 5);
+				on = on ? shown > Setting (block, 10) - Setting (block, 18) : shown > Setting (block, 10);
 				Image[states] = (byte) (on ? Image[states] | bit : Image[states] & ~bit);
 				if (on && Image[2 * block] != 0)
 					Image[states + 1] |= bit;
-				Image[2 * Live + 20 + a] = (byte) (on || (Image[2 * block + 1] != 0 && (Image[states + 1] & bit) != 0) ? 1 : 0);
+				Image[2 * m.Live + 20 + a] = (byte) (on || (Image[2 * block + 1] != 0 && (Image[states + 1] & bit) != 0) ? 1 : 0);
 			}
 			for (int o = 0; o < 2; o++)
 			{
-				int block = Outputs + 15 * o;
-				float value = Scale (shown, GetFloat (block + 5), GetFloat (block + 7), GetFloat (block + 1), GetFloat (block + 3));
+				int block = m.Outputs + 15 * o;
+				float value = Scale (shown, Setting (block, 10), Setting (block, 14), GetFloat (block + 1), GetFloat (block + 3));
 				if (Image[2 * block + 18] != 0)
 					value = Math.Min (Math.Max (value, GetFloat (block + 11)), GetFloat (block + 13));
-				SetFloat (Live + 2 * o, value);
+				SetFloat (m.Live + 2 * o, value);
 			}
 		}
 
@@ -316,18 +397,18 @@ namespace Stubs
 		/// </summary>
 		void Command ()
 		{
-			switch (Image[CommandByte])
+			switch (Image[m.CommandByte])
 			{
 				case 1:
 				case 2:
-					Image[2 * Live + 25] &= (byte) ~Image[CommandByte];
+					Image[2 * m.Live + 25] &= (byte) ~Image[m.CommandByte];
 					break;
 				case 5:
 					SetFloat (2, GetFloat (0));
 					SetFloat (4, GetFloat (0));
 					break;
 			}
-			Image[CommandByte] = 0;
+			Image[m.CommandByte] = 0;
 		}
 
 		static byte[] Fault (byte function, byte cause)
@@ -340,8 +421,8 @@ namespace Stubs
 	{
 		/// <summary>
 		/// Instrument.exe [port] [model]: listens on 127.0.0.1:port (0 or none: a free port) and prints
-		/// the port on the first line of its output. It runs until it is killed. The model (920D0,
-		/// 900D1, 920D2, CUB233.200) makes it act as that instrument.
+		/// the port on the first line of its output. It runs until it is killed. The model (one of
+		/// those Load names) makes it act as that instrument.
 		/// </summary>
 		static void Main (string[] args)
 		{
