@@ -50,7 +50,7 @@ namespace Tests
             return instrument.GetFloat(register);
         }
 
-        static string TempDir()
+        internal static string TempDir()
         {
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
@@ -60,7 +60,7 @@ namespace Tests
         /// <summary>
         /// Types value into the editor row of property and tells whether the editor finds it valid.
         /// </summary>
-        static void Edit(Control editor, InteractiveProperty property, string value)
+        internal static void Edit(Control editor, InteractiveProperty property, string value)
         {
             Control row = Find<Control>(editor, c => c.Name == property.DisplayName && (c is TextBox || c is ComboBox));
             if (row is ComboBox)
@@ -69,7 +69,7 @@ namespace Tests
                 row.Text = value;
         }
 
-        static T Find<T>(Control parent, Func<T, bool> match) where T : Control
+        internal static T Find<T>(Control parent, Func<T, bool> match) where T : Control
         {
             foreach (Control c in parent.Controls)
             {
@@ -230,6 +230,15 @@ namespace Tests
             ZENRETIX_ULCOS_900 copy = cub ? new JALNERIX_CUB233_200() : new ZENRETIX_ULCOS_900();
             copy.Import(file);
             File.Delete(file);
+            Assert.True(SameSettings(device, copy) > 60);
+            Assert.Equal("SB0042", copy.SerialNumber);
+        }
+
+        /// <summary>
+        /// Asserts that copy holds every setting of device, and tells how many were compared.
+        /// </summary>
+        internal static int SameSettings(ZENRETIX_ModbusBasedDevice device, ZENRETIX_ModbusBasedDevice copy)
+        {
             var stubs = new List<PropertyStub>(device.PropertyStubs) { device };
             int compared = 0;
             foreach (PropertyStub ps in stubs)
@@ -241,8 +250,7 @@ namespace Tests
                     compared++;
                 }
             }
-            Assert.True(compared > 60);
-            Assert.Equal("SB0042", copy.SerialNumber);
+            return compared;
         }
 
         [Theory, InlineData(false), InlineData(true)]

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using DrareNo;
-using DrareNo.XalisNetwork;
 using DrareNo.SETLINE2;
 using DrareNo.SETLINE2.Devices;
 

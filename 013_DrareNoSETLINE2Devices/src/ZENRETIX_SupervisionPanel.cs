@@ -325,14 +325,15 @@ namespace DrareNo.SETLINE2.Devices
     }
 
     /// <summary>
-    /// The chart of an analog output's value, between its output range's bounds.
+    /// The chart of an analog output's value, with its min and max values (the XALIS panels show
+    /// them and reset them).
     /// </summary>
     public abstract class SupervOutputPrototype : SupervInputPrototype
     {
         private readonly ZENRETIX_AnalogOutput output;
 
         public SupervOutputPrototype(ZENRETIX_AnalogOutput output)
-            : base(output.OutputValueProperty, output.OutputLowerCaliberProperty, output.OutputHigherCaliberProperty)
+            : base(output.OutputValueProperty, output.OutputValueMinimumProperty, output.OutputValueMaximumProperty)
         {
             this.output = output;
         }

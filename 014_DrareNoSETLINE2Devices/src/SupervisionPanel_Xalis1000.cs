@@ -8,7 +8,6 @@ using System.Drawing.Drawing2D;
 using System.Text;
 using System.Windows.Forms;
 using System.Globalization;
-using DrareNo.SETLINE2.Report;
 using System.Threading;
 
 namespace DrareNo.SETLINE2.Devices
@@ -234,6 +233,7 @@ namespace DrareNo.SETLINE2.Devices
             resources.ApplyResources(this.resetMinMaxButton, "resetMinMaxButton");
             this.resetMinMaxButton.Name = "resetMinMaxButton";
             this.resetMinMaxButton.UseVisualStyleBackColor = true;
+            this.resetMinMaxButton.Click += new System.EventHandler(this.resetMinMaxButton_Click);
             // 
             // label1
             // 
@@ -309,6 +309,7 @@ namespace DrareNo.SETLINE2.Devices
             resources.ApplyResources(this.resetOutput1Button, "resetOutput1Button");
             this.resetOutput1Button.Name = "resetOutput1Button";
             this.resetOutput1Button.UseVisualStyleBackColor = true;
+            this.resetOutput1Button.Click += new System.EventHandler(this.resetOutput1Button_Click);
             // 
             // label6
             // 
@@ -378,6 +379,7 @@ namespace DrareNo.SETLINE2.Devices
             resources.ApplyResources(this.resetOutput2Button, "resetOutput2Button");
             this.resetOutput2Button.Name = "resetOutput2Button";
             this.resetOutput2Button.UseVisualStyleBackColor = true;
+            this.resetOutput2Button.Click += new System.EventHandler(this.resetOutput2Button_Click);
             // 
             // label9
             // 

@@ -23,6 +23,7 @@
 // moves the measured value one step along its range and recomputes the displayed value, its
 // min/max, alarm, latch and relay states and the output values from the configuration registers;
 // a write of the command byte (byte 164) clears latched alarm 1 (1) or 2 (2) or resets min/max (5).
+// The XALIS family (CUBIX.V1, 9200P2, 3000P2) is described in its own region below.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -229,6 +230,11 @@ namespace Stubs
 		/// </summary>
 		public void Load (string name)
 		{
+			if (XalisModels.ContainsKey (name))
+			{
+				LoadXalis (name);
+				return;
+			}
 			int[] m = Models[name];
 			lock (Image)
 			{
@@ -284,13 +290,13 @@ namespace Stubs
 			measured = Math.Min (Math.Max (measured, Math.Min (low, high)), Math.Max (low, high));
 			SetFloat (Live + 22, measured);
 			float shown = Scale (measured, low, high, GetFloat (Input + 11), GetFloat (Input + 13)) + GetFloat (Input + 17);
-			if (Image[2 * 24 + 4] != 0)
+			if (Image[2 * ProductBlock + 4] != 0)
 				shown = GetFloat (Live + 24);  // simulation: the simulated value is shown
 			SetFloat (0, shown);
 			SetFloat (2, Math.Min (GetFloat (2), shown));
 			SetFloat (4, Math.Max (GetFloat (4), shown));
 			int states = 2 * Live + 24;
-			for (int a = 0; a < 2; a++)
+			for (int a = 0; a < AlarmsCount; a++)
 			{
 				int block = Alarms + 11 * a;
 				byte bit = (byte) (1 << a);
@@ -306,9 +312,11 @@ namespace Stubs
 				int block = Outputs + 15 * o;
 				float value = Scale (shown, GetFloat (block + 5), GetFloat (block + 7), GetFloat (block + 1), GetFloat (block + 3));
 				if (Image[2 * block + 18] != 0)
-					value = Math.Min (Math.Max (value, GetFloat (block + 11)), GetFloat (block + 13));
-				SetFloat (Live + 2 * o, value);
+					value = Math.Min (Math.Max (value, GetFloat (block + 11) / OutputScale), GetFloat (block + 13) / OutputScale);
+				SetFloat (Live + 2 * o, value * OutputScale);
 			}
+			if (xalis)
+				TrackOutputs ();
 		}
 
 		/// <summary>
@@ -326,6 +334,9 @@ namespace Stubs
 					SetFloat (2, GetFloat (0));
 					SetFloat (4, GetFloat (0));
 					break;
+				default:
+					XalisCommand (Image[CommandByte]);
+					break;
 			}
 			Image[CommandByte] = 0;
 		}
@@ -334,6 +345,101 @@ namespace Stubs
 		{
 			return new byte[] { (byte) (function | 0x80), cause };
 		}
+
+		#region XALIS family: CUBIX V1, XALIS 9000, XALIS 1000
+
+		// The XALIS registers are those of the ULCOS 900 but for: register 5000 family 96; the
+		// identity block (letters, serial, family, relays/outputs byte, firmware) at 22-26; the product
+		// block (byte 4: simulation) at 18-20; four alarms (129, 140, 151, 162); relays 3 and 4 at live
+		// bytes 22-23; the outputs hold their values and limits in tenths (caliber 1: 4-20 mA), and
+		// their min/max as floats from register 87 (output 1 min, max, output 2 min, max); the command
+		// byte also clears latched alarm 3 (3) or 4 (4) and resets the output 1 (6) or 2 (7) min/max.
+		static readonly Dictionary<string, int[]> XalisModels = new Dictionary<string, int[]> {
+			{ "CUBIX.V1", new[] { 9200, 0x09 } }, { "9200P2", new[] { 9200, 0x12 } }, { "3000P2", new[] { 3000, 0x12 } } };
+		const int XalisIdentity = 22, XalisProduct = 18, OutputMinMax = Live + 14;
+		bool xalis;
+
+		int ProductBlock
+		{
+			get { return xalis ? XalisProduct : 24; }
+		}
+
+		int AlarmsCount
+		{
+			get { return xalis ? 4 : 2; }
+		}
+
+		float OutputScale
+		{
+			get { return xalis ? 10 : 1; }
+		}
+
+		/// <summary>
+		/// The ULCOS factory configuration, then what the XALIS holds elsewhere or otherwise.
+		/// </summary>
+		void LoadXalis (string name)
+		{
+			int[] m = XalisModels[name];
+			xalis = false;
+			Load ("920D2");
+			lock (Image)
+			{
+				model = name;
+				xalis = true;
+				Image[10000] = 96;
+				int identity = 2 * XalisIdentity;
+				Array.Copy (Image, 36, Image, identity, 4);
+				Array.Clear (Image, 36, identity - 36);
+				ModbusToolkit.UShortToBytes ((ushort) m[0], Image, identity + 4);
+				Image[identity + 6] = (byte) m[1];
+				Image[identity + 7] = Firmware;
+				Image[identity + 8] = Image[identity + 9] = 0;
+				for (int a = 2; a < 4; a++)
+				{
+					SetFloat (Alarms + 11 * a + 5, 25 * a - 25);
+					SetFloat (Alarms + 11 * a + 9, 1);
+					Image[2 * (Alarms + 11 * a)] = 1; // latched
+				}
+				for (int o = 0; o < 2; o++)
+				{
+					int block = Outputs + 15 * o;
+					Image[2 * block] = 1;
+					SetFloat (block + 11, 40);
+					SetFloat (block + 13, 200);
+				}
+				Step ();
+				SetFloat (2, GetFloat (0));
+				SetFloat (4, GetFloat (0));
+				for (int o = 0; o < 2; o++)
+					ResetOutput (o);
+			}
+		}
+
+		void TrackOutputs ()
+		{
+			for (int o = 0; o < 2; o++)
+			{
+				float value = GetFloat (Live + 2 * o);
+				SetFloat (OutputMinMax + 4 * o, Math.Min (GetFloat (OutputMinMax + 4 * o), value));
+				SetFloat (OutputMinMax + 4 * o + 2, Math.Max (GetFloat (OutputMinMax + 4 * o + 2), value));
+			}
+		}
+
+		void ResetOutput (int o)
+		{
+			SetFloat (OutputMinMax + 4 * o, GetFloat (Live + 2 * o));
+			SetFloat (OutputMinMax + 4 * o + 2, GetFloat (Live + 2 * o));
+		}
+
+		void XalisCommand (byte code)
+		{
+			if (code == 3 || code == 4)
+				Image[2 * Live + 25] &= (byte) ~(1 << (code - 1));
+			else if (code == 6 || code == 7)
+				ResetOutput (code - 6);
+		}
+
+		#endregion
 	}
 
 	static class Program
@@ -341,7 +447,7 @@ namespace Stubs
 		/// <summary>
 		/// Instrument.exe [port] [model]: listens on 127.0.0.1:port (0 or none: a free port) and prints
 		/// the port on the first line of its output. It runs until it is killed. The model (920D0,
-		/// 900D1, 920D2, CUB233.200) makes it act as that instrument.
+		/// 900D1, 920D2, CUB233.200, CUBIX.V1, 9200P2, 3000P2) makes it act as that instrument.
 		/// </summary>
 		static void Main (string[] args)
 		{
