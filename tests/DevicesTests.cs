@@ -15,19 +15,42 @@ using TcpClient = DrareNo.SETLINE2.Devices.TcpClient;
 namespace Tests
 {
     /// <summary>
+    /// The instrument stand-in, loaded as a model and started by Start, and a TCP/IP client to it.
+    /// </summary>
+    public abstract class InstrumentTests : IDisposable
+    {
+        protected readonly Stubs.Instrument instrument = new Stubs.Instrument();
+        protected TcpClient tcp;
+
+        protected void Start(string model)
+        {
+            instrument.Load(model);
+            instrument.Start(0);
+            tcp = new TcpClient { DeviceIdentifier = "127.0.0.1:" + instrument.Port, ReadTimeout = 2000, PollingEnabled = false };
+        }
+
+        public void Dispose()
+        {
+            if (tcp != null)
+                instrument.Stop();
+            DeviceRegistry.UnregisterAll();
+        }
+
+        protected float Register(int register)
+        {
+            return instrument.GetFloat(register);
+        }
+    }
+
+    /// <summary>
     /// The ZENRETIX ULCOS 900 (920D2) and the JALNERIX CUB233 .200 against the instrument stand-in
     /// loaded as that model, over a TCP/IP client.
     /// </summary>
-    public class DevicesTests : IDisposable
+    public class DevicesTests : InstrumentTests
     {
-        readonly Stubs.Instrument instrument = new Stubs.Instrument();
-        TcpClient tcp;
-
         ZENRETIX_ULCOS_900 Offline(bool cub)
         {
-            instrument.Load(cub ? "CUB233.200" : "920D2");
-            instrument.Start(0);
-            tcp = new TcpClient { DeviceIdentifier = "127.0.0.1:" + instrument.Port, ReadTimeout = 2000, PollingEnabled = false };
+            Start(cub ? "CUB233.200" : "920D2");
             return cub ? new JALNERIX_CUB233_200() : new ZENRETIX_ULCOS_900();
         }
 
@@ -37,17 +60,6 @@ namespace Tests
             device.Connection = tcp;
             device.Online = true;
             return device;
-        }
-
-        public void Dispose()
-        {
-            instrument.Stop();
-            DeviceRegistry.UnregisterAll();
-        }
-
-        float Register(int register)
-        {
-            return instrument.GetFloat(register);
         }
 
         internal static string TempDir()

@@ -19,18 +19,8 @@ namespace Tests
     /// The JALNERIX CUBIX V1, the XALIS 9000 (9200P2) and the XALIS 1000 (3000P2) against the
     /// instrument stand-in loaded as that model, over a TCP/IP client.
     /// </summary>
-    public class XalisTests : IDisposable
+    public class XalisTests : InstrumentTests
     {
-        readonly Stubs.Instrument instrument = new Stubs.Instrument();
-        TcpClient tcp;
-
-        void Start(string model)
-        {
-            instrument.Load(model);
-            instrument.Start(0);
-            tcp = new TcpClient { DeviceIdentifier = "127.0.0.1:" + instrument.Port, ReadTimeout = 2000, PollingEnabled = false };
-        }
-
         static ZENRETIX_XALIS_9000 New(string model)
         {
             return model == "CUBIX.V1" ? new JALNERIX_CUBIX() : model == "3000P2" ? new ZENRETIX_XALIS_1000() : new ZENRETIX_XALIS_9000();
@@ -43,18 +33,6 @@ namespace Tests
             device.Connection = tcp;
             device.Online = true;
             return device;
-        }
-
-        public void Dispose()
-        {
-            if (tcp != null)
-                instrument.Stop();
-            DeviceRegistry.UnregisterAll();
-        }
-
-        float Register(int register)
-        {
-            return instrument.GetFloat(register);
         }
 
         /// <summary>
@@ -117,8 +95,12 @@ namespace Tests
         public void WritesOneFieldOnlineAndTheWholeConfigurationGoingOnline(string model)
         {
             ZENRETIX_XALIS_9000 device = Online(model);
-            device.Alarms[1].AlarmThreshold1Property.Write(60);
-            device.AnalogOutputs[1].LowerOutputLimitProperty.Write(5);
+            var alarm = (ZENRETIX_AlarmRelayEditorUI)device.GetActivity(string.Format(ZENRETIX_AlarmRelayEditor.BASE_TITLE, 1)).ActivityUI;
+            Edit(alarm, device.Alarms[1].AlarmThreshold1Property, "60");
+            alarm.ApplyToAll();
+            var output = (ZENRETIX_AnalogOutputEditorUI)device.GetActivity(string.Format(ZENRETIX_AnalogOutputEditor.BASE_TITLE, 1)).ActivityUI;
+            Edit(output, device.AnalogOutputs[1].LowerOutputLimitProperty, "5");
+            output.ApplyToAll();
             device.Hmi.DisplayContrastProperty.Write(7);
             Assert.Equal((60f, 50f, (byte)7), (Register(134), Register(110), instrument.Image[2 * Mapping.PRODUCT + 3]));
             device.Online = false;

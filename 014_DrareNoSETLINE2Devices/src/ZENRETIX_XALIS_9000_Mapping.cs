@@ -218,9 +218,9 @@ namespace DrareNo.SETLINE2.Devices
 
         /// <summary>
         /// Decodes the 10 identity bytes read from register 22, as the ULCOS 900 mapping does: letters,
-        /// serial, family, alarms (bits 2-4) and outputs (bits 0-1) of byte 6, firmware (major * 100 +
-        /// minor); bit 0 of byte 9 must be clear. The model is "{family}P{outputs}"; one the identity
-        /// does not offer is another device, refused before anything is updated.
+        /// variant, family, alarms (bits 2-4) and outputs (bits 0-1) of byte 6, firmware (major * 100
+        /// + minor); bit 0 of byte 9 must be clear. The model is "{family}P{outputs}"; one the
+        /// identity does not offer is another device, refused before anything is updated.
         /// </summary>
         protected virtual void ProcessIdentityRegion(byte[] regs)
         {
@@ -233,27 +233,12 @@ namespace DrareNo.SETLINE2.Devices
             int alarmsCount = (statusB >> 2) & 7;
             int analogOutputsCount = statusB & 3;
             string productModel = string.Format("{0}P{1}", family, analogOutputsCount);
-            int modelIndex = Array.IndexOf(device.Identity.AvailableModels, productModel);
-            if (modelIndex < 0)
+            if (Array.IndexOf(device.Identity.AvailableModels, productModel) < 0)
                 throw new UnsupportedDeviceException();
 
-            // Letters: the two bytes as ASCII and the variant on four digits ("AB" and 42 give
-            // "AB0042"); otherwise numbers: the first byte, the model index, the second byte on two
-            // digits and the variant on three.
-            StringBuilder builder = new StringBuilder();
-            if (!Toolkit.IsLetter(regs[0]) || !Toolkit.IsLetter(regs[1]))
-            {
-                builder.Append(regs[0]);
-                builder.Append(modelIndex);
-                builder.Append(regs[1].ToString("00"));
-                builder.Append(variant.ToString("000"));
-            }
-            else
-            {
-                builder.Append(Encoding.ASCII.GetChars(regs, 0, 2));
-                builder.Append(variant.ToString("0000"));
-            }
-            device.Identity.SerialNumberProperty.Update(builder.ToString());
+            // The serial number: the two letters, then the variant on four digits ("AB" and 42 give
+            // "AB0042"), the newer ULCOS form.
+            device.Identity.SerialNumberProperty.Update(Encoding.ASCII.GetString(regs, 0, 2) + variant.ToString("0000"));
             device.Identity.ProductModelProperty.Update(productModel);
             device.Identity.ProductFamilyProperty.Update(family);
             device.Identity.AlarmsCountProperty.Update(alarmsCount);
