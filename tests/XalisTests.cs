@@ -230,7 +230,7 @@ namespace Tests
         }
 
         [Fact]
-        public void CubixConnectionPanelListsThePluggedUsbDevicesOnly()
+        public void CubixUsbIsDetectedAndOfferedByItsConnectionPanelOnlyWhilePlugged()
         {
             JALNERIX_CUBIX cubix = new JALNERIX_CUBIX();
             Func<ComboBox> populate = () =>
@@ -246,6 +246,10 @@ namespace Tests
                 return list;
             };
             Environment.SetEnvironmentVariable("LIBUSB_SIMULATED_DEVICES", "2824:0601:CUBIX V1:cubix");
+            var exceptions = new List<Exception>();
+            new JALNERIX_AutoDetect().AutoDetect1Helper(exceptions);
+            Assert.Equal("cubix", ((InteractiveStream)Assert.Single(DeviceRegistry.FindDevicesOfType(typeof(JALNERIX_CUBIX_Usb), true))).DeviceIdentifier);
+            Assert.Empty(exceptions);
             Assert.EndsWith("(cubix)", (string)Assert.Single(populate().Items));
             Assert.Equal("cubix", Assert.IsType<JALNERIX_CUBIX_Usb>(cubix.Connection).DeviceIdentifier);
             Environment.SetEnvironmentVariable("LIBUSB_SIMULATED_DEVICES", "");
