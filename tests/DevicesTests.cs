@@ -15,19 +15,42 @@ using TcpClient = DrareNo.SETLINE2.Devices.TcpClient;
 namespace Tests
 {
     /// <summary>
+    /// The instrument stand-in, loaded as a model and started by Start, and a TCP/IP client to it.
+    /// </summary>
+    public abstract class InstrumentTests : IDisposable
+    {
+        protected readonly Stubs.Instrument instrument = new Stubs.Instrument();
+        protected TcpClient tcp;
+
+        protected void Start(string model)
+        {
+            instrument.Load(model);
+            instrument.Start(0);
+            tcp = new TcpClient { DeviceIdentifier = "127.0.0.1:" + instrument.Port, ReadTimeout = 2000, PollingEnabled = false };
+        }
+
+        public void Dispose()
+        {
+            if (tcp != null)
+                instrument.Stop();
+            DeviceRegistry.UnregisterAll();
+        }
+
+        protected float Register(int register)
+        {
+            return instrument.GetFloat(register);
+        }
+    }
+
+    /// <summary>
     /// The ZENRETIX ULCOS 900 (920D2) and the JALNERIX CUB233 .200 against the instrument stand-in
     /// loaded as that model, over a TCP/IP client.
     /// </summary>
-    public class DevicesTests : IDisposable
+    public class DevicesTests : InstrumentTests
     {
-        readonly Stubs.Instrument instrument = new Stubs.Instrument();
-        TcpClient tcp;
-
         ZENRETIX_ULCOS_900 Offline(bool cub)
         {
-            instrument.Load(cub ? "CUB233.200" : "920D2");
-            instrument.Start(0);
-            tcp = new TcpClient { DeviceIdentifier = "127.0.0.1:" + instrument.Port, ReadTimeout = 2000, PollingEnabled = false };
+            Start(cub ? "CUB233.200" : "920D2");
             return cub ? new JALNERIX_CUB233_200() : new ZENRETIX_ULCOS_900();
         }
 
@@ -39,18 +62,7 @@ namespace Tests
             return device;
         }
 
-        public void Dispose()
-        {
-            instrument.Stop();
-            DeviceRegistry.UnregisterAll();
-        }
-
-        float Register(int register)
-        {
-            return instrument.GetFloat(register);
-        }
-
-        static string TempDir()
+        internal static string TempDir()
         {
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
@@ -60,7 +72,7 @@ namespace Tests
         /// <summary>
         /// Types value into the editor row of property and tells whether the editor finds it valid.
         /// </summary>
-        static void Edit(Control editor, InteractiveProperty property, string value)
+        internal static void Edit(Control editor, InteractiveProperty property, string value)
         {
             Control row = Find<Control>(editor, c => c.Name == property.DisplayName && (c is TextBox || c is ComboBox));
             if (row is ComboBox)
@@ -69,7 +81,7 @@ namespace Tests
                 row.Text = value;
         }
 
-        static T Find<T>(Control parent, Func<T, bool> match) where T : Control
+        internal static T Find<T>(Control parent, Func<T, bool> match) where T : Control
         {
             foreach (Control c in parent.Controls)
             {
@@ -230,6 +242,15 @@ namespace Tests
             ZENRETIX_ULCOS_900 copy = cub ? new JALNERIX_CUB233_200() : new ZENRETIX_ULCOS_900();
             copy.Import(file);
             File.Delete(file);
+            Assert.True(SameSettings(device, copy) > 60);
+            Assert.Equal("SB0042", copy.SerialNumber);
+        }
+
+        /// <summary>
+        /// Asserts that copy holds every setting of device, and tells how many were compared.
+        /// </summary>
+        internal static int SameSettings(ZENRETIX_ModbusBasedDevice device, ZENRETIX_ModbusBasedDevice copy)
+        {
             var stubs = new List<PropertyStub>(device.PropertyStubs) { device };
             int compared = 0;
             foreach (PropertyStub ps in stubs)
@@ -241,8 +262,7 @@ namespace Tests
                     compared++;
                 }
             }
-            Assert.True(compared > 60);
-            Assert.Equal("SB0042", copy.SerialNumber);
+            return compared;
         }
 
         [Theory, InlineData(false), InlineData(true)]
