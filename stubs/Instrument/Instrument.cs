@@ -30,6 +30,7 @@
 // alarm 1 (1) or 2 (2) or resets min/max (5). The 600 keeps its thresholds, display limit and
 // output input range deflated: [unit (1 = thousands)][decimals][int16 mantissa]. The 800 shows its
 // pressed key in the high byte of register 77 (31: none).
+// The XALIS family (CUBIX.V1, 9200P2, 3000P2) is described in its own region below.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -293,6 +294,11 @@ namespace Stubs
 		/// </summary>
 		public void Load (string name)
 		{
+			if (XalisModels.ContainsKey (name))
+			{
+				LoadXalis (name);
+				return;
+			}
 			lock (Image)
 			{
 				m = Models[name];
@@ -365,13 +371,13 @@ namespace Stubs
 			SetFloat (m.Live + 22, measured);
 			float shown = m.Deflated ? Scale (measured, low, high, 0, Setting (m.Input, m.Limit))
 				: Scale (measured, low, high, GetFloat (m.Input + 11), GetFloat (m.Input + 13)) + GetFloat (m.Input + 17);
-			if ((Image[2 * m.Product + 4] & 1) != 0)
+			if ((Image[2 * ProductBlock + 4] & 1) != 0)
 				shown = GetFloat (m.Live + 24);  // simulation: the simulated value is shown
 			SetFloat (0, shown);
 			SetFloat (2, Math.Min (GetFloat (2), shown));
 			SetFloat (4, Math.Max (GetFloat (4), shown));
 			int states = 2 * m.Live + 24;
-			for (int a = 0; a < 2; a++)
+			for (int a = 0; a < AlarmsCount; a++)
 			{
 				int block = m.Alarms + 11 * a;
 				byte bit = (byte) (1 << a);
@@ -387,9 +393,11 @@ namespace Stubs
 				int block = m.Outputs + 15 * o;
 				float value = Scale (shown, Setting (block, 10), Setting (block, 14), GetFloat (block + 1), GetFloat (block + 3));
 				if (Image[2 * block + 18] != 0)
-					value = Math.Min (Math.Max (value, GetFloat (block + 11)), GetFloat (block + 13));
-				SetFloat (m.Live + 2 * o, value);
+					value = Math.Min (Math.Max (value, GetFloat (block + 11) / OutputScale), GetFloat (block + 13) / OutputScale);
+				SetFloat (m.Live + 2 * o, value * OutputScale);
 			}
+			if (xalis)
+				TrackOutputs ();
 		}
 
 		/// <summary>
@@ -407,6 +415,9 @@ namespace Stubs
 					SetFloat (2, GetFloat (0));
 					SetFloat (4, GetFloat (0));
 					break;
+				default:
+					XalisCommand (Image[m.CommandByte]);
+					break;
 			}
 			Image[m.CommandByte] = 0;
 		}
@@ -415,6 +426,105 @@ namespace Stubs
 		{
 			return new byte[] { (byte) (function | 0x80), cause };
 		}
+
+		#region XALIS family: CUBIX V1, XALIS 9000, XALIS 1000
+
+		// The XALIS registers are those of the ULCOS 900 but for: register 5000 family 96; the
+		// identity block (letters, serial, family, relays/outputs byte, firmware) at 22-26; the product
+		// block (byte 4: simulation) at 18-20; four alarms (129, 140, 151, 162); relays 3 and 4 at live
+		// bytes 22-23; the outputs hold their values and limits in tenths (caliber 1: 4-20 mA), and
+		// their min/max as floats from register 87 (output 1 min, max, output 2 min, max); the command
+		// byte also clears latched alarm 3 (3) or 4 (4) and resets the output 1 (6) or 2 (7) min/max.
+		static readonly Dictionary<string, int[]> XalisModels = new Dictionary<string, int[]> {
+			{ "CUBIX.V1", new[] { 9200, 0x09 } }, { "9200P2", new[] { 9200, 0x12 } }, { "3000P2", new[] { 3000, 0x12 } } };
+		const int XalisIdentity = 22, XalisProduct = 18;
+		bool xalis;
+
+		int OutputMinMax
+		{
+			get { return m.Live + 14; }
+		}
+
+		int ProductBlock
+		{
+			get { return xalis ? XalisProduct : m.Product; }
+		}
+
+		int AlarmsCount
+		{
+			get { return xalis ? 4 : 2; }
+		}
+
+		float OutputScale
+		{
+			get { return xalis ? 10 : 1; }
+		}
+
+		/// <summary>
+		/// The ULCOS factory configuration, then what the XALIS holds elsewhere or otherwise.
+		/// </summary>
+		void LoadXalis (string name)
+		{
+			int[] x = XalisModels[name];
+			xalis = false;
+			Load ("920D2");
+			lock (Image)
+			{
+				xalis = true;
+				Image[10000] = 96;
+				int identity = 2 * XalisIdentity;
+				Array.Copy (Image, 36, Image, identity, 4);
+				Array.Clear (Image, 36, identity - 36);
+				ModbusToolkit.UShortToBytes ((ushort) x[0], Image, identity + 4);
+				Image[identity + 6] = (byte) x[1];
+				Image[identity + 7] = Firmware;
+				Image[identity + 8] = Image[identity + 9] = 0;
+				for (int a = 2; a < 4; a++)
+				{
+					SetFloat (m.Alarms + 11 * a + 5, 25 * a - 25);
+					SetFloat (m.Alarms + 11 * a + 9, 1);
+					Image[2 * (m.Alarms + 11 * a)] = 1; // latched
+				}
+				for (int o = 0; o < 2; o++)
+				{
+					int block = m.Outputs + 15 * o;
+					Image[2 * block] = 1;
+					SetFloat (block + 11, 40);
+					SetFloat (block + 13, 200);
+				}
+				Step ();
+				SetFloat (2, GetFloat (0));
+				SetFloat (4, GetFloat (0));
+				for (int o = 0; o < 2; o++)
+					ResetOutput (o);
+			}
+		}
+
+		void TrackOutputs ()
+		{
+			for (int o = 0; o < 2; o++)
+			{
+				float value = GetFloat (m.Live + 2 * o);
+				SetFloat (OutputMinMax + 4 * o, Math.Min (GetFloat (OutputMinMax + 4 * o), value));
+				SetFloat (OutputMinMax + 4 * o + 2, Math.Max (GetFloat (OutputMinMax + 4 * o + 2), value));
+			}
+		}
+
+		void ResetOutput (int o)
+		{
+			SetFloat (OutputMinMax + 4 * o, GetFloat (m.Live + 2 * o));
+			SetFloat (OutputMinMax + 4 * o + 2, GetFloat (m.Live + 2 * o));
+		}
+
+		void XalisCommand (byte code)
+		{
+			if (code == 3 || code == 4)
+				Image[2 * m.Live + 25] &= (byte) ~(1 << (code - 1));
+			else if (code == 6 || code == 7)
+				ResetOutput (code - 6);
+		}
+
+		#endregion
 	}
 
 	static class Program
@@ -422,7 +532,8 @@ namespace Stubs
 		/// <summary>
 		/// Instrument.exe [port] [model]: listens on 127.0.0.1:port (0 or none: a free port) and prints
 		/// the port on the first line of its output. It runs until it is killed. The model (one of
-		/// those Load names) makes it act as that instrument.
+		/// those Load names: ULCOS and CUB233 above, XALIS in its region) makes it act as that
+		/// instrument.
 		/// </summary>
 		static void Main (string[] args)
 		{
