@@ -43,8 +43,9 @@ namespace Tests
     }
 
     /// <summary>
-    /// The ZENRETIX ULCOS 900 (920D2) and the JALNERIX CUB233 .200 against the instrument stand-in
-    /// loaded as that model, over a TCP/IP client.
+    /// The ZENRETIX ULCOS 900 (920D2), 800 (820F2), 600I (620I2), 600V (620V2) and the JALNERIX
+    /// CUB233 .200 against the instrument stand-in loaded as that model, over a TCP/IP client; the
+    /// JALNERIX ULCOS 800 and TOP 281P without an instrument.
     /// </summary>
     public class DevicesTests : InstrumentTests
     {
@@ -380,7 +381,7 @@ namespace Tests
         [Theory, InlineData("920D2"), InlineData("820F2"), InlineData("620I2"), InlineData("620V2")]
         public void DetectionMakesTheModelOnTheConnection(string model)
         {
-            Offline(model).Dispose();
+            Start(model);
             new ZENRETIX_ULCOS_AutoDetect().AutoDetect2Helper(typeof(TcpClient), new List<InteractiveObject> { tcp }, null);
             var device = (ZENRETIX_ModbusBasedDevice)Assert.Single(DeviceRegistry.FindDevicesOfType(typeof(ZENRETIX_ModbusBasedDevice), false));
             Assert.Equal((New(model).GetType(), model, "SB0042", 112m), (device.GetType(), device.Identity.ProductModel, device.SerialNumber, device.Identity.FirmwareIndex));
