@@ -110,6 +110,8 @@ namespace TRANSLATIONS
         public string inputs(input key)
         {
             ResourceManager manager = new ResourceManager("TRANSLATIONS.Resources.input.resInput", GetType().Assembly);
+            // measuredValue and MEASUREDVALUE differ only in case, which a .resx cannot hold twice.
+            manager.IgnoreCase = true;
             try { return manager.GetString(key.ToString()); }
             finally { manager.ReleaseAllResources(); }
         }
@@ -311,9 +313,16 @@ namespace TRANSLATIONS
             SIMULATEDVALUE, SIMULATEDVALUE_DESC, SIMULATION_AUTOABORT, SIMULATION_AUTOABORT_DESC, SIMULATION_MEMORIZE, SIMULATION_MEMORIZE_DESC, SIMULATION_ENABLED, SIMULATION_ENABLED_DESC,
             STRAINGAUGE_SUPPLY, STRAINGAUGE_SUPPLY_DESC,
             TEMPERATUREUNIT, TEMPERATUREUNIT_DESC,
-            TYPE, TYPE_DESC
+            TYPE, TYPE_DESC,
+            AI_DISPLAY, AI_MAX, AI_MEASURED, AI_MIN, FMT_VALUE, FMT_VALUE_MIN, FMT_VALUE_MAX, FORMATTED_VALUE, INP_FVMIN, INP_FVMAX,
+            IN_CURRENT, IN_CURRENT_MIN, IN_CURRENT_MAX, IN_INPUT1, MEASURED_VALUE, MEAS_VALUE,
+            displayMin, displayMax, inputldName, lDispMesurVal, lInValuemin, lInValuemax, lformattedValue, measuredValue
         }
-        public enum miscellaneous { MISCELLANEOUS_SETTINGS, NODONGLE, OFFLINE, ONLINE, SETTINGS, ABSOLUTE_TIME, ELAPSED_TIME }
+        public enum miscellaneous
+        {
+            MISCELLANEOUS_SETTINGS, NODONGLE, OFFLINE, ONLINE, SETTINGS, ABSOLUTE_TIME, ELAPSED_TIME,
+            TIME, REL_TIME, RELTIME, RELATIVE_TIME, MISC_TIME, MISC_TIME_SEC, joutChronoAbs, joutChronoRel, supervision_CSVfield_absTime, supervision_CSVfield_relTime
+        }
         public enum modbus
         {
             ADDRESS,ADDRESS_DESC,
@@ -327,7 +336,8 @@ namespace TRANSLATIONS
             FALLBACKVALUE, FALLBACKVALUE_DESC,
             LIMITATION, LIMITATION_DESC, LIMITATION_HIGHER, LIMITATION_HIGHER_DESC, LIMITATION_LOWER, LIMITATION_LOWER_DESC,
             OUTPUT, OUTPUT_ID, OUTPUT_ID_MIN_VALUE, OUTPUT_ID_MAX_VALUE, OUTPUT_MIN_VALUE, OUTPUT_MAX_VALUE, OUTPUT_VALUE,
-            RETAINVALUEONRUPTURE, RETAINVALUEONRUPTURE_DESC
+            RETAINVALUEONRUPTURE, RETAINVALUEONRUPTURE_DESC,
+            ANALOG_OUTPUT_ID, AO, OP_OUTPUT, OP_OUTPUT_MIN, OP_OUTPUT_MAX, OUT_OUTPUT_ID, Out, luplTitleoutN, maxVolt, minVolt
         }
         public enum simulate { ABORT_PILOTAGE, ABORT_SIMULATION, MEMORIZE_PILOTAGE, MEMORIZE_SIMULATION, START, STOP }
         public enum table { CATEGORY, CURRENTVALUE, CURRENTVALUE_NA, CURRENTVALUE_NS, DETAILS, PARAMETER }
