@@ -350,6 +350,7 @@ namespace Tests
         [Fact]
         public void TheToolsTheConsoleAndAutoDetectOpenFromTheWindow()
         {
+            var instrument = new Stubs.Instrument();
             MainWindow w = Start();
             try
             {
@@ -366,10 +367,18 @@ namespace Tests
                 Assert.False(ConsoleForm.GetInstance().Visible);
 
                 Environment.SetEnvironmentVariable("FTD2XX_SIMULATED_DEVICES", "FTAUTO1:ULCOS 100");
+                instrument.Load("920D2");
+                instrument.Start(0);
+                var tcp = new TcpClient { DeviceIdentifier = "127.0.0.1:" + instrument.Port, PollingEnabled = false };
+                w.Workspace.Add(tcp);
                 Field<ToolStripButton>(w, "autoDetectButton").PerformClick();
-                Pump(() => Below(Root(w, 1)).OfType<DeviceNode>().Any(d => d.Device is ZENRETIX_ULCOS_100 u && u.DeviceIdentifier == "FTAUTO1"), 5);
+                DeviceNode[] found = Below(Root(w, 1)).OfType<DeviceNode>().ToArray();
+                Assert.Contains(found, d => d.Device is ZENRETIX_ULCOS_100 u && u.DeviceIdentifier == "FTAUTO1");
+                Assert.Contains(found, d => d.Device is ZENRETIX_ULCOS_900 u && u.Connection == tcp);
+                Field<ToolStripButton>(w, "autoDetectButton").PerformClick();    // what is known already isn't added again
+                Assert.Equal(found.Length, Below(Root(w, 1)).OfType<DeviceNode>().Count());
             }
-            finally { Environment.SetEnvironmentVariable("FTD2XX_SIMULATED_DEVICES", null); Quit(w); }
+            finally { Environment.SetEnvironmentVariable("FTD2XX_SIMULATED_DEVICES", null); Quit(w); instrument.Stop(); }
         }
 
         [Fact]

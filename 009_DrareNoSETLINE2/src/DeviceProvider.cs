@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
+using System.Linq;
+using DrareNo.SETLINE2.Devices;
 
 namespace DrareNo.SETLINE2
 {
@@ -70,34 +71,48 @@ namespace DrareNo.SETLINE2
 		}
 
 		/// <summary>
-		/// Runs every detection helper of the program (the device classes' static DetectAll() and
-		/// the IAutoDetect helpers) and gives the devices they found. A helper that fails is
-		/// written to the console and the others go on.
+		/// Runs the detection helpers of the program (every AutoDetectHelper class): the first pass
+		/// registers the connections plugged in that aren't known yet, the second identifies and
+		/// registers the instruments behind the connections registered that no instrument uses yet.
+		/// Gives what was registered meanwhile. A helper that fails is written to the console.
 		/// </summary>
 		public static List<InteractiveObject> AutoDetect()
 		{
-			List<InteractiveObject> found = new List<InteractiveObject>();
+			List<InteractiveObject> known = DeviceRegistry.FindAllDevices();
+			List<AutoDetectHelper> helpers = new List<AutoDetectHelper>();
 			List<Exception> exceptions = new List<Exception>();
 			foreach (Type t in typeof(InteractiveObject).Assembly.GetTypes())
 			{
-				try
+				if (!t.IsAbstract && t.IsSubclassOf(typeof(AutoDetectHelper)))
+					helpers.Add((AutoDetectHelper)Activator.CreateInstance(t));
+			}
+			foreach (AutoDetectHelper helper in helpers)
+			{
+				helper.AutoDetect1Helper(exceptions);
+			}
+
+			List<InteractiveObject> used = DeviceRegistry.FindDevicesOfType(typeof(ZENRETIX_ModbusBasedDevice), false).ConvertAll(io => (InteractiveObject)((ZENRETIX_ModbusBasedDevice)io).Connection);
+			List<InteractiveObject> connections = DeviceRegistry.FindAllDevices().FindAll(io => io is InteractiveStream && !used.Contains(io));
+			foreach (Type connectionType in connections.Select(io => io.GetType()).Distinct())
+			{
+				foreach (AutoDetectHelper helper in helpers)
 				{
-					MethodInfo detectAll = t.GetMethod("DetectAll", BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null);
-					if (detectAll != null && detectAll.ReturnType == typeof(List<InteractiveObject>))
-						found.AddRange((List<InteractiveObject>)detectAll.Invoke(null, null));
-					else if (!t.IsAbstract && typeof(IAutoDetect).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
-						((IAutoDetect)Activator.CreateInstance(t)).AutoDetect1Helper(found, exceptions);
-				}
-				catch (Exception e)
-				{
-					exceptions.Add(e.InnerException ?? e);
+					try
+					{
+						helper.AutoDetect2Helper(connectionType, connections, null);
+					}
+					catch (Exception e)
+					{
+						exceptions.Add(e);
+					}
 				}
 			}
+
 			foreach (Exception e in exceptions)
 			{
 				Console.Out.WriteLine("AutoDetect: {0}", e.Message);
 			}
-			return found;
+			return DeviceRegistry.FindAllDevices().FindAll(io => !known.Contains(io));
 		}
 
 		/// <summary>
