@@ -52,15 +52,10 @@ namespace Tests
             form = Host(editor.ActivityUI);
             string file = Path.Combine(Path.GetTempPath(), "script" + Guid.NewGuid().ToString("N") + ".vbs");
             editor.NewScriptFile(file);
-            editor.SetScriptFile(WriteScript(file, Script(File.ReadAllText(file), init, run, cleanUp)));
+            File.WriteAllText(file, Script(File.ReadAllText(file), init, run, cleanUp));
+            editor.SetScriptFile(file);
             editor.InstanceTitle = Guid.NewGuid().ToString();
             return editor;
-        }
-
-        static string WriteScript(string file, string text)
-        {
-            File.WriteAllText(file, text);
-            return file;
         }
 
         [Fact]
