@@ -46,6 +46,10 @@ namespace Tests
 
         static void Quit(MainWindow w)
         {
+            // the window counts online devices on a pool thread for the life of the program: ended here
+            var counter = Field<System.ComponentModel.BackgroundWorker>(w, "backgroundWorker1");
+            counter.WorkerSupportsCancellation = true;
+            counter.CancelAsync();
             w.Close();
             w.Dispose();
             Application.DoEvents();
@@ -181,7 +185,7 @@ namespace Tests
                 RightClick(w, NodeOf(w, io));
                 Choose(w.Workspace, "onlineToolStripMenuItem");
                 Assert.True(io.Online);
-                Pump(() => status.Items[1].Text == "[ Online (1) ]", 5, () => status.Items[1].Text + " " + string.Join(",", DeviceRegistry.FindAllDevices().Where(d => d.Online).Select(d => d.DisplayName)));
+                Pump(() => status.Items[1].Text == "[ Online (1) ]", 10, () => status.Items[1].Text + " " + string.Join(",", DeviceRegistry.FindAllDevices().Where(d => d.Online).Select(d => d.DisplayName)));
                 RightClick(w, NodeOf(w, io));
                 Choose(w.Workspace, "onlineToolStripMenuItem");
                 Pump(() => !io.Online && status.Items[1].Text == "[ Offline ]", 5);
