@@ -69,10 +69,8 @@ namespace Jalnerix.BLOG.Devices
             {
                 case 94:
                     return IdentifyTelisUlcos(identifiers);
-#if JALNERIX_CUBIX
                 case 96:
                     return IdentifyXalis(identifiers);
-#endif
             }
             return null;
         }
@@ -89,7 +87,6 @@ namespace Jalnerix.BLOG.Devices
             return null;
         }
 
-#if JALNERIX_CUBIX
         private ZENRETIX_ModbusBasedDevice IdentifyXalis(List<byte[]> identifiers)
         {
             ushort type = ModbusToolkit.BytesToUShort(identifiers[2], 4);
@@ -97,7 +94,6 @@ namespace Jalnerix.BLOG.Devices
                 return IdentifyCubix(identifiers);
             return null;
         }
-#endif
 
         private ZENRETIX_ModbusBasedDevice IdentifyCub233200(List<byte[]> identifiers)
         {
@@ -140,7 +136,6 @@ namespace Jalnerix.BLOG.Devices
             return null;
         }
 
-#if JALNERIX_CUBIX
         private ZENRETIX_ModbusBasedDevice IdentifyCubix(List<byte[]> identifiers)
         {
             byte typeConfigurationIndex = identifiers[0][1];
@@ -176,6 +171,5 @@ namespace Jalnerix.BLOG.Devices
 
             return null;
         }
-#endif
     }
 }

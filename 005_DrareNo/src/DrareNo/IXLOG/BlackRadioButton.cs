@@ -15,6 +15,8 @@ namespace DrareNo.IXLOG
 		private bool valid = true;
 		private bool warning = false;
 		private BlackButton slaveButton = null;
+		private bool clicking = false;
+		private bool undoing = false;
 
 		public BlackRadioButton()
 		{
@@ -35,10 +37,33 @@ namespace DrareNo.IXLOG
 		}
 
 		/// <summary>
+		/// Mono toggles a radio button on a click even when AutoCheck is off; as on .NET, such a
+		/// button changes only when its owner sets Checked, so that toggle is undone unseen.
+		/// </summary>
+		protected override void OnClick(EventArgs e)
+		{
+			clicking = !AutoCheck;
+			base.OnClick(e);
+			clicking = false;
+		}
+
+		/// <summary>
 		/// A checked button shows the pressed picture.
 		/// </summary>
 		protected override void OnCheckedChanged(EventArgs e)
 		{
+			if (undoing)
+			{
+				return;
+			}
+			if (clicking)
+			{
+				clicking = false;
+				undoing = true;
+				Checked = !Checked;
+				undoing = false;
+				return;
+			}
 			BackgroundImage = Checked ? global::TOOLKIT.ToolkitResources.BlackButton : global::TOOLKIT.ToolkitResources.BlackButtonUpsideDown;
 			base.OnCheckedChanged(e);
 		}
@@ -61,14 +86,15 @@ namespace DrareNo.IXLOG
 
 		/// <summary>
 		/// The companion follows this button's visibility; a companion may serve two buttons, the
-		/// last one to show takes it.
+		/// last one to show takes it. It takes the width of its picture (Mono lays a button out at
+		/// its own size, and BlackButton.Enslave leaves it none).
 		/// </summary>
 		public void Enslave(BlackButton bb)
 		{
 			slaveButton = bb;
 			Margin = new Padding(Margin.Left, Margin.Top, 0, Margin.Bottom);
 			bb.Margin = new Padding(0, bb.Margin.Top, bb.Margin.Right, bb.Margin.Bottom);
-			bb.Width = 0;
+			bb.AutoSize = true;
 			VisibleChanged += delegate { FollowVisible(); };
 			MouseEnter += delegate { slaveButton.OnMouseEnter(); };
 			MouseLeave += delegate { slaveButton.OnMouseLeave(); };
