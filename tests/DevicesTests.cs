@@ -74,6 +74,7 @@ namespace Tests
         {
             ZENRETIX_ModbusBasedDevice device = Offline(model);
             device.Connection = tcp;
+            device.PollingEnabled = false; // polled by hand
             device.Online = true;
             return device;
         }

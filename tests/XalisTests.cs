@@ -31,6 +31,7 @@ namespace Tests
             Start(model);
             ZENRETIX_XALIS_9000 device = New(model);
             device.Connection = tcp;
+            device.PollingEnabled = false; // polled by hand
             device.Online = true;
             return device;
         }

@@ -90,6 +90,11 @@ namespace DrareNo.SETLINE2.Devices
             get { return valid; }
         }
 
+        public bool Edited
+        {
+            get { return !valid || rows.Exists(r => r.Changed); }
+        }
+
         public Color HighlightColor
         {
             get { return header.BackColor; }
@@ -160,7 +165,6 @@ namespace DrareNo.SETLINE2.Devices
                     row.Load();
             }
             message.Text = string.Join(Environment.NewLine, errors.ToArray());
-            activity.ActivityChanged = false;
             CheckValidity();
         }
 
@@ -253,9 +257,12 @@ namespace DrareNo.SETLINE2.Devices
             get { return true; }
         }
 
+        /// <summary>
+        /// An editor showing edits not applied (an invalid value among them) asks before it is left.
+        /// </summary>
         public override bool IsActivitySafeToSwitch
         {
-            get { return true; }
+            get { return !(ui is ZENRETIX_PropertyEditorUI) || !((ZENRETIX_PropertyEditorUI)ui).Edited; }
         }
 
         public override bool RemoveFromActivity(object[] objects, bool vetoable)

@@ -172,7 +172,7 @@ namespace DrareNo.SETLINE2.Devices
         /// <summary>
         /// Online the value is written (and sent), offline only updated.
         /// </summary>
-        protected void WriteOrUpdate(InteractiveDecimal property, decimal value)
+        protected void WriteOrUpdate<T>(InteractiveValue<T> property, T value)
         {
             if (parentDevice.Online)
                 property.Write(value);
@@ -250,6 +250,7 @@ namespace DrareNo.SETLINE2.Devices
         public bool SimulationEnabled
         {
             get { return SimulationEnabledProperty.Value; }
+            set { WriteOrUpdate(SimulationEnabledProperty, value); }
         }
 
         public decimal LowerCaliber

@@ -52,6 +52,7 @@ namespace DrareNo.SETLINE2.Devices
         {
             ConfigurationDirection = ConfigDir.DEVICE_TO_SOFTWARE;
             VariablesPolling = true;
+            PollingEnabled = true;
             ModbusAddressProperty = Own("Modbus.Address", new InteractiveDecimal(this, trad.modbusResources(Trad.modbus.ADDRESS), false, 1, 1, 247), trad.modbusResources(Trad.modbus.ADDRESS_DESC));
             ModbusBaudrateProperty = Own("Modbus.Baudrate", new InteractiveChoice(this, Trad.GetString("ZENRETIX_BAUDRATE"), DefaultBaudrateIndex, () => AvailableModbusBaudrates), Trad.GetString("ZENRETIX_BAUDRATE_DESC"));
             DelayBeforeRetryProperty = Own("Modbus.DelayBeforeRetry", new InteractiveDecimal(this, trad.modbusResources(Trad.modbus.DELAYBEFORERETRY), false, 1000, 0, 60000), null);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Windows.Forms;
 using DrareNo.SETLINE2;
 using DrareNo.SETLINE2.Devices;
@@ -22,27 +21,21 @@ namespace DrareNo.IXLOG
 		{
 			Owner = owner;
 			Text = Trad.GetString(device.SimulationIsPilotage ? "ZENRETIX_PILOTAGE" : "ZENRETIX_SIMULATION");
-			TableLayoutPanel grid = new TableLayoutPanel();
-			grid.ColumnCount = 4;
-			grid.AutoSize = true;
-			grid.Dock = DockStyle.Top;
-			grid.Padding = new Padding(8);
+			List<object> items = new List<object>();
 			for (int i = 1; i <= device.AnalogInputsCount; i++)
 			{
 				ZENRETIX_Input input = device.AnalogInputs[i];
 				Label live = new Label();
 				live.AutoSize = true;
-				grid.Controls.Add(Caption(input.DisplayName));
-				grid.Controls.Add(Row(input.SimulationEnabledProperty));
-				grid.Controls.Add(Row(input.SimulatedValueProperty));
-				grid.Controls.Add(live);
+				live.Margin = new Padding(3, 8, 0, 0);
+				items.AddRange(new object[] { input.DisplayName, Row(input.SimulationEnabledProperty), Row(input.SimulatedValueProperty), live, null });
 				timer.Tick += delegate { live.Text = string.Format("{0} {1}", input.FormattedValueProperty.Value, input.DisplayUnitString); };
 			}
 			Button apply = ControlRows.Button(Trad.GetString("APP_WRITE"), delegate { rows.ForEach(r => r.Store()); });
 			Button close = ControlRows.Button("Close", Close);
-			FlowLayoutPanel buttons = ControlRows.Build(apply, close);
-			Controls.Add(buttons);
-			Controls.Add(grid);
+			items.Add(apply);
+			items.Add(close);
+			Controls.Add(ControlRows.Build(items.ToArray()));
 			CancelButton = close;
 			AutoSize = true;
 			AutoSizeMode = AutoSizeMode.GrowAndShrink;
@@ -51,15 +44,6 @@ namespace DrareNo.IXLOG
 			timer.Interval = 500;
 			timer.Start();
 			FormClosed += delegate { timer.Dispose(); };
-		}
-
-		private static Label Caption(string text)
-		{
-			Label label = new Label();
-			label.Text = text;
-			label.AutoSize = true;
-			label.Anchor = AnchorStyles.Left;
-			return label;
 		}
 
 		private Control Row(InteractiveProperty property)

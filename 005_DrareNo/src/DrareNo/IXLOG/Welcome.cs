@@ -14,7 +14,6 @@ using System.ComponentModel;
 using DrareNo.SETLINE2.Devices;
 using DrareNo.SETLINE2;
 using TRANSLATIONS;
-using BRAND;
 using IXLOGbase;
 
 namespace DrareNo.IXLOG
@@ -805,7 +804,7 @@ namespace DrareNo.IXLOG
         /// </summary>
         protected virtual void RegisterDeviceEvents()
         {
-            myDevice.OnlineProperty.PropertyUpdated += OnlineProperty_PropertyUpdated;
+            myDevice.OnlineProperty.PropertyWritten += OnlineProperty_PropertyUpdated;
             myDevice.PollFailed += myDevice_PollFailed;
             myDevice.Identity.SerialNumberProperty.PropertyUpdated += SerialNumberProperty_PropertyUpdated;
             myDevice.Identity.ProductModelProperty.PropertyUpdated += ProductModelProperty_PropertyUpdated;
@@ -832,7 +831,7 @@ namespace DrareNo.IXLOG
                 switchesPreview.Dispose();
                 switchesPreview = null;
             }
-            myDevice.OnlineProperty.PropertyUpdated -= OnlineProperty_PropertyUpdated;
+            myDevice.OnlineProperty.PropertyWritten -= OnlineProperty_PropertyUpdated;
             myDevice.PollFailed -= myDevice_PollFailed;
             myDevice.Identity.SerialNumberProperty.PropertyUpdated -= SerialNumberProperty_PropertyUpdated;
             myDevice.Identity.ProductModelProperty.PropertyUpdated -= ProductModelProperty_PropertyUpdated;
@@ -2113,7 +2112,7 @@ namespace DrareNo.IXLOG
             }
             catch (DeviceNotFoundException)
             {
-                string text= string.Format(Trad.GetString("IXL_GOING_ONLINE_NOTICE"), CableName);
+                string text= string.Format(Trad.GetString("IXL_NO_CABLE_FOUND"), CableName);
                 MessageBox.Show(text, text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             catch (TimeoutException)

@@ -5,7 +5,6 @@ using System.Threading;
 
 using DrareNo.SETLINE2;
 using DrareNo.SETLINE2.Devices;
-using DrareNo.SETLINE2.Devices.Resources;
 using DrareNo.IXLOG;
 using DrareNo;
 
@@ -13,7 +12,7 @@ using Jalnerix.BLOG.Devices;
 
 namespace JALNERIX.BLOG
 {
-    public class JalnerixWelcome : Welcome
+    public class JalnerixWelcome : DrareNo.IXLOG.Welcome
     {
         /// <summary>
         /// Every way of connecting that is offered. A new cable or transport needs an entry here.

@@ -48,7 +48,7 @@ namespace JALNERIX.BLOG
             get { return Properties.Resources.banner_BLOG; }
         }
 
-        public override Welcome CreateWelcomeActivity(Ribbon ribbon, object initializer)
+        public override DrareNo.IXLOG.Welcome CreateWelcomeActivity(Ribbon ribbon, object initializer)
         {
             // The welcome page receives the main window from the base manager.
             return new JalnerixWelcome(base.MainWindow, ribbon, initializer);
