@@ -308,6 +308,23 @@ namespace Tests
         }
 
         [Fact]
+        public void OfflineCubixEditorsSwitchWithoutAskingWhenNothingWasTyped()
+        {
+            StartInEnglish();
+            Click("start_offline_configuration_button");
+            Named<Button>(Open<JalnerixModelChooser>(), "jalnerixCubix").PerformClick();
+            Pump(() => welcome.Device != null);
+            Pump(200);
+            Assert.IsType<JALNERIX_CUBIX>(welcome.Device);
+            foreach (ButtonBase b in welcome.Ribbon.GetControls().OfType<ButtonBase>().Where(b => b.Name.StartsWith("configure_")).ToArray())
+            {
+                Click(b);
+                Assert.Same(b.Tag, window.SelectedActivity);
+            }
+            Assert.Empty(asked);
+        }
+
+        [Fact]
         public void AnInvalidValueMarksItsButtonAndSwitchingAwayAsksToApplyOrCancel()
         {
             JALNERIX_CUB233_200 device = Offline();
@@ -399,23 +416,21 @@ namespace Tests
             StartInstrument();
             StartInEnglish();
             string file = Path.GetTempFileName();
-            var top = new JALNERIX_TOP_281P();
-            top.Identity.ProductModel = "281P";
-            top.Alarms[1].AlarmThreshold1Property.Update(33);
-            top.Export(file);
-            welcome.loadRB_Click(file, EventArgs.Empty);
-            Pump(300);
+            Action<ZENRETIX_ModbusBasedDevice, string> load = (device, model) =>
+            {
+                device.Identity.ProductModel = model;
+                device.Alarms[1].AlarmThreshold1Property.Update(33);
+                device.Export(file);
+                welcome.loadRB_Click(file, EventArgs.Empty);
+                Pump(300);
+            };
+            load(new JALNERIX_TOP_281P(), "281P");
             Answer(DialogResult.OK);
             TcpWizard(500);
             Assert.Equal(new[] { string.Format(TRANSLATIONS.Trad.GetString("HW_NO_REPLY_FROM_X"), "CUBXXX") }, asked);
             Assert.Equal(50f, instrument.GetFloat(129 + 5));
 
-            var cub = new JALNERIX_CUB233_200();
-            cub.Identity.ProductModel = ".200";
-            cub.Alarms[1].AlarmThreshold1Property.Update(33);
-            cub.Export(file);
-            welcome.loadRB_Click(file, EventArgs.Empty);
-            Pump(300);
+            load(new JALNERIX_CUB233_200(), ".200");
             File.Delete(file);
             TcpWizard();
             Assert.Equal(33f, instrument.GetFloat(129 + 5));

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 
@@ -39,7 +38,7 @@ namespace DrareNo.SETLINE2
 		{
 			try
 			{
-				Process.Start(file);
+				SystemToolkit.Open(file);
 			}
 			catch (Exception e)
 			{

@@ -1364,7 +1364,7 @@ namespace DrareNo.SETLINE2 {
 
         void GotoWebsite(object sender) {
 			string url = (string)sender;
-			Process.Start(url);
+			SystemToolkit.Open(url);
 		}
 
         //-----------------------------------------

@@ -92,7 +92,7 @@ namespace DrareNo.SETLINE2.Devices
 
         public bool Edited
         {
-            get { return !valid || rows.Exists(r => r.Changed); }
+            get { return rows.Exists(r => r.Changed) || (!valid && activity.ActivityChanged); }
         }
 
         public Color HighlightColor
@@ -258,7 +258,7 @@ namespace DrareNo.SETLINE2.Devices
         }
 
         /// <summary>
-        /// An editor showing edits not applied (an invalid value among them) asks before it is left.
+        /// An editor showing edits not applied (an invalid value typed among them) asks before it is left.
         /// </summary>
         public override bool IsActivitySafeToSwitch
         {

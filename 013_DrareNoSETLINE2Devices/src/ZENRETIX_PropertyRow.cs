@@ -76,6 +76,8 @@ namespace DrareNo.SETLINE2.Devices
                             box.Items.Add(item);
                         box.SelectedIndex = ((InteractiveList)Property).Index;
                     }
+                    // An empty list offers nothing to choose.
+                    box.Enabled &= box.Items.Count > 0;
                 }
                 else if (Control is CheckBox)
                     ((CheckBox)Control).Checked = ((InteractiveBoolean)Property).Value;

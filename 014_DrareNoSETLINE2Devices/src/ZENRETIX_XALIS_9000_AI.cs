@@ -40,6 +40,9 @@ namespace DrareNo.SETLINE2.Devices
                 v.DecimalsSensitive = true;
             }
             OnCaliberChanged();
+            // The base set the range before the calibers existed: it starts at the caliber's bounds.
+            MeasuredValueLowerCaliberProperty.Update(DefaultLowerCaliber);
+            MeasuredValueHigherCaliberProperty.Update(DefaultHigherCaliber);
         }
 
         public override Types[] AvailableTypes

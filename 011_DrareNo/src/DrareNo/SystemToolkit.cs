@@ -72,7 +72,7 @@ namespace DrareNo
             sb.Append(to).Append("?subject=").Append(Uri.EscapeDataString(subject ?? ""));
             if (body != null)
                 sb.Append("&body=").Append(Uri.EscapeDataString(body));
-            Process.Start(sb.ToString());
+            Open(sb.ToString());
         }
 
         /// <summary>
@@ -82,7 +82,19 @@ namespace DrareNo
         {
             if (!File.Exists(path))
                 throw new FileNotFoundException("Document not found", path);
-            Process.Start(path);
+            Open(path);
+        }
+
+        /// <summary>
+        /// Hands a document or an address to the program the system opens it with: the shell on
+        /// Windows, xdg-open elsewhere (Mono's shell execute opens neither files nor addresses).
+        /// </summary>
+        public static void Open(string target)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                Process.Start(target);
+            else
+                Process.Start("xdg-open", "\"" + target + "\"");
         }
 
         /// <summary>
