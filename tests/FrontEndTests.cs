@@ -435,6 +435,7 @@ namespace Tests
             TcpWizard();
             Assert.Equal(33f, instrument.GetFloat(129 + 5));
             Assert.True(welcome.Device.Online);
+            Assert.True(DeviceRegistry.IsRegistered(welcome.Device));
         }
 
         [Fact]

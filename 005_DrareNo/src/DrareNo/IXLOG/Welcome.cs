@@ -2026,6 +2026,9 @@ namespace DrareNo.IXLOG
                 // The connection is taken before the finally block disposes uploadDevice. The
                 // detected device's Dispose must therefore leave the stream itself usable.
                 myDevice.Connection = uploadDevice.Connection;
+                // The detection cleared the registry: the uploaded device takes the detected one's place.
+                DeviceRegistry.Unregister(uploadDevice);
+                DeviceRegistry.Register(myDevice);
             }
             finally
             {
