@@ -448,7 +448,9 @@ namespace Tests
             Click("open_simu_dialog_button");
             SimulationValueDialog dialog = Open<SimulationValueDialog>();
             Named<CheckBox>(dialog, device.AnalogInputs[1].SimulationEnabledProperty.DisplayName).Checked = true;
-            Named<TextBox>(dialog, device.AnalogInputs[1].SimulatedValueProperty.DisplayName).Text = "42";
+            TextBox value = Named<TextBox>(dialog, device.AnalogInputs[1].SimulatedValueProperty.DisplayName);
+            Assert.True(value.Right <= dialog.ClientSize.Width);
+            value.Text = "42";
             DevicesTests.Find<Button>(dialog, b => b.Text == TRANSLATIONS.Trad.GetString("APP_WRITE")).PerformClick();
             Assert.Equal((1, 42f), (instrument.Image[2 * 24 + 4], instrument.GetFloat(73 + 24)));
             Pump(() => device.AnalogInputs[1].FormattedValueProperty.Value == 42);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Windows.Forms;
 using DrareNo.SETLINE2;
 using DrareNo.SETLINE2.Devices;
@@ -35,12 +36,11 @@ namespace DrareNo.IXLOG
 			Button close = ControlRows.Button("Close", Close);
 			items.Add(apply);
 			items.Add(close);
-			Controls.Add(ControlRows.Build(items.ToArray()));
+			FlowLayoutPanel panel = ControlRows.Build(items.ToArray());
+			Controls.Add(panel);
 			CancelButton = close;
-			AutoSize = true;
-			AutoSizeMode = AutoSizeMode.GrowAndShrink;
-			FormBorderStyle = FormBorderStyle.FixedToolWindow;
-			StartPosition = FormStartPosition.CenterParent;
+			// Sized from the rows at a set width: a form sizing itself to a panel docked in it shrinks to nothing under Mono.
+			ControlRows.Dialog(this, Text, new Size(480, panel.GetPreferredSize(new Size(480, 0)).Height));
 			timer.Interval = 500;
 			timer.Start();
 			FormClosed += delegate { timer.Dispose(); };
