@@ -40,9 +40,6 @@ namespace DrareNo.SETLINE2.Devices
                 v.DecimalsSensitive = true;
             }
             OnCaliberChanged();
-            // The base set the range before the calibers existed: it starts at the caliber's bounds.
-            MeasuredValueLowerCaliberProperty.Update(DefaultLowerCaliber);
-            MeasuredValueHigherCaliberProperty.Update(DefaultHigherCaliber);
         }
 
         public override Types[] AvailableTypes
@@ -69,7 +66,8 @@ namespace DrareNo.SETLINE2.Devices
 
         public override ZENRETIX_Caliber Caliber
         {
-            get { return CaliberProperty != null ? CaliberProperty.Item as ZENRETIX_Caliber : null; }
+            // While the constructor runs, the default caliber (current, 4..20 mA), as the ULCOS 900 input does.
+            get { return CaliberProperty != null ? CaliberProperty.Item as ZENRETIX_Caliber : SupportedCalibers[0][1]; }
         }
 
         public override int CaliberIndex
