@@ -231,6 +231,8 @@ namespace Tests
                 form.Controls.Add(ui);
                 form.Show();
                 Find<NumericUpDown>(ui, n => n.DecimalPlaces == 1).Value = 0.1m;
+                // recording starts 90 s after the page was made: its points still lie in the charts' window
+                typeof(ZENRETIX_SupervisionPanel).GetField("startTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(ui.Panel, DateTime.Now.AddSeconds(-90));
                 ui.StartRecording();
                 Assert.True(ui.IsRecording);
                 DrareNo.SETLINE2.Chart.ChartData measured = Find<DrareNo.SETLINE2.Chart.ChartView>(ui, v => true).ChartControl.Charts[0];
@@ -241,6 +243,8 @@ namespace Tests
                     Thread.Sleep(20);
                 }
                 Assert.True(measured.PointsCount >= 3);
+                DrareNo.SETLINE2.Chart.ChartAxis time = Find<DrareNo.SETLINE2.Chart.ChartView>(ui, v => true).ChartControl.XAxis;
+                Assert.InRange(measured.Last.X, time.ViewStart, time.ViewEnd);
                 ui.StopRecording();
                 Assert.True(measured.Last.IsYBlank);
                 using (CsvReport report = new CsvReport())
@@ -249,11 +253,49 @@ namespace Tests
                     string[] csv = File.ReadAllLines(report.ExportToFile(dir), Encoding.UTF8);
                     Assert.True(csv.Count(l => l.StartsWith(ui.Panel.StartTime.ToString("d"))) >= 3);
                     Assert.Contains(csv, l => l.Contains(device.Identity.SerialNumberProperty.DisplayName + ";SB0042"));
+                    // each recorded row has the min/max columns the panel declares
+                    string Cell(ReportGroup row, string key) => row.Values.FirstOrDefault(v => v.Nickname == key)?.Title ?? "";
+                    Assert.True(report.GetTable("charts").Rows.Count(r => Cell(r, "formatted_value_min") != "" && Cell(r, "formatted_value_max") != "") >= 3);
                 }
                 Find<Button>(ui, b => b.Text == TRANSLATIONS.Trad.GetString("IXL_CLEAR_DATA_CAPTION")).PerformClick();
                 Assert.Equal(0, measured.PointsCount);
             }
             Directory.Delete(dir, true);
+            device.Online = false;
+        }
+
+        [Fact]
+        public void ThePollsOfADeviceUpdateItsSupervisionOnTheSupervisionThreadOnly()
+        {
+            ZENRETIX_ULCOS_900 device = Online(false);
+            var ui = (ZENRETIX_SupervisionUI)device.GetActivity(ZENRETIX_Supervision.BASE_TITLE).ActivityUI;
+            Thread own = Thread.CurrentThread;
+            var elsewhere = new List<string>();
+            bool polled = false;
+            foreach (TextBox box in FacadeTests.All(ui).OfType<TextBox>())
+                box.TextChanged += delegate
+                {
+                    if (Thread.CurrentThread != own)
+                        elsewhere.Add(box.Name);
+                    else if (!polled)      // a poll comes from another thread while the page is being made
+                    {
+                        polled = true;
+                        var poll = new Thread(() => device.Poll());
+                        poll.Start();
+                        poll.Join();
+                    }
+                };
+            using (var form = new Form())
+            {
+                form.Controls.Add(ui);
+                form.Show();
+                ScriptTests.Pump(() => polled);
+                var later = new Thread(() => device.Poll());    // and once it is shown
+                later.Start();
+                later.Join();
+                for (int i = 0; i < 20; i++) { Application.DoEvents(); Thread.Sleep(10); }
+            }
+            Assert.Empty(elsewhere);
             device.Online = false;
         }
 
@@ -350,6 +392,17 @@ namespace Tests
             Assert.Equal(IOStateLevels.ERROR, device.State);
         }
 
+        [Theory, InlineData("820F2", false), InlineData("920D2", true)]
+        public void AnInstrumentOfAnotherModelIsRefusedReadably(string model, bool ulcos800)
+        {
+            Start(model);
+            ZENRETIX_ModbusBasedDevice device = ulcos800 ? new ZENRETIX_ULCOS_800() : (ZENRETIX_ModbusBasedDevice)new ZENRETIX_ULCOS_900();
+            device.Connection = tcp;
+            var e = Assert.Throws<UnsupportedDeviceException>(() => device.Online = true);
+            Assert.Equal(TRANSLATIONS.Trad.GetString("IXL_MODEL_MISMATCH"), e.Message);
+            Assert.False(device.Online || tcp.Online);
+        }
+
         [Fact]
         public void MappingRefusesForbiddenBytesRetriesAndGivesUp()
         {
@@ -391,8 +444,8 @@ namespace Tests
         }
 
         // Factory configuration of the stand-in: display high limit, alarm thresholds, hysteresis
-        // (the 600 holds them deflated: 600V 20000 as [1][2][2000]).
-        [Theory, InlineData("820F2", 100, 50, 75, 1), InlineData("620I2", 250, 125, 187.5, 2.5), InlineData("620V2", 20000, 10000, 15000, 200)]
+        // (the 600 holds them deflated: 600V 500 as [0][1][5000]), all within the model's limits.
+        [Theory, InlineData("820F2", 100, 50, 75, 1), InlineData("620I2", 250, 125, 187.5, 2.5), InlineData("620V2", 500, 250, 375, 5)]
         public void OnlineReadsTheConfigurationTheInstrumentHolds(string model, double limit, double threshold1, double threshold2, double hysteresis)
         {
             ZENRETIX_ModbusBasedDevice device = Online(model);
@@ -402,10 +455,11 @@ namespace Tests
             Activity editor = device.GetActivity(string.Format(ZENRETIX_AlarmRelayEditor.BASE_TITLE, 2));
             TextBox threshold = Find<TextBox>(editor.ActivityUI, t => t.Name == device.Alarms[2].AlarmThreshold1Property.DisplayName);
             Assert.Equal(threshold2, double.Parse(threshold.Text));
+            Assert.All(device.GetActivities().Select(a => a.ActivityUI).OfType<ZENRETIX_PropertyEditorUI>(), e => Assert.True(e.Valid));   // nothing shows pink
             device.Online = false;
         }
 
-        [Theory, InlineData("820F2", 60), InlineData("620I2", 150), InlineData("620V2", 12000)]
+        [Theory, InlineData("820F2", 60), InlineData("620I2", 150), InlineData("620V2", 300)]
         public void EditsReachTheInstrumentFieldByFieldAndWhole(string model, double value)
         {
             ZENRETIX_ModbusBasedDevice device = Online(model);

@@ -58,6 +58,10 @@ namespace Tests
 
         public void Dispose()
         {
+            // The program's process ends with its window; the tests' goes on: the device goes offline
+            // here as Home takes it (on a worker thread: its polls wait for this thread).
+            if (welcome != null && welcome.Device != null)
+                welcome.GoOffline();
             answering.Dispose();
             foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
                 form.Dispose();
@@ -68,6 +72,10 @@ namespace Tests
 
         void Start(string file)
         {
+            // The window's background worker reports to the context current when it is made: the
+            // WinForms one, as under Application.Run. Left to AutoInstall (which the workbench tests
+            // turn off) it was xunit's, which then waited for that endless worker after the test.
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             AbstractWindowManager manager = new JalnerixWindowManager();
             window = manager.CreateWindow(file);
             welcome = (JalnerixWelcome)manager.WelcomeActivity;
@@ -351,6 +359,15 @@ namespace Tests
             Assert.Equal(65m, device.Alarms[1].AlarmThreshold1Property.Value);
             Assert.True((bool)valid.GetValue(Button("configure_relay_1_button")));
             Assert.Equal(3, asked.Count(a => a == TRANSLATIONS.Trad.GetString("IXL_NOT_SAFE_TO_SWITCH_CAPTION")));
+
+            Click("open_misc_configuration_button");      // the Misc panels mark a bad value as the editors do
+            ConfigureDeviceDialog misc = Open<ConfigureDeviceDialog>();
+            TextBox contrast = Named<TextBox>(misc, device.Hmi.DisplayContrastProperty.DisplayName);
+            contrast.Text = "300";
+            Assert.Equal(System.Drawing.Color.LightPink, contrast.BackColor);
+            contrast.Text = "30";
+            Assert.NotEqual(System.Drawing.Color.LightPink, contrast.BackColor);
+            misc.Close();
         }
 
         [Fact]

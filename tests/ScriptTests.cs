@@ -69,9 +69,10 @@ namespace Tests
             using (Form form = Host(editor.ActivityUI))
             {
                 editor.Add(client);
+                editor.Add(new Jalnerix.BLOG.Devices.JALNERIX_CUBIX());   // a JALNERIX instrument is declared as well
                 editor.NewScriptFile(file);
                 string template = File.ReadAllText(file);
-                Assert.Equal(new[] { "DIM Console AS ScriptConsole = Nothing", "DIM TCPIPclient AS TcpClient = Nothing" },
+                Assert.Equal(new[] { "DIM Console AS ScriptConsole = Nothing", "DIM TCPIPclient AS TcpClient = Nothing", "DIM CUBIX AS JALNERIX_CUBIX = Nothing" },
                     template.Split('\n').Where(l => l.StartsWith("DIM")).Select(l => l.TrimEnd()).ToArray());
 
                 string script = Script(template, "CType(ioList.get(\"Console\"), ScriptConsole).Notify(\"Initialize\", Nothing)",
@@ -188,8 +189,10 @@ namespace Tests
                 ScriptView view = View(dashboard, editor);
                 Label comment = Field<Label>(view, "commentLabel");
                 int Count() { int n; return int.TryParse(comment.Text, out n) ? n : 0; }
+                ToolStripItem abort = All(editor.ActivityUI).OfType<ToolStrip>().Single().Items.Cast<ToolStripItem>().Single(i => i.Text == "Abort");
+                Assert.False(abort.Enabled);   // the editor offers Abort only while its script runs
                 editor.StartScript();
-                Pump(() => Count() > 3);
+                Pump(() => Count() > 3 && abort.Enabled);
                 Field<CheckBox>(view, "suspendCheckBox").Checked = true;
                 int suspended = Count();
                 for (int i = 0; i < 20; i++) { Application.DoEvents(); Thread.Sleep(10); }
@@ -197,7 +200,7 @@ namespace Tests
                 Field<CheckBox>(view, "suspendCheckBox").Checked = false;
                 Pump(() => Count() > suspended + 3);
                 Field<Button>(view, "abortButton").PerformClick();
-                Pump(() => editor.IsActivitySafeToClose && Field<Label>(view, "stateLabel").Text == "Error");
+                Pump(() => editor.IsActivitySafeToClose && Field<Label>(view, "stateLabel").Text == "Error" && !abort.Enabled);
                 editor.Dispose();
             }
         }

@@ -138,10 +138,13 @@ namespace Tests
             string[] rows = Enumerable.Range(1, 5).Select(r => ("Row " + r + " of the instrument screen").PadRight(39, '.')).ToArray();
             instrument.Image[2 * 0x2710 + 1] = 1; // backlight
             Encoding.ASCII.GetBytes(string.Concat(rows)).CopyTo(instrument.Image, 2 * 0x2711);
-            var lcd = new LcdStream { Connection = stream };
+            var lcd = new LcdStream { Connection = new TcpClient { DeviceIdentifier = "127.0.0.1:" + CoreTests.FreePort() } };
             var ui = (LcdStreamUI)lcd.ActivityUI;
             using (Show(ui))
             {
+                lcd.Start();      // nothing answers: the start fails, and it can be started again
+                Until(() => !ScriptTests.Field<Thread>(lcd, "_sinkThread_").IsAlive);
+                lcd.Connection = stream;
                 lcd.Start();
                 Until(() => ui.LCD.RowText(4) == rows[4]);
                 Assert.Equal(rows, Enumerable.Range(0, 5).Select(ui.LCD.RowText));
@@ -159,12 +162,16 @@ namespace Tests
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            var sink = new StreamSink { Connection = new TcpClient { DeviceIdentifier = "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port, ReadTimeout = 200 } };
+            var sink = new StreamSink { Connection = new TcpClient { DeviceIdentifier = "127.0.0.1:" + CoreTests.FreePort() } };
             var lines = new List<string>();
             sink.Console.DebugAdded += s => { lock (lines) lines.Add(s); };
             using (Show(sink.ActivityUI))
             {
+                sink.Start();     // nothing answers: the start fails, and it can be started again
+                Until(() => !ScriptTests.Field<Thread>(sink, "_sinkThread_").IsAlive);
+                sink.Connection = new TcpClient { DeviceIdentifier = "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port, ReadTimeout = 200 };
                 sink.Start();
+                Until(() => listener.Pending());
                 using (Socket peer = listener.AcceptSocket())
                 {
                     Thread.Sleep(500); // a quiet peer: the reads time out meanwhile

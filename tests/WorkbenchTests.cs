@@ -201,9 +201,10 @@ namespace Tests
                 Field<ContextMenuStrip>(w.Workspace, "deviceContextMenuStrip").Close();
                 Assert.IsType<ScriptConsoleActivity>(w.SelectedActivity);
 
+                io.Online = true;        // removed while online, it goes offline with its polling thread
                 RightClick(w, NodeOf(w, io));
                 Choose(w.Workspace, "removeToolStripMenuItem1");
-                Assert.False(DeviceRegistry.IsRegistered(io));
+                Assert.False(DeviceRegistry.IsRegistered(io) || io.Online);
                 Assert.Equal(new[] { console, (InteractiveObject)report }, Below(Root(w, 1)).OfType<DeviceNode>().Select(d => d.Device).ToArray());
             }
             finally { Quit(w); instrument.Stop(); }
@@ -260,14 +261,18 @@ namespace Tests
             {
                 var folder = new FolderNode(typeof(InteractiveObject)) { Text = "Bench" };
                 Root(w, 1).Nodes.Add(folder);
-                Call(w.Workspace, "Add", new TcpClient { DisplayName = "plc " + Guid.NewGuid(), Alias = "plc" }, folder, true, false);
+                var plc = new TcpClient { DisplayName = "plc " + Guid.NewGuid(), Alias = "plc" };
+                Call(w.Workspace, "Add", plc, folder, true, false);
                 w.Workspace.Add(new ScriptConsole { DisplayName = "console " + Guid.NewGuid() });
+                var xalis = new ZENRETIX_XALIS_9000 { DisplayName = "xalis " + Guid.NewGuid(), Connection = plc };
+                w.Workspace.Add(xalis);
                 w.CreateScriptDashboard();
+                w.AddActivity(xalis.GetActivity(string.Format(ZENRETIX_AnalogInputEditor.BASE_TITLE, 1)));   // a device's page: not reloaded
                 w.CreateStreamSink();
                 w.CreateDummy().InstanceTitle = "Notes";
                 w.SaveWorkspaceTo(xml);
                 Assert.Equal(xml, w.FileStatus);
-                saved = Summary(w);
+                saved = Summary(w).Replace("ZENRETIX_AnalogInputEditor:Analog input 1,", "");
                 Assert.Contains("StreamSink", saved);
             }
             finally { Quit(w); }
@@ -278,6 +283,8 @@ namespace Tests
                 Pump(() => w.FileStatus == xml, 10);
                 Assert.Equal(saved, Summary(w));
                 Assert.Equal("fr", Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName);
+                InteractiveObject[] devices = Below(Root(w, 1)).OfType<DeviceNode>().Select(d => d.Device).ToArray();
+                Assert.Same(devices.OfType<TcpClient>().Single(), devices.OfType<ZENRETIX_XALIS_9000>().Single().Connection);
 
                 using (var zip = new Ionic.Zip.ZipFile())
                 {
@@ -378,7 +385,7 @@ namespace Tests
                 Field<ToolStripButton>(w, "autoDetectButton").PerformClick();
                 DeviceNode[] found = Below(Root(w, 1)).OfType<DeviceNode>().ToArray();
                 Assert.Contains(found, d => d.Device is ZENRETIX_ULCOS_100 u && u.DeviceIdentifier == "FTAUTO1");
-                Assert.Contains(found, d => d.Device is ZENRETIX_ULCOS_900 u && u.Connection == tcp);
+                Assert.Single(found, d => d.Device is ZENRETIX_ULCOS_900 u && u.Connection == tcp);   // one instrument a connection
                 Field<ToolStripButton>(w, "autoDetectButton").PerformClick();    // what is known already isn't added again
                 Assert.Equal(found.Length, Below(Root(w, 1)).OfType<DeviceNode>().Count());
             }

@@ -267,7 +267,7 @@ namespace Tests
             foreach (ZENRETIX_XALIS_9000 device in new[] { new ZENRETIX_XALIS_9000(), new JALNERIX_CUBIX() })
             {
                 device.Connection = tcp;
-                Assert.Throws<UnsupportedDeviceException>(() => device.Online = true);
+                Assert.Equal(TRANSLATIONS.Trad.GetString("IXL_MODEL_MISMATCH"), Assert.Throws<UnsupportedDeviceException>(() => device.Online = true).Message);
                 Assert.False(device.Online || tcp.Online);
                 Assert.Equal("", device.SerialNumber);
             }

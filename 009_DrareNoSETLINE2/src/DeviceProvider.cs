@@ -91,15 +91,14 @@ namespace DrareNo.SETLINE2
 				helper.AutoDetect1Helper(exceptions);
 			}
 
-			List<InteractiveObject> used = DeviceRegistry.FindDevicesOfType(typeof(ZENRETIX_ModbusBasedDevice), false).ConvertAll(io => (InteractiveObject)((ZENRETIX_ModbusBasedDevice)io).Connection);
-			List<InteractiveObject> connections = DeviceRegistry.FindAllDevices().FindAll(io => io is InteractiveStream && !used.Contains(io));
-			foreach (Type connectionType in connections.Select(io => io.GetType()).Distinct())
+			foreach (Type connectionType in FreeConnections().Select(io => io.GetType()).Distinct())
 			{
 				foreach (AutoDetectHelper helper in helpers)
 				{
 					try
 					{
-						helper.AutoDetect2Helper(connectionType, connections, null);
+						// A connection one helper has put an instrument behind is no longer free for the next.
+						helper.AutoDetect2Helper(connectionType, FreeConnections(), null);
 					}
 					catch (Exception e)
 					{
@@ -113,6 +112,15 @@ namespace DrareNo.SETLINE2
 				Console.Out.WriteLine("AutoDetect: {0}", e.Message);
 			}
 			return DeviceRegistry.FindAllDevices().FindAll(io => !known.Contains(io));
+		}
+
+		/// <summary>
+		/// The registered connections no registered instrument uses.
+		/// </summary>
+		private static List<InteractiveObject> FreeConnections()
+		{
+			List<InteractiveObject> used = DeviceRegistry.FindDevicesOfType(typeof(ZENRETIX_ModbusBasedDevice), false).ConvertAll(io => (InteractiveObject)((ZENRETIX_ModbusBasedDevice)io).Connection);
+			return DeviceRegistry.FindAllDevices().FindAll(io => io is InteractiveStream && !used.Contains(io));
 		}
 
 		/// <summary>

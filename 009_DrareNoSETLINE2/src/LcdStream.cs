@@ -229,8 +229,10 @@ namespace DrareNo.SETLINE2
 
    finally
    {
-    // Reached on a stop or on any error, which the empty catch hides. Either way the device goes
-    // offline and the checkbox is reset.
+    // Reached on a stop or on any error, which the empty catch hides. Either way the flag is
+    // cleared (so a failed start can be started again), the device goes offline and the checkbox
+    // is reset.
+    _runThread_ = false;
     Connection.GoOffline(goGuid);
     OnSinkStopped();
    }

@@ -768,6 +768,7 @@ namespace DrareNo.SETLINE2 {
         public void ClearWorkspace() {
 			KillTabPages(tabControl1.TabPages);
 			workspace.Clear();
+			Workspace.GoOffline(DeviceRegistry.FindAllDevices());
 			DeviceRegistry.UnregisterAll();
 		}
 
@@ -1046,6 +1047,10 @@ namespace DrareNo.SETLINE2 {
                     case "script_console":
                     case "can_dispatcher":
                     case "language":
+                    case "zenretix_analog_input_editor":
+                    case "zenretix_alarm_relay_editor":
+                    case "zenretix_analog_output_editor":
+                    case "zenretix_supervision":
                         // Saved without what they belong to (a device, the window): not reloaded.
                         continue;
                     case "stream_sink":

@@ -191,6 +191,7 @@ namespace DrareNo.SETLINE2
             o.AppendLine("Imports DrareNo");
             o.AppendLine("Imports DrareNo.SETLINE2");
             o.AppendLine("Imports DrareNo.SETLINE2.Devices");
+            o.AppendLine("Imports Jalnerix.BLOG.Devices");
             o.AppendLine();
 
             o.AppendLine("Public Class ScriptEditorScript");

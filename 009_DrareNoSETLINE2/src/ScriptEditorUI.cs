@@ -48,7 +48,12 @@ namespace DrareNo.SETLINE2
 			tools.Items.Add(new ToolStripSeparator());
 			tools.Items.Add("Compile", null, delegate { editor.TryCompileScript(); });
 			tools.Items.Add("Run", null, delegate { editor.StartScript(); });
-			tools.Items.Add("Abort", null, delegate { editor.AbortScript(); });
+			// Abort is offered only while the script runs, as on the dashboard: before a first run
+			// there is no script thread to abort.
+			ToolStripItem abort = tools.Items.Add("Abort", null, delegate { editor.AbortScript(); });
+			abort.Enabled = false;
+			editor.ScriptStarted += delegate { OnThisThread(delegate { abort.Enabled = true; }); };
+			editor.ScriptFinished += delegate { OnThisThread(delegate { abort.Enabled = false; }); };
 
 			pathLabel.Dock = DockStyle.Top;
 			scriptBox.Dock = DockStyle.Fill;

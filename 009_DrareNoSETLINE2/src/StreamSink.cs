@@ -102,7 +102,8 @@ namespace DrareNo.SETLINE2
 				while(_runThread_);
 			}
 			catch {}	// ignore all exceptions
-			finally { this.Connection.GoOffline(current); OnSinkStopped(); }
+			// The flag is cleared however the thread ends, so a failed start can be started again.
+			finally { _runThread_ = false; this.Connection.GoOffline(current); OnSinkStopped(); }
 		}
 		private void OnSinkStarted()
 		{

@@ -609,6 +609,14 @@ namespace DrareNo.SETLINE2
 
 			//go offline
 			List<InteractiveObject> allDevices = DeviceRegistry.FindAllDevices();
+			GoOffline(allDevices);
+		}
+
+		/// <summary>
+		/// Takes the devices offline, as the program's close does: their connections and polling
+		/// threads end with them.
+		/// </summary>
+		internal static void GoOffline(List<InteractiveObject> allDevices) {
 			// Each device goes offline separately and its failures are ignored, so one failing
 			// device doesn't leave the others online.
 			foreach(InteractiveObject dev in allDevices) {
@@ -1281,6 +1289,7 @@ namespace DrareNo.SETLINE2
 			Setline2.MainWindow.RemoveFromActivities(objs, false);
 
 			//remove the device now, this'll close script dashboards
+			GoOffline(devList);
 			foreach(Object o in objs) {
 				if(o is InteractiveObject) {
 					DeviceRegistry.Unregister((InteractiveObject)o);

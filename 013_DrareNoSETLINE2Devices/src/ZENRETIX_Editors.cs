@@ -27,7 +27,6 @@ namespace DrareNo.SETLINE2.Devices
     /// </summary>
     public class ZENRETIX_PropertyEditorUI : UserControl, IActivityUI
     {
-        private static readonly Color InvalidColor = Color.LightPink;
         private readonly Activity activity;
         private readonly List<ZENRETIX_PropertyRow> rows = new List<ZENRETIX_PropertyRow>();
         private readonly Label header = new Label();
@@ -112,7 +111,7 @@ namespace DrareNo.SETLINE2.Devices
             bool all = true;
             foreach (ZENRETIX_PropertyRow row in rows)
             {
-                row.Control.BackColor = row.Valid ? Color.Empty : InvalidColor;
+                row.Mark();
                 all &= row.Valid;
             }
             if (all != valid)

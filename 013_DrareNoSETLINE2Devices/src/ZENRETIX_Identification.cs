@@ -24,7 +24,7 @@ namespace DrareNo.SETLINE2.Devices
         public ZENRETIX_Identification(ZENRETIX_ModbusBasedDevice parent)
             : base(parent, 1, "Identity", trad.identification(Trad.identity.DEVICE_IDENTITY))
         {
-            ProductModelProperty = Add("ProductModel", new InteractiveList(parent, trad.identification(Trad.identity.MODEL), false, AvailableModels, -1), trad.identification(Trad.identity.MODEL_DESC));
+            ProductModelProperty = Add("ProductModel", new ModelList(parent, trad.identification(Trad.identity.MODEL), AvailableModels), trad.identification(Trad.identity.MODEL_DESC));
             SerialNumberProperty = Add("SerialNumber", new InteractiveString(parent, trad.identification(Trad.identity.SERIALNUMBER), false, ""), trad.identification(Trad.identity.SERIALNUMBER_DESC));
             ProductFamilyProperty = Add("ProductFamily", Count(trad.identification(Trad.identity.PRODUCT_FAMILY), 0, ushort.MaxValue), null);
             FirmwareIndexProperty = Add("FirmwareIndex", Count(trad.identification(Trad.identity.FIRMWARE_INDEX), 0, 255), null);
@@ -38,6 +38,26 @@ namespace DrareNo.SETLINE2.Devices
             ProductModelProperty.PropertyWritten += ProductModelProperty_PropertyWritten;
             AnalogOutputsCountProperty.PropertyUpdated += AnalogOutputsCountProperty_PropertyUpdated;
             DiscreteOutputsCountProperty.PropertyUpdated += DiscreteOutputsCountProperty_PropertyUpdated;
+        }
+
+        /// <summary>
+        /// The model list: a model read from the instrument that it doesn't hold is another
+        /// instrument, refused.
+        /// </summary>
+        private class ModelList : InteractiveList
+        {
+            public ModelList(InteractiveObject io, string name, string[] models)
+                : base(io, name, false, models, -1)
+            {
+            }
+
+            public override void Update(string s)
+            {
+                int index;
+                if (s != null && !Items.Contains(s) && !int.TryParse(s, out index))
+                    throw new UnsupportedDeviceException();
+                base.Update(s);
+            }
         }
 
         private InteractiveDecimal Count(string name, decimal defaultValue, decimal maximum)

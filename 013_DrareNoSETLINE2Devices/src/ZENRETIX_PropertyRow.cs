@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
 
@@ -8,11 +9,12 @@ namespace DrareNo.SETLINE2.Devices
     /// <summary>
     /// The control editing one setting in the panels and editors: a list for a choice, a check box
     /// for a flag, a text box for a number (valid when it parses and lies within the property's
-    /// Minimum..Maximum), a text or a table ("x;y" per line). Load shows the property's value, Store
-    /// writes the edited one when it is valid and differs.
+    /// Minimum..Maximum), a text or a table ("x;y" per line), shown pink while not valid. Load shows
+    /// the property's value, Store writes the edited one when it is valid and differs.
     /// </summary>
     public class ZENRETIX_PropertyRow
     {
+        private static readonly Color InvalidColor = Color.LightPink;
         public readonly InteractiveProperty Property;
         public readonly Control Control;
         public event EventHandler Edited;
@@ -47,6 +49,7 @@ namespace DrareNo.SETLINE2.Devices
 
         private void OnEdited(object sender, EventArgs e)
         {
+            Mark();
             if (!loading && Edited != null)
                 Edited(this, EventArgs.Empty);
         }
@@ -91,6 +94,7 @@ namespace DrareNo.SETLINE2.Devices
             finally
             {
                 loading = false;
+                Mark();
             }
         }
 
@@ -139,6 +143,14 @@ namespace DrareNo.SETLINE2.Devices
                 pairs.Add(string.Format(CultureInfo.InvariantCulture, "{0};{1}", x, y));
             }
             return string.Join("|", pairs.ToArray());
+        }
+
+        /// <summary>
+        /// Shows the row pink while its value is not valid.
+        /// </summary>
+        public void Mark()
+        {
+            Control.BackColor = Valid ? Color.Empty : InvalidColor;
         }
 
         public bool Valid

@@ -17,6 +17,7 @@ namespace DrareNo.SETLINE2.Devices
         protected readonly ZENRETIX_ModbusBasedDevice device;
         private readonly Timer timer = new Timer();
         private DateTime startTime = DateTime.Now;
+        private bool started;
         private FlowLayoutPanel chartsPanel;
 
         public ZENRETIX_SupervisionPanel()
@@ -55,9 +56,18 @@ namespace DrareNo.SETLINE2.Devices
             }
             Controls.Add(chartsPanel);
             chartsPanel.BringToFront();
-            RegisterEvents();
-            OnLoad();
-            UpdateCurrentValues();
+            // The device's events are registered once the panel is made, on its thread: under Mono,
+            // while OnLoad runs the child controls have no window yet and InvokeRequired is false on
+            // every thread, so a poll arriving meanwhile would update the controls from the polling
+            // thread (and fail the poll, which takes the device offline).
+            BeginInvoke(new MethodInvoker(delegate
+            {
+                if (IsDisposed)
+                    return;
+                RegisterEvents();
+                OnLoad();
+                UpdateCurrentValues();
+            }));
         }
 
         /// <summary>
@@ -92,10 +102,14 @@ namespace DrareNo.SETLINE2.Devices
 
         /// <summary>
         /// Starts recording a point every period_s seconds, the charts showing the last window
-        /// seconds; the time goes on from the last start unless cleared.
+        /// seconds; the time starts with the first recording (the charts' window counts from zero)
+        /// and goes on from the last start unless cleared.
         /// </summary>
         public virtual void Start(decimal period_s, decimal window)
         {
+            if (!started)
+                startTime = DateTime.Now;
+            started = true;
             timer.Interval = Math.Max(1, (int)(period_s * 1000));
             timer.Start();
         }
@@ -115,6 +129,7 @@ namespace DrareNo.SETLINE2.Devices
         public virtual void Clear()
         {
             startTime = DateTime.Now;
+            started = IsRecording;
         }
 
         protected virtual void Break(DateTime startTime)
@@ -200,12 +215,12 @@ namespace DrareNo.SETLINE2.Devices
             supervChartView.ChartControl.SetXSlidingView(window);
         }
 
-        public void Clear()
+        public virtual void Clear()
         {
             chartData.RemoveAllPoints();
         }
 
-        public void BreakChart(decimal t)
+        public virtual void BreakChart(decimal t)
         {
             chartData.AddBlank(t, 0);
         }
@@ -229,7 +244,7 @@ namespace DrareNo.SETLINE2.Devices
             return chartData.GetPoint(index).X;
         }
 
-        public void UpdateReport(ReportGroup row, int index)
+        public virtual void UpdateReport(ReportGroup row, int index)
         {
             ChartPoint p = chartData.GetPoint(index);
             row.SetValue(ReportKey, p.IsYBlank ? "" : p.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -266,7 +281,8 @@ namespace DrareNo.SETLINE2.Devices
 
     /// <summary>
     /// The chart of an input value; given its min and max values, two sliders follow them with the
-    /// band between them (CreateMinMax).
+    /// band between them (CreateMinMax), and each point keeps them for the export's ReportKey_min
+    /// and ReportKey_max cells.
     /// </summary>
     public abstract class SupervInputPrototype : SupervChartPrototype
     {
@@ -278,6 +294,7 @@ namespace DrareNo.SETLINE2.Devices
         protected internal ChartViewIcon minIcon;
         protected internal ChartViewIcon maxIcon;
         protected internal ChartBand minMaxBand;
+        private readonly List<string[]> minMaxPoints = new List<string[]>();
 
         public SupervInputPrototype(ScalableValue value)
         {
@@ -309,10 +326,39 @@ namespace DrareNo.SETLINE2.Devices
         public override void UpdateChart(decimal t)
         {
             base.UpdateChart(t);
-            if (minimumSlider != null && minimum.Valid && maximum.Valid)
+            bool known = minimum != null && minimum.Valid && maximum.Valid;
+            minMaxPoints.Add(known ? new[] { Text(minimum.Value), Text(maximum.Value) } : null);
+            if (minimumSlider != null && known)
             {
                 minimumSlider.Position = minimum.Value;
                 maximumSlider.Position = maximum.Value;
+            }
+        }
+
+        private static string Text(decimal v)
+        {
+            return v.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        public override void BreakChart(decimal t)
+        {
+            base.BreakChart(t);
+            minMaxPoints.Add(null);
+        }
+
+        public override void Clear()
+        {
+            base.Clear();
+            minMaxPoints.Clear();
+        }
+
+        public override void UpdateReport(ReportGroup row, int index)
+        {
+            base.UpdateReport(row, index);
+            if (minMaxPoints[index] != null)
+            {
+                row.SetValue(ReportKey + "_min", minMaxPoints[index][0]);
+                row.SetValue(ReportKey + "_max", minMaxPoints[index][1]);
             }
         }
 

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Security;
+using System.Xml;
 
 namespace DrareNo.SETLINE2.Devices
 {
@@ -82,6 +85,32 @@ namespace DrareNo.SETLINE2.Devices
         public override ZENRETIX_SupervisionPanel NewSupervisionPanel()
         {
             return new SupervisionPanel_Xalis9000(this);
+        }
+
+        private string _jit_dongle_name_ = null;
+
+        /// <summary>
+        /// The connection is saved by its display name, as the ULCOS devices save their dongle, and
+        /// found again in FinalizeXML, once every device of the file is loaded.
+        /// </summary>
+        protected override void XMLTags(string dstFile, StreamWriter output)
+        {
+            base.XMLTags(dstFile, output);
+            if (Connection != null)
+                output.WriteLine("<dongle>{0}</dongle>", SecurityElement.Escape(Connection.DisplayName));
+        }
+
+        protected override void XMLTag(string srcFile, XmlReader input)
+        {
+            if (input.Name == "dongle")
+                _jit_dongle_name_ = input.ReadString();
+            else
+                base.XMLTag(srcFile, input);
+        }
+
+        public override void FinalizeXML()
+        {
+            Connection = (InteractiveStream)DeviceRegistry.FindDeviceByDisplayName(_jit_dongle_name_);
         }
     }
 }

@@ -58,17 +58,18 @@ namespace Stubs
 		/// </summary>
 		sealed class Model
 		{
-			public int Family, Io, Identity = 18, Product = 24, Input = 27, Live = 73, Alarms = 129, Outputs = 99, CommandByte = 164, Limit;
+			public int Family, Io, Identity = 18, Product = 24, Input = 27, Live = 73, Alarms = 129, Outputs = 99, CommandByte = 164, Limit, Decimals = 1;
 			public bool Deflated;
 			public float[] Range;                // measured range and display of the factory configuration
 
 			public static Model Ulcos900 (int family, int io) { return new Model { Family = family, Io = io, Range = new float[] { 4, 20, 0, 100 } }; }
-			public static Model Ulcos800 (int family, int io) { return new Model { Family = family, Io = io, Range = new float[] { 0, 10000, 0, 100 } }; }
+			// The ULCOS 800 shows 3 less its decimals byte: 2 gives one decimal (display up to 999.9).
+			public static Model Ulcos800 (int family, int io) { return new Model { Family = family, Io = io, Range = new float[] { 0, 10000, 0, 100 }, Decimals = 2 }; }
 			public static Model Ulcos600 (int family, int io)
 			{
 				bool voltage = (io & 0x20) != 0;
 				return new Model { Family = family, Io = io, Identity = 42, Product = 48, Input = 52, Live = 97, Alarms = 153, Outputs = 123, CommandByte = 212,
-					Deflated = true, Limit = voltage ? 12 : 2, Range = voltage ? new float[] { 0, 500, 0, 20000 } : new float[] { 0, 5, 0, 250 } };
+					Deflated = true, Limit = voltage ? 12 : 2, Range = voltage ? new float[] { 0, 500, 0, 500 } : new float[] { 0, 5, 0, 250 } };
 			}
 		}
 
@@ -323,7 +324,7 @@ namespace Stubs
 				else
 				{
 					Image[2 * m.Input + 2] = 1;     // 4-20 mA (900), 10 kHz (800)
-					Image[2 * m.Input + 9] = 1;     // one decimal
+					Image[2 * m.Input + 9] = (byte) m.Decimals;     // one decimal
 					float[] input = { m.Range[0], m.Range[1], m.Range[2], m.Range[3], 0, 0 };
 					for (int i = 0; i < input.Length; i++)
 						SetFloat (m.Input + 7 + 2 * i, input[i]);
