@@ -247,7 +247,15 @@ namespace DrareNo.SETLINE2.Devices
         public virtual void UpdateReport(ReportGroup row, int index)
         {
             ChartPoint p = chartData.GetPoint(index);
-            row.SetValue(ReportKey, p.IsYBlank ? "" : p.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            row.SetValue(ReportKey, p.IsYBlank ? "" : Text(p.Y));
+        }
+
+        /// <summary>
+        /// A value as the export writes it.
+        /// </summary>
+        protected static string Text(decimal v)
+        {
+            return v.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public void UpdateValue(TextBox box)
@@ -333,11 +341,6 @@ namespace DrareNo.SETLINE2.Devices
                 minimumSlider.Position = minimum.Value;
                 maximumSlider.Position = maximum.Value;
             }
-        }
-
-        private static string Text(decimal v)
-        {
-            return v.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public override void BreakChart(decimal t)
