@@ -89,10 +89,10 @@ namespace Tests
             Click("english_language_button");
         }
 
-        void StartInstrument()
+        void StartInstrument(string model = "CUB233.200")
         {
             instrument = new Stubs.Instrument();
-            instrument.Load("CUB233.200");
+            instrument.Load(model);
             instrument.Start(0);
         }
 
@@ -323,7 +323,8 @@ namespace Tests
             Named<Button>(Open<JalnerixModelChooser>(), "jalnerixCubix").PerformClick();
             Pump(() => welcome.Device != null);
             Pump(200);
-            Assert.IsType<JALNERIX_CUBIX>(welcome.Device);
+            ZENRETIX_AnalogOutput output = Assert.IsType<JALNERIX_CUBIX>(welcome.Device).AnalogOutputs[1];
+            Assert.Equal((4m, 20m, 0m, 22m), (output.OutputLowerCaliberProperty.Value, output.OutputHigherCaliberProperty.Value, output.LowerOutputLimitProperty.Value, output.HigherOutputLimitProperty.Value));
             foreach (ButtonBase b in welcome.Ribbon.GetControls().OfType<ButtonBase>().Where(b => b.Name.StartsWith("configure_")).ToArray())
             {
                 Click(b);
@@ -453,6 +454,24 @@ namespace Tests
             Assert.Equal(33f, instrument.GetFloat(129 + 5));
             Assert.True(welcome.Device.Online);
             Assert.True(DeviceRegistry.IsRegistered(welcome.Device));
+        }
+
+        [Fact]
+        public void UploadOfAnOfflineCubixStaysOnlineAndWritesItsOutputInMilliamps()
+        {
+            StartInstrument("CUBIX.V1");
+            StartInEnglish();
+            Click("start_offline_configuration_button");
+            Named<Button>(Open<JalnerixModelChooser>(), "jalnerixCubix").PerformClick();
+            Pump(() => welcome.Device != null);
+            TcpWizard();
+            Pump(1000);
+            var device = (JALNERIX_CUBIX)welcome.Device;
+            Assert.True(device.Online);
+            Assert.Empty(asked);
+            Assert.Equal((4f, 20f, 0f, 220f), (instrument.GetFloat(100), instrument.GetFloat(102), instrument.GetFloat(110), instrument.GetFloat(112)));
+            device.Alarms[1].AlarmThreshold1Property.Write(61);
+            Assert.Equal(61f, instrument.GetFloat(129 + 5));
         }
 
         [Fact]

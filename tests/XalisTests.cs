@@ -261,6 +261,29 @@ namespace Tests
         }
 
         [Fact]
+        public void TheConnectionPickedOnEitherTabOfTheConfigureDialogStands()
+        {
+            Start("9200P2");
+            DeviceRegistry.Register(tcp);
+            var device = new ZENRETIX_XALIS_9000();
+            foreach (string tab in new[] { ZENRETIX_ModbusPanel.TITLE, ZENRETIX_ConnectionSelectionPanel.TITLE })
+            {
+                device.Connection = null;
+                using (var dialog = new ConfigureDeviceDialog(device))
+                {
+                    dialog.Show();
+                    ComboBox list = Find<ComboBox>(Find<TabPage>(dialog, p => p.Text == tab), c => true);
+                    list.SelectedIndex = list.Items.Cast<string>().ToList().FindIndex(s => s.Contains(tcp.DeviceIdentifier));
+                    Find<Button>(dialog, b => b.Text == "OK").PerformClick();
+                }
+                Assert.Same(tcp, device.Connection);
+            }
+            device.Online = true;
+            Assert.True(tcp.Online);
+            device.Online = false;
+        }
+
+        [Fact]
         public void AnotherModelOrAWriteToTheIdentityIsRefused()
         {
             Start("3000P2");

@@ -30,15 +30,15 @@ namespace DrareNo.SETLINE2.Devices
             : base(parent, id, "Output", string.Format(trad.outputs(Trad.output.OUTPUT_ID), id), Trad.GetString("ZENRETIX_OUTPUT_ASSIGNED_TO"))
         {
             OutputCaliberProperty = Add("OutputCaliber", new InteractiveChoice(parent, trad.calibers(Trad.caliber.OUTPUT_CALIBER), DefaultOutputCaliber, () => AvailableCalibers), trad.calibers(Trad.caliber.OUTPUT_CALIBER_DESC));
-            OutputLowerCaliberProperty = Add("OutputLowerCaliber", Setting(trad.outputs(Trad.output.CALIBER_LOWER), DefaultLowerCaliber, OutputCaliberScales), trad.outputs(Trad.output.CALIBER_LOWER_DESC));
-            OutputHigherCaliberProperty = Add("OutputHigherCaliber", Setting(trad.outputs(Trad.output.CALIBER_HIGHER), DefaultHigherCaliber, OutputCaliberScales), trad.outputs(Trad.output.CALIBER_HIGHER_DESC));
+            OutputLowerCaliberProperty = Add("OutputLowerCaliber", Setting(trad.outputs(Trad.output.CALIBER_LOWER), DefaultLowerCaliber / DefaultScale, OutputCaliberScales), trad.outputs(Trad.output.CALIBER_LOWER_DESC));
+            OutputHigherCaliberProperty = Add("OutputHigherCaliber", Setting(trad.outputs(Trad.output.CALIBER_HIGHER), DefaultHigherCaliber / DefaultScale, OutputCaliberScales), trad.outputs(Trad.output.CALIBER_HIGHER_DESC));
             LowerInputProperty = Add("LowerInput", Setting(trad.outputs(Trad.output.BOUND_LOWER), 0, null), trad.outputs(Trad.output.BOUND_LOWER_DESC));
             HigherInputProperty = Add("HigherInput", Setting(trad.outputs(Trad.output.BOUND_HIGHER), 100, null), trad.outputs(Trad.output.BOUND_HIGHER_DESC));
             OutputLimitationProperty = Add("OutputLimitation", new InteractiveBoolean(parent, trad.outputs(Trad.output.LIMITATION), false, false), trad.outputs(Trad.output.LIMITATION_DESC));
-            LowerOutputLimitProperty = Add("LowerOutputLimit", Setting(trad.outputs(Trad.output.LIMITATION_LOWER), DefaultLowestCaliber, OutputLimitScales), trad.outputs(Trad.output.LIMITATION_LOWER_DESC));
-            HigherOutputLimitProperty = Add("HigherOutputLimit", Setting(trad.outputs(Trad.output.LIMITATION_HIGHER), DefaultHighestCaliber, OutputLimitScales), trad.outputs(Trad.output.LIMITATION_HIGHER_DESC));
+            LowerOutputLimitProperty = Add("LowerOutputLimit", Setting(trad.outputs(Trad.output.LIMITATION_LOWER), DefaultLowestCaliber / DefaultScale, OutputLimitScales), trad.outputs(Trad.output.LIMITATION_LOWER_DESC));
+            HigherOutputLimitProperty = Add("HigherOutputLimit", Setting(trad.outputs(Trad.output.LIMITATION_HIGHER), DefaultHighestCaliber / DefaultScale, OutputLimitScales), trad.outputs(Trad.output.LIMITATION_HIGHER_DESC));
             MemorizeLastValueProperty = Add("MemorizeLastValue", new InteractiveBoolean(parent, trad.outputs(Trad.output.RETAINVALUEONRUPTURE), false, false), trad.outputs(Trad.output.RETAINVALUEONRUPTURE_DESC));
-            FallbackValueProperty = Add("FallbackValue", Setting(trad.outputs(Trad.output.FALLBACKVALUE), DefaultLowestCaliber, FallbackValueScales), trad.outputs(Trad.output.FALLBACKVALUE_DESC));
+            FallbackValueProperty = Add("FallbackValue", Setting(trad.outputs(Trad.output.FALLBACKVALUE), DefaultLowestCaliber / DefaultScale, FallbackValueScales), trad.outputs(Trad.output.FALLBACKVALUE_DESC));
 
             OutputValueProperty = new ScalableValue(parent, trad.outputs(Trad.output.OUTPUT_VALUE), true, 0, decimal.MinValue, decimal.MaxValue);
             OutputValueMinimumProperty = new ScalableValue(parent, trad.outputs(Trad.output.OUTPUT_MIN_VALUE), true, 0, decimal.MinValue, decimal.MaxValue);
@@ -72,7 +72,8 @@ namespace DrareNo.SETLINE2.Devices
 
         /// <summary>
         /// The index of the default caliber in AvailableCalibers; the default output range and
-        /// limits are that caliber's bounds and absolute bounds.
+        /// limits are that caliber's bounds and absolute bounds, given below in the units of the
+        /// limits' register (the displayed value times DefaultScale, as a device holds them).
         /// </summary>
         protected virtual decimal DefaultOutputCaliber
         {
@@ -84,24 +85,32 @@ namespace DrareNo.SETLINE2.Devices
             get { return DefaultOutputCaliber < AvailableCalibers.Length ? AvailableCalibers[(int)DefaultOutputCaliber] : new ZENRETIX_Caliber("", 0, 0); }
         }
 
+        /// <summary>
+        /// The limits' scale at the default caliber.
+        /// </summary>
+        private decimal DefaultScale
+        {
+            get { return OutputLimitScales != null && DefaultOutputCaliber < OutputLimitScales.Length ? OutputLimitScales[(int)DefaultOutputCaliber] : 1; }
+        }
+
         protected virtual decimal DefaultLowerCaliber
         {
-            get { return DefaultCaliber.Minimum; }
+            get { return DefaultCaliber.Minimum * DefaultScale; }
         }
 
         protected virtual decimal DefaultHigherCaliber
         {
-            get { return DefaultCaliber.Maximum; }
+            get { return DefaultCaliber.Maximum * DefaultScale; }
         }
 
         protected virtual decimal DefaultLowestCaliber
         {
-            get { return DefaultCaliber.AbsoluteMinimum; }
+            get { return DefaultCaliber.AbsoluteMinimum * DefaultScale; }
         }
 
         protected virtual decimal DefaultHighestCaliber
         {
-            get { return DefaultCaliber.AbsoluteMaximum; }
+            get { return DefaultCaliber.AbsoluteMaximum * DefaultScale; }
         }
 
         /// <summary>

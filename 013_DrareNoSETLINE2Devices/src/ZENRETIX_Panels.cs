@@ -60,6 +60,7 @@ namespace DrareNo.SETLINE2.Devices
         private readonly Type[] connectionTypes;
         private readonly ComboBox connectionBox;
         private readonly List<InteractiveStream> streams = new List<InteractiveStream>();
+        private InteractiveStream shown;
 
         public ZENRETIX_ConnectionSelectionPanel(params Type[] connectionTypes)
             : this(TITLE, connectionTypes)
@@ -120,6 +121,7 @@ namespace DrareNo.SETLINE2.Devices
             foreach (InteractiveStream s in streams)
                 connectionBox.Items.Add(string.Format("{0} ({1})", s.DisplayName, s.DeviceIdentifier));
             connectionBox.SelectedIndex = streams.IndexOf(device.Connection);
+            shown = device.Connection;
         }
 
         public override void Validate(PropertyStub ps)
@@ -127,6 +129,10 @@ namespace DrareNo.SETLINE2.Devices
             base.Validate(ps);
             int i = connectionBox.SelectedIndex;
             InteractiveStream chosen = i >= 0 ? streams[i] : null;
+            // Only a choice changed here is written: a dialog may hold two of these panels (the
+            // Modbus one derives from this), and the untouched one keeps the other's choice.
+            if (chosen == shown)
+                return;
             if (chosen != null)
                 DeviceRegistry.Register(chosen);
             ((ZENRETIX_ModbusBasedDevice)ps).Connection = chosen;

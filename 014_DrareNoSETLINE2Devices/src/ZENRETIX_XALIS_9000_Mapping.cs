@@ -264,8 +264,13 @@ namespace DrareNo.SETLINE2.Devices
             return step < ConfigurationBlocks.Count ? step + 1 : 0;
         }
 
+        /// <summary>
+        /// The identity is read first, as the ULCOS mappings do: the serial number and the counts
+        /// are then the instrument's, not the configured device's.
+        /// </summary>
         public override void WriteEntireConfiguration()
         {
+            ProcessIdentityRegion(ReadRegisters(IDENTITY, 5));
             foreach (Block block in ConfigurationBlocks)
                 Write(block);
         }
