@@ -175,14 +175,22 @@ namespace Tests
         /// </summary>
         JALNERIX_CUB233_200 Offline()
         {
+            return (JALNERIX_CUB233_200)Offline("jalnerixCub233200");
+        }
+
+        /// <summary>
+        /// Offline through the model chooser's button of that name.
+        /// </summary>
+        ZENRETIX_ModbusBasedDevice Offline(string model)
+        {
             StartInEnglish();
             Click("start_offline_configuration_button");
             JalnerixModelChooser chooser = Open<JalnerixModelChooser>();
             Assert.Equal(new[] { "JalnerixTOP281P", "jalnerixCubix", "jalnerixCub233200" }, chooser.Controls.OfType<Button>().Select(b => b.Name));
-            Named<Button>(chooser, "jalnerixCub233200").PerformClick();
+            Named<Button>(chooser, model).PerformClick();
             Pump(() => welcome.Device != null);
             Pump(200);
-            return (JALNERIX_CUB233_200)welcome.Device;
+            return welcome.Device;
         }
 
         /// <summary>
@@ -318,12 +326,7 @@ namespace Tests
         [Fact]
         public void OfflineCubixEditorsSwitchWithoutAskingWhenNothingWasTyped()
         {
-            StartInEnglish();
-            Click("start_offline_configuration_button");
-            Named<Button>(Open<JalnerixModelChooser>(), "jalnerixCubix").PerformClick();
-            Pump(() => welcome.Device != null);
-            Pump(200);
-            ZENRETIX_AnalogOutput output = Assert.IsType<JALNERIX_CUBIX>(welcome.Device).AnalogOutputs[1];
+            ZENRETIX_AnalogOutput output = Assert.IsType<JALNERIX_CUBIX>(Offline("jalnerixCubix")).AnalogOutputs[1];
             Assert.Equal((4m, 20m, 0m, 22m), (output.OutputLowerCaliberProperty.Value, output.OutputHigherCaliberProperty.Value, output.LowerOutputLimitProperty.Value, output.HigherOutputLimitProperty.Value));
             foreach (ButtonBase b in welcome.Ribbon.GetControls().OfType<ButtonBase>().Where(b => b.Name.StartsWith("configure_")).ToArray())
             {
@@ -460,10 +463,7 @@ namespace Tests
         public void UploadOfAnOfflineCubixStaysOnlineAndWritesItsOutputInMilliamps()
         {
             StartInstrument("CUBIX.V1");
-            StartInEnglish();
-            Click("start_offline_configuration_button");
-            Named<Button>(Open<JalnerixModelChooser>(), "jalnerixCubix").PerformClick();
-            Pump(() => welcome.Device != null);
+            Offline("jalnerixCubix");
             TcpWizard();
             Pump(1000);
             var device = (JALNERIX_CUBIX)welcome.Device;
