@@ -398,6 +398,8 @@ namespace Tests
             Pump(300);
             Assert.Equal(42m, ((JALNERIX_CUB233_200)welcome.Device).Alarms[2].AlarmThreshold1Property.Value);
             Assert.Equal(file, window.FileStatus);
+            // The file loads on this thread, which paints the supervision's charts.
+            Assert.False(DevicesTests.Find<DrareNo.SETLINE2.Chart.ChartControl>(((Activity)Button("open_supervision_button").Tag).ActivityUI, c => true).InvokeRequired);
             Directory.Delete(dir, true);
         }
 

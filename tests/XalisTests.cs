@@ -117,6 +117,23 @@ namespace Tests
             device.Online = false;
         }
 
+        [Fact]
+        public void AValueReadWhileItsEditorIsOpenShowsThereAndAWriteOfAnotherFieldLeavesIt()
+        {
+            ZENRETIX_XALIS_9000 device = Online("9200P2");
+            ZENRETIX_AlarmRelay third = device.Alarms[3];
+            var alarm = (ZENRETIX_AlarmRelayEditorUI)device.GetActivity(string.Format(ZENRETIX_AlarmRelayEditor.BASE_TITLE, 3)).ActivityUI;
+            int threshold = Mapping.ALARMS + 11 * 2 + 5;
+            instrument.SetFloat(threshold, 30);
+            device.Online = false;
+            device.Online = true;
+            Assert.Equal(30m, decimal.Parse(Find<TextBox>(alarm, t => t.Name == third.AlarmThreshold1Property.DisplayName).Text));
+            Edit(alarm, third.OnDelayProperty, "4");
+            alarm.ApplyToAll();
+            Assert.Equal((30f, 4m), (Register(threshold), third.OnDelayProperty.Value));
+            device.Online = false;
+        }
+
         [Theory, InlineData("CUBIX.V1"), InlineData("9200P2"), InlineData("3000P2")]
         public void PollingReadsTheLiveValuesOfEveryChannel(string model)
         {
@@ -266,18 +283,35 @@ namespace Tests
             Start("9200P2");
             DeviceRegistry.Register(tcp);
             var device = new ZENRETIX_XALIS_9000();
+            Action<Form, string, TcpClient> pick = (dialog, tab, client) =>
+            {
+                ComboBox list = Find<ComboBox>(Find<TabPage>(dialog, p => p.Text == tab), c => true);
+                list.SelectedIndex = list.Items.Cast<string>().ToList().FindIndex(s => s.Contains(client.DeviceIdentifier));
+            };
             foreach (string tab in new[] { ZENRETIX_ModbusPanel.TITLE, ZENRETIX_ConnectionSelectionPanel.TITLE })
             {
                 device.Connection = null;
                 using (var dialog = new ConfigureDeviceDialog(device))
                 {
                     dialog.Show();
-                    ComboBox list = Find<ComboBox>(Find<TabPage>(dialog, p => p.Text == tab), c => true);
-                    list.SelectedIndex = list.Items.Cast<string>().ToList().FindIndex(s => s.Contains(tcp.DeviceIdentifier));
+                    pick(dialog, tab, tcp);
                     Find<Button>(dialog, b => b.Text == "OK").PerformClick();
                 }
                 Assert.Same(tcp, device.Connection);
             }
+            // Another one applied, then set back before OK.
+            var other = new TcpClient { DeviceIdentifier = "localhost:1" };
+            DeviceRegistry.Register(other);
+            using (var dialog = new ConfigureDeviceDialog(device))
+            {
+                dialog.Show();
+                pick(dialog, ZENRETIX_ModbusPanel.TITLE, other);
+                Find<Button>(dialog, b => b.Text == "Apply").PerformClick();
+                Assert.Same(other, device.Connection);
+                pick(dialog, ZENRETIX_ModbusPanel.TITLE, tcp);
+                Find<Button>(dialog, b => b.Text == "OK").PerformClick();
+            }
+            Assert.Same(tcp, device.Connection);
             device.Online = true;
             Assert.True(tcp.Online);
             device.Online = false;

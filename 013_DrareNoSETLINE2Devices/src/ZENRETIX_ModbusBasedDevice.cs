@@ -340,16 +340,17 @@ namespace DrareNo.SETLINE2.Devices
         }
 
         /// <summary>
-        /// Reads the live values and, when asked, the configuration; the polling thread then waits.
+        /// The polling thread waits first, so PollPerformed follows the reads; then the live values
+        /// and, when asked, the configuration are read.
         /// </summary>
         protected override void DoPoll(bool tasking)
         {
+            if (tasking)
+                base.DoPoll(tasking);
             if (VariablesPolling)
                 mapping.ReadAllVariables();
             if (ConfigurationPolling)
                 ReadConfiguration();
-            if (tasking)
-                base.DoPoll(tasking);
         }
 
         public override ToolStripItem[] MenuItems

@@ -135,7 +135,7 @@ namespace DrareNo.SETLINE2.Devices
                 return;
             if (chosen != null)
                 DeviceRegistry.Register(chosen);
-            ((ZENRETIX_ModbusBasedDevice)ps).Connection = chosen;
+            ((ZENRETIX_ModbusBasedDevice)ps).Connection = shown = chosen;
         }
 
     }

@@ -10,7 +10,8 @@ namespace DrareNo.SETLINE2.Devices
     /// The control editing one setting in the panels and editors: a list for a choice, a check box
     /// for a flag, a text box for a number (valid when it parses and lies within the property's
     /// Minimum..Maximum), a text or a table ("x;y" per line), shown pink while not valid. Load shows
-    /// the property's value, Store writes the edited one when it is valid and differs.
+    /// the property's value, Store writes the edited one when it is valid and differs from the one
+    /// shown.
     /// </summary>
     public class ZENRETIX_PropertyRow
     {
@@ -46,6 +47,7 @@ namespace DrareNo.SETLINE2.Devices
         }
 
         private bool loading;
+        private string loaded;
 
         private void OnEdited(object sender, EventArgs e)
         {
@@ -94,6 +96,7 @@ namespace DrareNo.SETLINE2.Devices
             finally
             {
                 loading = false;
+                loaded = Edit;
                 Mark();
             }
         }
@@ -160,16 +163,19 @@ namespace DrareNo.SETLINE2.Devices
 
         public bool Changed
         {
-            get { return Control.Enabled && Edit != null && Edit != ZENRETIX_FunctionBlock.ToText(Property); }
+            get { return Control.Enabled && Edit != null && Edit != loaded; }
         }
 
         /// <summary>
-        /// Writes the edited value when it is valid and differs.
+        /// Writes the edited value when it is valid and differs from the one last shown.
         /// </summary>
         public void Store()
         {
             if (Changed)
+            {
                 ZENRETIX_FunctionBlock.FromText(Property, Edit, true);
+                loaded = Edit;
+            }
         }
     }
 }

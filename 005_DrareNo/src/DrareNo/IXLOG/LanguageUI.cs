@@ -8,7 +8,7 @@ namespace DrareNo.IXLOG
 	/// <summary>
 	/// The language page: the program's background picture in an ad rotator (no ad pictures are
 	/// shipped, so it shows the background alone). When the program was given a file or a device
-	/// to open, it takes the current culture itself once shown, as a flag click would.
+	/// to open, it takes the current culture itself once the window exists, as a flag click would.
 	/// </summary>
 	public class LanguageUI : UserControl
 	{
@@ -33,7 +33,9 @@ namespace DrareNo.IXLOG
 			base.OnLoad(e);
 			if (!disableAutoChoice)
 			{
-				language.languageButton_Click(this, EventArgs.Empty);
+				// Once the window exists: the choice loads the file, whose pages must be made on
+				// this thread.
+				BeginInvoke(new EventHandler(language.languageButton_Click), this, EventArgs.Empty);
 			}
 		}
 
