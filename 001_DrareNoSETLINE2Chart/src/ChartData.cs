@@ -268,7 +268,7 @@ namespace DrareNo.SETLINE2.Chart {
         /// </summary>
         internal void OnChartPointUpdated(int index) {
             ChartPoint p = originalPoints[index];
-            RemovePoint_private(p);
+            originalPoints.RemoveAt(index);
             AddPointSilently(p); // this also refreshes the sort if needed
             OnChartDataChanged();
         }
