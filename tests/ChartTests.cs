@@ -123,6 +123,16 @@ namespace Tests
                     var e = Assert.Throws<FormatException>(() => target.ImportFrom(new MemoryStream(Encoding.UTF8.GetBytes("1; 2;\n1; 3;\n"))));
                     Assert.Equal(Trad.GetString("MATH_X_ALREADY_DEFINED"), e.Message);
                     Assert.Equal(new[] { new ChartPoint(1, 2) }, target.Chart.Points);
+
+                    // Unsorted rows keep their own Y; an emptied cell reads as 0.
+                    target.ImportFrom(new MemoryStream(Encoding.UTF8.GetBytes("3; 30;\n1; 10;\n2; 20;\n")));
+                    Assert.Equal(new[] { new ChartPoint(1, 10), new ChartPoint(2, 20), new ChartPoint(3, 30) }, target.Chart.Points);
+                    target.DataGridView[1, 1].Value = null;
+                    Assert.Equal(new[] { new ChartPoint(1, 10), new ChartPoint(2, 0), new ChartPoint(3, 30) }, target.Chart.Points);
+                    // A point edited onto another one's coordinates moves itself, not the other.
+                    target.DataGridView[1, 2].Value = 10m;
+                    target.DataGridView[0, 2].Value = 1m;
+                    Assert.Equal(new decimal[] { 1, 1, 2 }, target.Chart.Points.Select(p => p.X));
                 }
             }
             finally

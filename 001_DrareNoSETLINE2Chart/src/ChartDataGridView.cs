@@ -297,12 +297,12 @@ namespace DrareNo.SETLINE2.Chart {
 			else {
 				if (e.ColumnIndex == 0) {
 					string content = (string)dataGridView1[e.ColumnIndex,e.RowIndex].FormattedValue;
-					decimal value = Parse( content );
+					decimal value = string.IsNullOrEmpty(content) ? 0 : Parse( content );
 					chartData.Points[e.RowIndex].X = value;
 				}
 				else if (e.ColumnIndex == 1) {
 					string content = (string)dataGridView1[e.ColumnIndex,e.RowIndex].FormattedValue;
-					decimal value = Parse(content);
+					decimal value = string.IsNullOrEmpty(content) ? 0 : Parse(content);
 					chartData.Points[e.RowIndex].Y = value;
 				}
 				// Point updated
@@ -597,15 +597,24 @@ namespace DrareNo.SETLINE2.Chart {
 								// Last row is the new row...
 								dataGridView1.Rows.Add();
 							}
-							// Each assignment raises CellValueChanged, which adds the point to
-							// ChartData before the duplicate check below runs. Only the X column
-							// is validated.
-							dataGridView1[0, currentRow].Value = x;
-							dataGridView1[1, currentRow].Value = y;
+							// The X assignment raises CellValueChanged, which adds the point, with
+							// its Y from the file, to ChartData before the duplicate check below
+							// runs. Only the X column is validated.
+							decimal defaultY = newPointDefaultY;
+							newPointDefaultY = y;
+							try {
+								dataGridView1[0, currentRow].Value = x;
+							} finally {
+								newPointDefaultY = defaultY;
+							}
+							// The point is inserted after every point whose sort key is not greater,
+							// which need not be currentRow when the file is not sorted.
+							bool byY = chartData.SortColumn == ChartData.SortingColumn.Y;
+							int pointRow = chartData.Points.Count(p => (byY ? p.Y : p.X) <= (byY ? y : x)) - 1;
 							string errorMessage;
-							if (!ValidateCellFormatting(0, currentRow, fields[0], out errorMessage)) {
+							if (!ValidateCellFormatting(0, pointRow, fields[0], out errorMessage)) {
 								// We have to remove row
-								dataGridView1.Rows.RemoveAt(currentRow);
+								dataGridView1.Rows.RemoveAt(pointRow);
 								// Error wile updating
 								throw new FormatException(errorMessage);
 							}
