@@ -145,12 +145,12 @@ namespace Tests
         public void SerialPortSettingsRoundTripAndAMissingPortFailsWithAStateMessage()
         {
             string file = Path.GetTempFileName();
-            var a = new SerialPort { DeviceIdentifier = "/dev/ttyNOPE", BaudRate = 19200, Parity = Parity.Even, StopBits = StopBits.Two, RTS = true, ReadTimeout = 300, PollingEnabled = true };
+            var a = new SerialPort { DeviceIdentifier = "/dev/ttyNOPE", BaudRate = 19200, Parity = Parity.Even, StopBits = StopBits.Two, DataBits = 7, RTS = true, ReadTimeout = 300, PollingEnabled = true };
             a.Export(file);
             var b = new SerialPort();
             b.Import(file);
-            Assert.Equal(("/dev/ttyNOPE", 19200, Parity.Even, StopBits.Two, true, false, 300, true),
-                (b.DeviceIdentifier, b.BaudRate, b.Parity, b.StopBits, b.RTS, b.DTR, b.ReadTimeout, b.PollingEnabled));
+            Assert.Equal(("/dev/ttyNOPE", 19200, Parity.Even, StopBits.Two, 7, true, false, 300, true),
+                (b.DeviceIdentifier, b.BaudRate, b.Parity, b.StopBits, b.DataBits, b.RTS, b.DTR, b.ReadTimeout, b.PollingEnabled));
             Assert.ThrowsAny<Exception>(() => b.Online = true);
             Assert.False(b.Online);
             Assert.Equal(IOStateLevels.ERROR, b.State);

@@ -121,6 +121,8 @@ namespace DrareNo.SETLINE2.Devices
 			output.WriteLine(tmp);
 			tmp = String.Format("<stops>{0}</stops>", StopBits);
 			output.WriteLine(tmp);
+			tmp = String.Format("<databits>{0}</databits>", DataBits);
+			output.WriteLine(tmp);
 			tmp = String.Format("<read size=\"{0}\" timeout=\"{1}\" />", ReadBufferSize, ReadTimeout);
 			output.WriteLine(tmp);
 			tmp = String.Format("<write size=\"{0}\" timeout=\"{1}\" />", WriteBufferSize, WriteTimeout);
@@ -149,6 +151,9 @@ namespace DrareNo.SETLINE2.Devices
 				break;
 			case "stops":
 				StopBits = (System.IO.Ports.StopBits)Enum.Parse(typeof(System.IO.Ports.StopBits), input.ReadString());
+				break;
+			case "databits":
+				DataBits = Int32.Parse(input.ReadString());
 				break;
 			case "read":
 				ReadBufferSize = Int32.Parse(input.GetAttribute("size"));
@@ -207,8 +212,11 @@ namespace DrareNo.SETLINE2.Devices
 			if (nb > 0)
 			{
 				byte[] buff = new byte[nb];
-				serialPort.Read(buff, 0, nb);
-				receiveBuffer.Push(buff);
+				int read = serialPort.Read(buff, 0, nb);
+				if (read < nb)
+					Array.Resize(ref buff, read);
+				if (read > 0)
+					receiveBuffer.Push(buff);
 			}
 		}
 		
