@@ -126,6 +126,8 @@ namespace Tests
                 {
                     s.Send(new byte[] { 255, 252, 1, 255, 251, 3 }); // IAC WONT ECHO, IAC WILL SUPPRESS-GO-AHEAD
                     s.Send(Encoding.ASCII.GetBytes("login ok\r\nnoise\r\nREADY 42\r\n"));
+                    s.Send(new byte[] { 255, 253, 24 }); // IAC DO TERMINAL-TYPE: not supported, ignored
+                    s.Send(Encoding.ASCII.GetBytes("a\rb\r\n")); // a lone CR ends a line too
                     s.Receive(new byte[1]);
                 }
             });
@@ -136,6 +138,7 @@ namespace Tests
             Assert.Equal("42", telnet.WaitForAnyLineAmong(@"^BUSY$", @"^READY (\d+)$").Groups[1].Value);
             Assert.False(telnet.EchoEnabledProperty.Value);
             Assert.True(telnet.GoAheadEnabledProperty.Value);
+            Assert.Equal(new[] { "a", "b" }, new[] { telnet.ReadLine(), telnet.ReadLine() });
             telnet.Online = false;
             Assert.True(peer.Join(5000));
             listener.Stop();

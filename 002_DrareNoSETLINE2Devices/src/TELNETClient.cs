@@ -149,7 +149,12 @@ namespace DrareNo.SETLINE2.Devices
             }
             if( r == 1 )
             { if( buf[0] == (byte)TelnetCommands.IAC )
-              { ReceiveCommand();
+              { try
+                { ReceiveCommand();
+                }
+                catch( UnsupportedFeatureException )
+                { // Unhandled commands and options are ignored and receiving goes on.
+                }
               }
               else
               { if( buf[0] == 0 )
@@ -170,7 +175,8 @@ namespace DrareNo.SETLINE2.Devices
     ReceiveCommand()
     {
       byte[] buf= new byte[ 1 ];
-      // Each command is read as IAC, verb and option; only WILL, DO, WONT and DONT are handled.
+      // Each command is read as IAC, verb and option; only WILL, DO, WONT and DONT are handled,
+      // and IAC IAC is the data byte 255.
       int r= socket.Receive( buf, 1, SocketFlags.None );
       if( r == 1 )
       { switch( (TelnetCommands)buf[0] )
@@ -182,8 +188,11 @@ namespace DrareNo.SETLINE2.Devices
           case TelnetCommands.DONT:
             DisableOption();
             break;
+          case TelnetCommands.IAC:
+            receiveBuffer.Push(buf);
+            break;
           default:
-            // Thrown on the receive thread and swallowed there, which stops all receiving.
+            // Thrown on the receive thread and ignored there, so receiving goes on.
             throw new UnsupportedFeatureException( String.Format("TELNET command {0}", (int)buf[0] ) );
         }
       }
@@ -246,11 +255,11 @@ namespace DrareNo.SETLINE2.Devices
         int nextByte= -1;
         for( int k=0; k<b.Length; k++ )
         { if(b[k]==13 && !CRisInLine) { crPosition= k; CRisInLine= true; continue; }
-          // When a CR was already seen, crPosition is zero, so none of this chunk is added to the
-          // line before the end of the line.
-          if(b[k]==10) { if(CRisInLine) crPosition=0; else crPosition= k; nextByte= k+1; break; }
+          // When a CR was already seen in this chunk, crPosition keeps its position, so the text
+          // before it is added to the line.
+          if(b[k]==10) { if(crPosition < 0) crPosition= k; nextByte= k+1; break; }
           // A lone CR followed by another byte ends the line; that byte starts the next line.
-          if(CRisInLine) { nextByte= k; break; }
+          if(CRisInLine) { if(crPosition < 0) crPosition= k; nextByte= k; break; }
         }
         if(crPosition >= 0)
         { L= Encoding.ASCII.GetString( b, 0, crPosition );
