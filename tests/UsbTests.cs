@@ -109,6 +109,15 @@ namespace Tests
                     Pump(() => find("countLabel").Text == "1");
                     Assert.Equal(("MP2", "OK"), (find("serialLabel").Text, find("actionLabel").Text));
 
+                    // Stop then Start at once, while the stopped worker is still busy: it starts
+                    // again once that worker has finished.
+                    click.Invoke(find("startCheckBox"), new object[] { EventArgs.Empty });
+                    click.Invoke(find("startCheckBox"), new object[] { EventArgs.Empty });
+                    Assert.True(((CheckBox)find("startCheckBox")).Checked);
+                    Pump(() => find("countBeforeStartLabel").Text == "2");
+                    Environment.SetEnvironmentVariable(Chips, "MP1:FT232R USB UART;MP2:FT232R USB UART;MP3:FT232R USB UART");
+                    Pump(() => find("serialLabel").Text == "MP3" && find("actionLabel").Text == "OK");
+
                     click.Invoke(find("startCheckBox"), new object[] { EventArgs.Empty });
                     Pump(() => !worker.IsBusy);
                     Assert.True(find("profileGroupBox").Enabled);

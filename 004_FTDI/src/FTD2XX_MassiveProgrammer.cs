@@ -15,6 +15,7 @@ namespace FTDI
         {
             Owner = owner;
             InitializeComponent();
+            backgroundWorker1.RunWorkerCompleted += backgroundWorker1_RunWorkerCompleted;
         }
 
         private void startCheckBox_Click(object sender, EventArgs e)
@@ -23,12 +24,12 @@ namespace FTDI
             // hand below.
             if (!((CheckBox)sender).Checked)
             {
-                // Serials already connected when Start is pressed are never programmed; only
-                // adapters plugged in afterwards are.
-                devicestoIgnore = FTDI_FTD2XX.ListDevices(null);
-                programmedDeviceCount = 0;
-                countBeforeStartLabel.Text = String.Format("{0}", devicestoIgnore.Count);
-                backgroundWorker1.RunWorkerAsync();
+                // A stopped worker may still be finishing its unit; it then starts again from
+                // RunWorkerCompleted.
+                if (!backgroundWorker1.IsBusy)
+                {
+                    StartWorker();
+                }
                 startCheckBox.Checked = true;
             }
             else
@@ -39,6 +40,25 @@ namespace FTDI
             	startCheckBox.Checked = false;
             }
             return;
+        }
+
+        private void StartWorker()
+        {
+            // Serials already connected when the worker starts are never programmed; only
+            // adapters plugged in afterwards are.
+            devicestoIgnore = FTDI_FTD2XX.ListDevices(null);
+            programmedDeviceCount = 0;
+            countBeforeStartLabel.Text = String.Format("{0}", devicestoIgnore.Count);
+            backgroundWorker1.RunWorkerAsync();
+        }
+
+        private void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            // Start was pressed again while the stopped worker was finishing.
+            if (startCheckBox.Checked && !IsDisposed)
+            {
+                StartWorker();
+            }
         }
 
         private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
