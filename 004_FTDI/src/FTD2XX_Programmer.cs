@@ -100,13 +100,18 @@ namespace FTDI
             }
 
             // The device is reopened by its USB location rather than its serial, because the
-            // serial may have just changed. There is no upper bound, so this waits for as long as
-            // the device stays absent.
+            // serial may have just changed. Like Read, this polls once a second for up to 60 tries
+            // and returns false if the device does not come back.
+            int reopenCount = 0;
             do
             {
                 System.Threading.Thread.Sleep(1000);
                 ftStatus = myFtdiDevice.OpenByLocation(ftdiDeviceList[selectedIndex].LocId);
-            } while (ftStatus != FTD2XX_NET.FTDI.FT_STATUS.FT_OK);
+            } while (ftStatus != FTD2XX_NET.FTDI.FT_STATUS.FT_OK && ++reopenCount < 60);
+            if (ftStatus != FTD2XX_NET.FTDI.FT_STATUS.FT_OK)
+            {
+                return false;
+            }
 
 
 
