@@ -391,6 +391,12 @@ namespace Tests
             Pump(300);
             Assert.NotSame(device, welcome.Device);
             Assert.Equal(42m, ((JALNERIX_CUB233_200)welcome.Device).Alarms[2].AlarmThreshold1Property.Value);
+            // a file of a device type the program lacks is refused with a message
+            string other = Path.Combine(dir, "other.blo");
+            File.WriteAllText(other, "<device type=\"Other|Device\" />", System.Text.Encoding.Unicode);
+            Answer(DialogResult.OK);
+            welcome.loadRB_Click(other, EventArgs.Empty);
+            Assert.Equal("Load error", asked.Last());
             window.Dispose();
 
             Start(file);

@@ -2481,14 +2481,21 @@ namespace DrareNo.IXLOG
                 {
                     if (!myDevice.Online)
                     {
-                        // welcomeRB exists only when not a slave. A slave calling this with an
-                        // offline device hits a null reference.
-                        welcomeRB.PerformClick();
+                        // welcomeRB exists only when not a slave. A slave keeps its offline
+                        // device and the file is imported into it.
+                        if (welcomeRB != null)
+                        {
+                            welcomeRB.PerformClick();
+                        }
                     }
                 }
                 if (myDevice == null && r == DialogResult.OK)
                 {
                     myDevice = CreateFromFile(srcFile);
+                    if (myDevice == null)
+                    {
+                        throw new UnsupportedDeviceException();
+                    }
                     RegisterDeviceEvents();
                 }
                 // After CreateFromFile, myDevice is offline. So the online branch only applies
