@@ -139,8 +139,8 @@ namespace Tests
         public void ReportDefaultsSurviveToXmlThenFromXml()
         {
             string file = Path.GetTempFileName();
-            var a = new PdfReport { DefaultTitle = "T", DefaultSubTitle = "S", DefaultOperatorName = "Bob", DefaultIntroduction = "I", DefaultConclusion = "C",
-                DefaultOutputName = "Out", DefaultPrimaryDirectory = "/data/reports", DefaultSecondaryDirectory = "/data/history",
+            var a = new PdfReport { DefaultTitle = "T <R&D>", DefaultSubTitle = "S", DefaultOperatorName = "Bob", DefaultIntroduction = "I", DefaultConclusion = "C",
+                DefaultOutputName = "Out", DefaultPrimaryDirectory = "/data/R&D \"reports\"", DefaultSecondaryDirectory = "/data/history",
                 FailedSubdirectory = "KO", FailedCopyBehavior = AbstractFileReport.CopyBehavior.SUBDIR_COPY };
             a.Export(file);
             Assert.Contains("<device type=\"Generic|PDF Report\"", File.ReadAllText(file, Encoding.Unicode));
@@ -148,8 +148,8 @@ namespace Tests
             b.Import(file);
             File.Delete(file);
             b.ClearState();
-            Assert.Equal(("T", "S", "Bob", "I", "C"), (b.ReportTitle, b.ReportSubTitle, b.OperatorName, b.ReportIntroduction, b.ReportConclusion));
-            Assert.Equal(("Out", "/data/reports", "/data/history", "KO", AbstractFileReport.CopyBehavior.SUBDIR_COPY),
+            Assert.Equal(("T <R&D>", "S", "Bob", "I", "C"), (b.ReportTitle, b.ReportSubTitle, b.OperatorName, b.ReportIntroduction, b.ReportConclusion));
+            Assert.Equal(("Out", "/data/R&D \"reports\"", "/data/history", "KO", AbstractFileReport.CopyBehavior.SUBDIR_COPY),
                 (b.OutputName, b.PrimaryDirectory, b.SecondaryDirectory, b.FailedSubdirectory, b.FailedCopyBehavior));
         }
 

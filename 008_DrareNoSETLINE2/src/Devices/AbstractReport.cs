@@ -6,6 +6,7 @@ namespace DrareNo.SETLINE2.Devices
 	using DrareNo.SETLINE2;
 	using System.Windows.Forms;
 	using System.Xml;
+	using System.Security;
 	using Ionic.Zip;
 
 	/// <summary>Abstract class for most SETLINE2 report classes.</summary>
@@ -130,21 +131,21 @@ namespace DrareNo.SETLINE2.Devices
 		protected override void XMLTags(string dstFile, StreamWriter output)
 		{
 			base.XMLTags(dstFile, output);
-			// Values are written without XML escaping, so a default containing markup characters
-			// is written as is into the file.
-			string tag = string.Format("<title>{0}</title>", DefaultTitle);
+			// Values are XML escaped, so a default containing markup characters is written as
+			// text into the file.
+			string tag = string.Format("<title>{0}</title>", SecurityElement.Escape(DefaultTitle));
 			output.WriteLine(tag);
 
-			tag = string.Format("<subtitle>{0}</subtitle>", DefaultSubTitle);
+			tag = string.Format("<subtitle>{0}</subtitle>", SecurityElement.Escape(DefaultSubTitle));
 			output.WriteLine(tag);
 
-			tag = string.Format("<operator>{0}</operator>", DefaultOperatorName);
+			tag = string.Format("<operator>{0}</operator>", SecurityElement.Escape(DefaultOperatorName));
 			output.WriteLine(tag);
 
-			tag = string.Format("<introduction>{0}</introduction>", DefaultIntroduction);
+			tag = string.Format("<introduction>{0}</introduction>", SecurityElement.Escape(DefaultIntroduction));
 			output.WriteLine(tag);
 			
-			tag = string.Format("<conclusion>{0}</conclusion>", DefaultConclusion);
+			tag = string.Format("<conclusion>{0}</conclusion>", SecurityElement.Escape(DefaultConclusion));
 			output.WriteLine(tag);
 		}
 
