@@ -43,9 +43,10 @@ namespace DrareNo.SETLINE2.Devices
 				// The prefix depends on the line's position in content, not on whether an earlier
 				// line was kept, so "\nA" also gets it. Content must not be null, as Split is
 				// called on it.
+				trimed = System.Net.WebUtility.HtmlEncode(trimed);
 				if (i != 0)
 					trimed = "<br>" + trimed;
-				element.InnerText += trimed;
+				element.InnerHtml += trimed;
 			}
 			return element;
 		}
