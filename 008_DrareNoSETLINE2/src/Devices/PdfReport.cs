@@ -89,16 +89,17 @@ namespace DrareNo.SETLINE2.Devices
 				if (i != 0)
 					trimed = "\r\n" + trimed;
 
+				Font lineFont = font;
 				if (i > 0) {
 					int style_to_use = font.Style;
 					if (font.IsItalic())
 						style_to_use &= ~Font.ITALIC;
 					else
 						style_to_use |= Font.ITALIC;
-					font = new Font(font.BaseFont, font.Size, style_to_use);
+					lineFont = new Font(font.BaseFont, font.Size, style_to_use, font.Color);
 				}
 
-				Phrase phrase = new Phrase(trimed, font);
+				Phrase phrase = new Phrase(trimed, lineFont);
 				para.Add(phrase);
 			}
 			return para;
