@@ -61,7 +61,11 @@ namespace Tests
             string dir = TempDir();
             try
             {
-                string csv = File.ReadAllText(Filled<CsvReport>().ExportToFile(dir), Encoding.UTF8);
+                var filled = Filled<CsvReport>();
+                // A padded nickname names the trimmed one; a column the row lacks reads as null.
+                ReportGroup offset = filled.GetTable("results").Rows[1];
+                Assert.Equal(("0.5", null), (offset.GetValue(" value "), offset.GetValue("unit")));
+                string csv = File.ReadAllText(filled.ExportToFile(dir), Encoding.UTF8);
                 foreach (string line in new[] { "Title;Bench report", "Operator;Alice", "Introduction text", "Name;Value;Unit;", "gain;1.25;V;", "offset;0.5;;", "serial;serial-42;", "Conclusion text" })
                     Assert.Contains(line, csv);
 

@@ -78,8 +78,8 @@ namespace DrareNo.SETLINE2
 
         public string GetValue(String nickname)
         {
-            var val = FindValueByNickname(nickname);
-            return val.Title;
+            var val = FindValueByNickname(nickname.Trim());
+            return val == null ? null : val.Title;
         }
 
         /// <summary>
