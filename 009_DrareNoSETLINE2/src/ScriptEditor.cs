@@ -145,7 +145,7 @@ namespace DrareNo.SETLINE2
 
         private void OpenScriptFile()
         {
-            String codeFromFile = File.ReadAllText(this.scriptFile);
+            String codeFromFile = File.ReadAllText(this.scriptFile, Encoding);
             scriptEditorUI.Script = codeFromFile;
         }
 
@@ -795,7 +795,14 @@ namespace DrareNo.SETLINE2
                 //       and will throw an exception on send.
 
                 string s = string.Format("Starting \"{0}\" live feed...\r\n", this.InstanceTitle);
-                SendString(s);
+                try
+                {
+                    SendString(s);
+                }
+                catch
+                {
+                    liveFeedClient.Online = false;
+                }
 
                 // Handlers are attached only while a client is connected and detached after it
                 // leaves, so the next client does not receive each line twice.
@@ -846,7 +853,13 @@ namespace DrareNo.SETLINE2
             // This runs on the thread that raised the console event, often the script thread,
             // which then waits for the network send.
             string t = string.Format("{0}\r\n", s);
-            SendString(t);
+            try
+            {
+                SendString(t);
+            }
+            catch
+            {
+            }
         }
         #endregion
     }
