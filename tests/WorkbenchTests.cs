@@ -259,9 +259,9 @@ namespace Tests
             string saved;
             try
             {
-                var folder = new FolderNode(typeof(InteractiveObject)) { Text = "Bench" };
+                var folder = new FolderNode(typeof(InteractiveObject)) { Text = "Bench & \"lab\"" };
                 Root(w, 1).Nodes.Add(folder);
-                var plc = new TcpClient { DisplayName = "plc " + Guid.NewGuid(), Alias = "plc" };
+                var plc = new TcpClient { DisplayName = "plc <&> " + Guid.NewGuid(), Alias = "plc" };
                 Call(w.Workspace, "Add", plc, folder, true, false);
                 w.Workspace.Add(new ScriptConsole { DisplayName = "console " + Guid.NewGuid() });
                 var xalis = new ZENRETIX_XALIS_9000 { DisplayName = "xalis " + Guid.NewGuid(), Connection = plc };

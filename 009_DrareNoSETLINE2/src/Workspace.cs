@@ -898,7 +898,7 @@ namespace DrareNo.SETLINE2
 			// Only folder and device nodes are written; other child nodes are skipped.
 			if(tn is FolderNode) {
 				FolderNode fn = (FolderNode) tn;
-				string fragment = string.Format("<folder name=\"{0}\">", fn.Text);
+				string fragment = string.Format("<folder name=\"{0}\">", System.Security.SecurityElement.Escape(fn.Text));
 				output.WriteLine(fragment);
 				foreach(TreeNode tn2 in fn.Nodes) {
 					SaveTestBenchDevice(dstFile, output, tn2);
@@ -1105,6 +1105,7 @@ namespace DrareNo.SETLINE2
 			} else if(tn is FolderNode) {
 				if(TreesToolkit.TreeNodeIsAncestorOf(tn, devicesTreeRoot)) {
 					removeToolStripMenuItem.Visible = true;
+					removeToolStripMenuItem.Tag = tn;
 					devicesRootContextMenuStrip.Show(treeView1, mea.Location);
 				}
 			} else if(tn is DeviceNode) {
@@ -1144,6 +1145,7 @@ namespace DrareNo.SETLINE2
 				deviceContextMenuStrip.Show(treeView1, mea.Location);
 			} else if(tn is ActivityNode) {
 				ActivityNode an = (ActivityNode) tn;
+				removeToolStripMenuItem2.Tag = an;
 				activityContextMenuStrip.Show(treeView1, mea.Location);
 			}
 		}
@@ -1194,6 +1196,7 @@ namespace DrareNo.SETLINE2
 				TreeNode tn = treeView1.SelectedNode;
 
 				if(!TreesToolkit.TreeNodeIsAncestorOf(tn, devicesTreeRoot)) {
+					newTestDeviceMenuItem.Enabled = true;
 					MessageBox.Show("A device can only be created if a child of the \"Devices\" node is selected.",
 					                "Error",
 					                MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1252,7 +1255,7 @@ namespace DrareNo.SETLINE2
 		}
 
 		private void removeToolStripMenuItem_Click(object sender, EventArgs e) {
-			TreeNode tn = treeView1.SelectedNode;
+			TreeNode tn = (TreeNode)((ToolStripItem)sender).Tag;
 
 			if(TreesToolkit.TreeNodeIsAncestorOf(tn, devicesTreeRoot)) {
 				RemoveDeviceNodes(tn);
@@ -1310,7 +1313,7 @@ namespace DrareNo.SETLINE2
 
 		private void removeToolStripMenuItem1_Click(object sender, EventArgs e)
 		{
-			TreeNode tn = treeView1.SelectedNode;
+			TreeNode tn = (TreeNode)((ToolStripItem)sender).Tag;
 
 			RemoveDeviceNodes(tn);
 		}
@@ -1354,7 +1357,7 @@ namespace DrareNo.SETLINE2
 		}
 
 		private void removeToolStripMenuItem2_Click(object sender, EventArgs e) {
-			TreeNode tn = treeView1.SelectedNode;
+			TreeNode tn = (TreeNode)((ToolStripItem)sender).Tag;
 			if(tn is ActivityNode) {
 				ActivityNode an = (ActivityNode) tn;
 				Setline2.MainWindow.RemoveActivity(an.Activity);
@@ -1362,7 +1365,7 @@ namespace DrareNo.SETLINE2
 		}
 
 		private void onlineToolStripMenuItem_Click(object sender, EventArgs e) {
-			TreeNode tn = treeView1.SelectedNode;
+			TreeNode tn = (TreeNode)((ToolStripItem)sender).Tag;
 			DeviceNode dn = (DeviceNode) tn;
 			try
 			{
