@@ -10,6 +10,7 @@ using System.IO;
 using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using System.Security;
 using System.Threading;
 using System.Windows.Forms;
 using SL2_ITF;
@@ -490,10 +491,10 @@ namespace DrareNo.SETLINE2 {
 					this.pollingThread = new Thread(new ThreadStart(PollingTask));
 					this.pollingThread.Priority = ThreadPriority.BelowNormal;
 					this.pollingThread.Name = String.Format("{0} polling thread", DisplayName);
-					this.pollingThread.Start();
-					// The flag is set only after Start, under the lock. This keeps a second
-					// StartPolling from creating a second thread.
 					this.pollingThreadRunning = true;
+					this.pollingThread.Start();
+					// The flag is set before Start, under the lock. This keeps a second
+					// StartPolling from creating a second thread.
 				}
 			}
 		}
@@ -643,8 +644,8 @@ namespace DrareNo.SETLINE2 {
 		protected virtual string XMLAttributes() {
 			StringBuilder attrs = new StringBuilder();
 			attrs.Append(String.Format("type=\"{0}\" ", MakeTag(this)));
-			attrs.Append(String.Format("name=\"{0}\" ", DisplayName));
-			attrs.Append(String.Format("alias=\"{0}\" ", Alias));
+			attrs.Append(String.Format("name=\"{0}\" ", SecurityElement.Escape(DisplayName)));
+			attrs.Append(String.Format("alias=\"{0}\" ", SecurityElement.Escape(Alias)));
 			return attrs.ToString();
 		}
 
@@ -820,6 +821,7 @@ namespace DrareNo.SETLINE2 {
 		/// </summary>
 		public override void Dispose() {
 			try {
+				StopPolling();
 				onlineMutex.Close();
 			} finally {
 				base.Dispose();
