@@ -76,8 +76,9 @@ namespace DrareNo
                         return null;
                 }
                 b = _byteBuffers_[0];
-                _byteCount_ -= b.Length;
-                _byteBuffers_.Remove(b);
+                if (b != null)
+                    _byteCount_ -= b.Length;
+                _byteBuffers_.RemoveAt(0);
             }
             return (b);
         }
