@@ -157,6 +157,36 @@ namespace Tests
             Assert.Equal(new[] { 1, 2, 3 }, order);
             Assert.Equal(1, maxInside);
             Assert.True(m.WaitOne(0));
+
+            // A waiter aborted while the owner is inside hands nothing on.
+            Thread aborted = Start(() => m.WaitOne());
+            Thread.Sleep(100);
+            got = true;
+            Thread next = Start(() => got = m.WaitOne(500));
+            Thread.Sleep(100);
+            aborted.Abort();
+            Join(aborted);
+            Join(next);
+            Assert.False(got);
+
+            // A waiter timing out as the owner releases neither deadlocks nor keeps the section.
+            for (int i = 0; i < 200; i++)
+            {
+                var f = new FairMutex();
+                int spin = i % 40 * 1000;
+                Thread w = null;
+                Join(Start(() =>
+                {
+                    f.WaitOne();
+                    w = Start(() => { if (f.WaitOne(5)) f.ReleaseMutex(); });
+                    Thread.Sleep(5);
+                    Thread.SpinWait(spin);
+                    f.ReleaseMutex();
+                }));
+                Join(w);
+                Join(Start(() => got = f.WaitOne(0)));
+                Assert.True(got);
+            }
         }
 
         [Fact]

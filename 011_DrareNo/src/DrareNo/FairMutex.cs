@@ -120,33 +120,34 @@ namespace DrareNo
                 // The wait object is locked before _myLock_ is released, so a wakeup issued
                 // between the release and Monitor.Wait cannot run its Pulse until this thread is
                 // waiting, and so is not lost.
-                lock (threadLock)
+                try
                 {
-                    if (DEBUG_OUTPUT)
-                        Console.WriteLine("Thread \"{0}\" waits for entering the critical section", thread.Name);
-
-                    Monitor.Exit(_myLock_);
-
-                    try
+                    lock (threadLock)
                     {
+                        if (DEBUG_OUTPUT)
+                            Console.WriteLine("Thread \"{0}\" waits for entering the critical section", thread.Name);
+
+                        Monitor.Exit(_myLock_);
+
                         // A timeout of -1 waits without limit; false means the timeout elapsed
                         // with no pulse.
                         b = Monitor.Wait(threadLock, millisecondsTimeout);
                     }
-                    catch (ThreadAbortException)
-                    {
-                        // Without handing the section on here, an aborted waiter could leave
-                        // threadInCriticalSection pointing at itself and block every later caller.
-                        lock (_myLock_)
-                        {
-                            activeLocks.Remove(threadLock);
-                            WakeupNextThread();
-                        }
-                        throw;
-                    }
-
-                    Monitor.Enter(_myLock_);
                 }
+                catch (ThreadAbortException)
+                {
+                    // Without handing the section on here, an aborted waiter could leave
+                    // threadInCriticalSection pointing at itself and block every later caller.
+                    lock (_myLock_)
+                    {
+                        activeLocks.Remove(threadLock);
+                        if (threadInCriticalSection == thread)
+                            WakeupNextThread();
+                    }
+                    throw;
+                }
+
+                Monitor.Enter(_myLock_);
 
                 // After a close, a woken or timed-out waiter returns false and does not take
                 // ownership.
@@ -156,8 +157,9 @@ namespace DrareNo
                     if (DEBUG_OUTPUT)
                         Console.WriteLine("The mutex has been closed");
                 }
-                else if (b)
+                else if (b || threadInCriticalSection == thread)
                 {
+                    b = true;
                     if (DEBUG_OUTPUT)
                         Console.WriteLine("Thread \"{0}\" has been granted access to the critical section", thread.Name);
 
