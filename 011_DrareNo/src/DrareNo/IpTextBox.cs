@@ -61,7 +61,7 @@ namespace DrareNo
 				{
 					Regex myRegex = new Regex(pattern);
 					// Any exclusion match is treated like a parse failure.
-					if (myRegex.IsMatch(textToverify))
+					if (myRegex.IsMatch(textToverify) || myRegex.IsMatch(IPAddress.Parse(textToverify).ToString()))
 					{
 						throw new Exception(String.Format("\"{0}\" matches exclusion pattern \"{1}\"", textToverify, pattern));
 					}
