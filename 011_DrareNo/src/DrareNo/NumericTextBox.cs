@@ -183,16 +183,16 @@ namespace DrareNo
                 }
                 else
                     unit = baseUnit;
-                if (baseValue > 0 && upperScalePrefixes != null)
+                if (baseValue >= 1 && upperScalePrefixes != null)
                 {
-                    // The loop keeps the largest prefixed power that val reaches. With Value 2500,
+                    // The loop keeps the largest prefixed power that the value reaches. With Value 2500,
                     // unit "V" and the common table: k at 1000 gives 2.5, then 10000 exceeds 2500
                     // and stops it, so the text is "2.500  kV".
                     for (int i = 0; i < upperScalePrefixes.Length; i++)
                     {
                         // Scale for entry i: 10^(i+1).
                         decimal lim = (decimal)Math.Pow(10, i + 1);
-                        if (val < lim)
+                        if (baseValue < lim)
                             break;
                         if (!String.IsNullOrEmpty(upperScalePrefixes[i]))
                         {
@@ -201,17 +201,19 @@ namespace DrareNo
                         }
                     }
                 }
-                else if (baseValue < 0 && lowerScalePrefixes != null)
+                else if (baseValue > 0 && lowerScalePrefixes != null)
                 {
+                    // Below 1, prefixes are applied until the shown value reaches 1: 0.002 V with
+                    // the common table gives "2.000  mV".
                     for (int i = 0; i < lowerScalePrefixes.Length; i++)
                     {
                         decimal lim = (decimal)Math.Pow(10, -i - 1);
-                        if (val > lim)
+                        if (val >= 1)
                             break;
                         if (!String.IsNullOrEmpty(lowerScalePrefixes[i]))
                         {
                             unit = lowerScalePrefixes[i] + baseUnit;
-                            val = baseValue * lim;
+                            val = baseValue / lim;
                         }
                     }
                 }
@@ -235,9 +237,9 @@ namespace DrareNo
             success &= Decimal.TryParse(txt, out val);
             if (success)
             {
-                // Assigning Value rewrites Text with formatting and any unit while the user is
+                // Store the parsed value without rewriting Text while the user is
                 // typing.
-                this.Value = val;
+                this.baseValue = val;
                 this.BackColor = Color.LightGreen;
             }
             else
