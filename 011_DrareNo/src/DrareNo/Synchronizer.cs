@@ -144,6 +144,7 @@ namespace DrareNo
 			bool isLastEntry=false;
 			int foundInStep;
 			int totalCount;
+			bool hasWaited=false;
 
 			lock(this)
 			{
@@ -180,11 +181,14 @@ namespace DrareNo
 						}
 					}
 
-					if (foundInStep == 1)
+					if (foundInStep == totalCount && !hasWaited)
 						isLastEntry=true; // We are the last to enter the barrier
 
 					if (totalCount != foundInStep)
+					{
+						hasWaited=true;
 						Monitor.Wait(this); // let other pass
+					}
 				}
 				// Several layers might enter in the last part, we check for that
 				while (foundInStep < totalCount); // wait until all layers are in the same value
