@@ -21,10 +21,10 @@ namespace DrareNo
 			// If the user pushes "up" or "down",
 			// visible range comes back to normal
 
-			strictMinimum = Minimum;
+			strictMinimum = base.Minimum;
 			// These are the range the user sees and the arrows enforce; base.Minimum/Maximum may
 			// be widened beyond them to hold typed values.
-			strictMaximum = Maximum;
+			strictMaximum = base.Maximum;
 
 			base.ValueChanged += TolerantUpDown_ValueChanged;
 			base.Enter += TolerantUpDown_Enter;
