@@ -65,13 +65,14 @@ namespace DrareNo
 		
 		/// <summary>
 		/// Walks one level of siblings iteratively and recurses into each child, ejecting removable
-		/// nodes whose ID matches. Any unexpected error aborts with -1, but the result of a child's
-		/// recursion is ignored.
+		/// nodes whose ID matches. Any unexpected error aborts with -1; a failed child recursion or
+		/// eject request makes the method return -1 without stopping the walk.
 		/// </summary>
 		private static int Eject (int deviceInstance, Regex myRegex)
 		{
 			int status = 0 ;
 			int problem = 0 ;
+			int result = 0 ;
 	        bool found = true ;
 			
 			while (found)
@@ -96,10 +97,9 @@ namespace DrareNo
 				if (ret != CR_SUCCESS)
 					return -1 ;
 				
-				// A node that reports a problem stops the whole walk, including any siblings not
-				// yet visited.
-				if (problem != 0)
-					return -1 ; 
+				// A node that reports a problem is not ejected, but its children and siblings are
+				// still visited.
+				bool hasProblem = (problem != 0) ;
 				
 				int childreninstance = 0 ;
 				ret = CM_Get_Child (ref childreninstance, deviceInstance, 0) ;
@@ -108,7 +108,8 @@ namespace DrareNo
 				} else {
 					if (ret != CR_SUCCESS)
 						return - 1 ;
-					Eject (childreninstance, myRegex) ;
+					if (Eject (childreninstance, myRegex) != 0)
+						result = -1 ;
 				}
 					
 				// The sibling is fetched before the eject request, so the walk can move on even
@@ -124,22 +125,23 @@ namespace DrareNo
 					found = true ;
 				}
 
-				if ((status & DN_REMOVABLE) != 0)
+				if ((status & DN_REMOVABLE) != 0 && !hasProblem)
 				{                        
 					if (myRegex.IsMatch(deviceID.ToString()))
 					{
 						int vetotype = 0 ;
 						System.Text.StringBuilder vetoname = new System.Text.StringBuilder (1000) ;
-						// The result and veto information are not checked, so a vetoed eject goes
-						// unreported and the method still returns 0.
+						// A failed or vetoed eject is reported through the return value.
 						ret = CM_Request_Device_EjectA (deviceInstance, ref vetotype, vetoname, 1000, 0) ;
+						if (ret != CR_SUCCESS)
+							result = -1 ;
 					}
 				}
 
 				if (found)
 					deviceInstance = siblinginstance;
 			}
-			return 0 ;
+			return result ;
 		}
 	}
 
