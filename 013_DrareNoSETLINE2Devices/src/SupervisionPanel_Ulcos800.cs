@@ -353,13 +353,13 @@ namespace DrareNo.SETLINE2.Devices
 
 			// Device outputs and alarms are indexed from 1, while the local outputs and alarms
 			// arrays are indexed from 0.
-			if(ulcos.AnalogOutputsCount >= 1)
+			if(outputs.Length >= 1)
 			{
 				ulcos.AnalogOutputs[1].OutputCaliberProperty.PropertyUpdated += new EventHandler(Output1CaliberProperty_PropertyUpdated);
 				Output1CaliberProperty_PropertyUpdated(this, null);
 			}
 
-			if(ulcos.AnalogOutputsCount >= 2)
+			if(outputs.Length >= 2)
 			{
 				ulcos.AnalogOutputs[2].OutputCaliberProperty.PropertyUpdated += new EventHandler(Output2CaliberProperty_PropertyUpdated);
 				Output2CaliberProperty_PropertyUpdated(this, null);
@@ -645,12 +645,12 @@ namespace DrareNo.SETLINE2.Devices
 			// The display chart also fills the min and max boxes. The other charts fill one box
 			// each.
 			input1Display.UpdateValue(valeurAffichageTextBox, minAffichageTextBox, maxAffichageTextBox);
-			// Output boxes are filled only for outputs the device reports.
-			if (ulcos.AnalogOutputsCount >= 1)
+			// Output boxes are filled only for the outputs that have a chart (one or two).
+			if (outputs.Length >= 1)
 			{
 				((SupervChartPrototype)outputs[0]).UpdateValue(output1TextBox);
 			}
-			if (ulcos.AnalogOutputsCount >= 2)
+			if (outputs.Length >= 2)
 			{
 				((SupervChartPrototype)outputs[1]).UpdateValue(output2TextBox);
 			}
