@@ -227,6 +227,8 @@ namespace Tests
                     Assert.Contains(csv, l => l.Contains(device.Identity.SerialNumberProperty.DisplayName + ";SB0042"));
                 }
             });
+            var caliber = device.AnalogOutputs[1].OutputCaliberProperty;   // reported once the page is closed
+            caliber.Update(caliber.Value == 0 ? 1 : 0);
             Directory.Delete(dir, true);
             device.Online = false;
         }

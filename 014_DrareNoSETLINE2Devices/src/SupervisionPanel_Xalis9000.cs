@@ -842,6 +842,17 @@ namespace DrareNo.SETLINE2.Devices
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && xalis != null)
+            {
+                xalis.AnalogInput.FormattedValueOffsetProperty.PropertyChanged -= FormattedValueOffsetProperty_PropertyChanged;
+                xalis.AnalogInput.FormattedValueProperty.PropertyChanged -= FormattedValueProperty_PropertyChanged;
+                xalis.AnalogInput.CaliberChanged -= AnalogInput_CaliberChanged;
+                xalis.AlarmsChanged -= xalis_AlarmsChanged;
+                if (xalis.AnalogOutputsCount >= 1)
+                    xalis.AnalogOutputs[1].OutputCaliberProperty.PropertyUpdated -= Output1CaliberProperty_PropertyUpdated;
+                if (xalis.AnalogOutputsCount >= 2)
+                    xalis.AnalogOutputs[2].OutputCaliberProperty.PropertyUpdated -= Output2CaliberProperty_PropertyUpdated;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
