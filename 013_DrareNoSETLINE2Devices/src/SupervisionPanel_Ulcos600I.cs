@@ -96,7 +96,7 @@ namespace DrareNo.SETLINE2.Devices
 
             // Device outputs are numbered from 1, while the outputs array is indexed from 0.
             // AnalogOutputs[1] belongs to outputs[0].
-            if (ulcos.AnalogOutputsCount >= 1)
+            if (outputs.Length >= 1)
             {
                 // output 1
                 ulcos.AnalogOutputs[1].OutputCaliberProperty.PropertyUpdated += Output1CaliberProperty_PropertyUpdated;
@@ -104,7 +104,7 @@ namespace DrareNo.SETLINE2.Devices
                 Output1CaliberProperty_PropertyUpdated(this, null);
             }
 
-            if (ulcos.AnalogOutputsCount >= 2)
+            if (outputs.Length >= 2)
             {
                 // output 2
                 ulcos.AnalogOutputs[2].OutputCaliberProperty.PropertyUpdated += Output2CaliberProperty_PropertyUpdated;
@@ -226,9 +226,9 @@ namespace DrareNo.SETLINE2.Devices
 
             // These checks keep the indexes inside the outputs array, which has as many entries as
             // outputs created above.
-            if (ulcos.AnalogOutputsCount >= 1)
+            if (outputs.Length >= 1)
                 outputs[0].UpdateValue(this.output1TextBox);
-            if (ulcos.AnalogOutputsCount >= 2)
+            if (outputs.Length >= 2)
                 outputs[1].UpdateValue(this.output2TextBox);
     	}
 

@@ -86,12 +86,12 @@ namespace DrareNo.SETLINE2.Devices {
 
             // Device outputs are numbered from 1, while the outputs array is numbered from 0.
             // AnalogOutputs[1] pairs with outputs[0], and AnalogOutputs[2] pairs with outputs[1].
-            if (this.ulcos.AnalogOutputsCount >= 1)
+            if (this.outputs.Length >= 1)
             {
                 this.ulcos.AnalogOutputs[1].OutputCaliberProperty.PropertyUpdated += this.Output1CaliberProperty_PropertyUpdated;
                 this.Output1CaliberProperty_PropertyUpdated(this, null);
             }
-            if (this.ulcos.AnalogOutputsCount >= 2)
+            if (this.outputs.Length >= 2)
             {
                 this.ulcos.AnalogOutputs[2].OutputCaliberProperty.PropertyUpdated += this.Output2CaliberProperty_PropertyUpdated;
                 this.Output2CaliberProperty_PropertyUpdated(this, null);
@@ -212,10 +212,10 @@ namespace DrareNo.SETLINE2.Devices {
         protected override void UpdateCurrentValues() {
             this.input2Frequency.UpdateValue(this.frequenceTextBox);
             this.input1Voltage.UpdateValue(this.valeurAffichageTextBox, this.minAffichageTextBox, this.maxAffichageTextBox);
-            if (ulcos.AnalogOutputsCount >= 1) {
+            if (this.outputs.Length >= 1) {
                 this.outputs[0].UpdateValue(this.output1TextBox);
             }
-            if (ulcos.AnalogOutputsCount >= 2) {
+            if (this.outputs.Length >= 2) {
                 this.outputs[1].UpdateValue(this.output2TextBox);
             }
         }
