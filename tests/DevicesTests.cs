@@ -260,6 +260,8 @@ namespace Tests
                 Find<Button>(ui, b => b.Text == TRANSLATIONS.Trad.GetString("IXL_CLEAR_DATA_CAPTION")).PerformClick();
                 Assert.Equal(0, measured.PointsCount);
             }
+            var caliber = device.AnalogOutputs[1].OutputCaliberProperty;   // reported once the page is closed
+            caliber.Update(caliber.Value == 0 ? 1 : 0);
             Directory.Delete(dir, true);
             device.Online = false;
         }

@@ -651,6 +651,15 @@ namespace DrareNo.SETLINE2.Devices
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && ulcos != null)
+            {
+                ulcos.AnalogInput.CaliberChanged -= AnalogInput_CaliberChanged;
+                ulcos.AlarmsChanged -= ulcos_AlarmsChanged;
+                if (outputs.Length >= 1)
+                    ulcos.AnalogOutputs[1].OutputCaliberProperty.PropertyUpdated -= Output1CaliberProperty_PropertyUpdated;
+                if (outputs.Length >= 2)
+                    ulcos.AnalogOutputs[2].OutputCaliberProperty.PropertyUpdated -= Output2CaliberProperty_PropertyUpdated;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();

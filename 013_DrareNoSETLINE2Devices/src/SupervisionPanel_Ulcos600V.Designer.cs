@@ -33,6 +33,14 @@ namespace DrareNo.SETLINE2.Devices {
         /// </summary>
         /// <param name="disposing">true si les ressources managées doivent être supprimées ; sinon, false.</param>
         protected override void Dispose(bool disposing) {
+            if (disposing && this.ulcos != null) {
+                this.ulcos.AnalogInput.CaliberChanged -= this.AnalogInput_CaliberChanged;
+                this.ulcos.AlarmsChanged -= this.ulcos_AlarmsChanged;
+                if (this.outputs.Length >= 1)
+                    this.ulcos.AnalogOutputs[1].OutputCaliberProperty.PropertyUpdated -= this.Output1CaliberProperty_PropertyUpdated;
+                if (this.outputs.Length >= 2)
+                    this.ulcos.AnalogOutputs[2].OutputCaliberProperty.PropertyUpdated -= this.Output2CaliberProperty_PropertyUpdated;
+            }
             if (disposing && (this.components != null)) {
                 this.components.Dispose();
             }

@@ -53,6 +53,17 @@ namespace DrareNo.SETLINE2.Devices
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && ulcos != null)
+            {
+                ulcos.AnalogInput.FormattedValueOffsetProperty.PropertyChanged -= FormattedValueOffsetProperty_PropertyChanged;
+                ulcos.AnalogInput.FormattedValueProperty.PropertyChanged -= FormattedValueProperty_PropertyChanged;
+                ulcos.AnalogInput.CaliberChanged -= AnalogInput_CaliberChanged;
+                ulcos.AlarmsChanged -= ulcos_AlarmsChanged;
+                if (ulcos.AnalogOutputsCount >= 1)
+                    ulcos.AnalogOutputs[1].OutputCaliberProperty.PropertyUpdated -= Output1CaliberProperty_PropertyUpdated;
+                if (ulcos.AnalogOutputsCount >= 2)
+                    ulcos.AnalogOutputs[2].OutputCaliberProperty.PropertyUpdated -= Output2CaliberProperty_PropertyUpdated;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();

@@ -73,6 +73,17 @@ namespace DrareNo.SETLINE2.Devices
         #region Lifecycle
         protected override void Dispose(bool disposing)
         {
+            if (disposing && xalis != null)
+            {
+                xalis.AnalogInput.FormattedValueOffsetProperty.PropertyChanged -= this.FormattedValueOffsetProperty_PropertyChanged;
+                xalis.AnalogInput.FormattedValueProperty.PropertyChanged -= this.FormattedValueProperty_PropertyChanged;
+                xalis.AnalogInput.CaliberChanged -= this.AnalogInput_CaliberChanged;
+                xalis.AlarmsChanged -= this.xalis_AlarmsChanged;
+                if (xalis.AnalogOutputsCount >= 1)
+                    xalis.AnalogOutputs[1].OutputCaliberProperty.PropertyUpdated -= this.Output1CaliberProperty_PropertyUpdated;
+                if (xalis.AnalogOutputsCount >= 2)
+                    xalis.AnalogOutputs[2].OutputCaliberProperty.PropertyUpdated -= this.Output2CaliberProperty_PropertyUpdated;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
