@@ -203,7 +203,7 @@ namespace DrareNo.SETLINE2
 
             if (Device != null)
                 if (!stripDeviceInfo) {
-                    string line = string.Format("<device name=\"{0}\" />", Device.DisplayName);
+                    string line = string.Format("<device name=\"{0}\" />", System.Security.SecurityElement.Escape(Device.DisplayName));
                     output.WriteLine(line);
                 } else
                     output.WriteLine("<device />");

@@ -558,7 +558,7 @@ namespace DrareNo.SETLINE2
                     // Devices are saved by DisplayName only, and ImportContext looks them up by
                     // that name. A project therefore reloads only where a device with the same
                     // DisplayName is registered.
-                    string line = String.Format("<device name=\"{0}\" />", io.DisplayName);
+                    string line = String.Format("<device name=\"{0}\" />", System.Security.SecurityElement.Escape(io.DisplayName));
                     output.WriteLine(line);
                 }
             }

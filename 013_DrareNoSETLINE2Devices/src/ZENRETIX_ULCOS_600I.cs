@@ -206,7 +206,7 @@ namespace DrareNo.SETLINE2.Devices
 			// save ULCOS_100 dongle reference if declared during init
 			if (Connection != null) {
 				// The dongle is saved by display name; FinalizeXML looks it up by this same name.
-				string xmlTag = String.Format ( "<dongle>{0}</dongle>", Connection.DisplayName );
+				string xmlTag = String.Format ( "<dongle>{0}</dongle>", System.Security.SecurityElement.Escape ( Connection.DisplayName ) );
 				output.WriteLine ( xmlTag );
 			}
 		}

@@ -277,7 +277,7 @@ namespace DrareNo.SETLINE2.Devices
             {
                 // Only written when a connection exists, so a project saved without one has no
                 // dongle tag on reload.
-                String tag = String.Format("<dongle>{0}</dongle>", Connection.DisplayName);
+                String tag = String.Format("<dongle>{0}</dongle>", System.Security.SecurityElement.Escape(Connection.DisplayName));
                 output.WriteLine(tag);
             }
 

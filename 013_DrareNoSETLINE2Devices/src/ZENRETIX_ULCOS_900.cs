@@ -224,7 +224,7 @@ namespace DrareNo.SETLINE2.Devices
             {
                 // The adapter's display name is saved so the same adapter can be looked up again
                 // when the file is loaded. The tag is omitted when no adapter is set.
-                String str = String.Format("<dongle>{0}</dongle>", Connection.DisplayName);
+                String str = String.Format("<dongle>{0}</dongle>", System.Security.SecurityElement.Escape(Connection.DisplayName));
                 output.WriteLine(str);
             }
         }
