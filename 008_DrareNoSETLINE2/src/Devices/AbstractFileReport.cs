@@ -1,5 +1,6 @@
 using System.Text.RegularExpressions;
 using System.Xml;
+using System.Security;
 using System.Diagnostics;
 using System.Collections.Generic;
 using System.IO;
@@ -208,19 +209,19 @@ namespace DrareNo.SETLINE2.Devices
 			string tag;
 
 			// Report tags
-			tag = string.Format("<output name=\"{0}\" directory=\"{1}\" alt=\"{2}\" >", DefaultOutputName, DefaultPrimaryDirectory, DefaultSecondaryDirectory);
+			tag = string.Format("<output name=\"{0}\" directory=\"{1}\" alt=\"{2}\" >", SecurityElement.Escape(DefaultOutputName), SecurityElement.Escape(DefaultPrimaryDirectory), SecurityElement.Escape(DefaultSecondaryDirectory));
 			output.WriteLine(tag);
 			
 			// Default
-			tag = string.Format("<undefined subdir=\"{0}\" copybehavior=\"{1}\" />", undefinedSubdirectory, CopyBehaviorToString(undefinedCopyBehavior));
+			tag = string.Format("<undefined subdir=\"{0}\" copybehavior=\"{1}\" />", SecurityElement.Escape(undefinedSubdirectory), CopyBehaviorToString(undefinedCopyBehavior));
 			output.WriteLine(tag);
 			
 			// Successful
-			tag = string.Format("<successful subdir=\"{0}\" copybehavior=\"{1}\" />", successfulSubdirectory, CopyBehaviorToString(successfulCopyBehavior));
+			tag = string.Format("<successful subdir=\"{0}\" copybehavior=\"{1}\" />", SecurityElement.Escape(successfulSubdirectory), CopyBehaviorToString(successfulCopyBehavior));
 			output.WriteLine(tag);
 
 			// Failed
-			tag = string.Format("<failed subdir=\"{0}\" copybehavior=\"{1}\" />", failedSubdirectory, CopyBehaviorToString(failedCopyBehavior));
+			tag = string.Format("<failed subdir=\"{0}\" copybehavior=\"{1}\" />", SecurityElement.Escape(failedSubdirectory), CopyBehaviorToString(failedCopyBehavior));
 			output.WriteLine(tag);
 
 			output.WriteLine("</output>");
