@@ -425,7 +425,7 @@ namespace Tests
             silent.Stop();
         }
 
-        #region ULCOS 800, 600I, 600V, JALNERIX ULCOS 800, TOP 281P (issue 11)
+        #region ULCOS 800, 600I, 600V, JALNERIX ULCOS 800, TOP 281P
 
         // The ULCOS 600 blocks lie 24 registers above the ULCOS 800 / 900 ones (product 24 / 48,
         // live 73 / 97, alarms 129 / 153, outputs 99 / 123, command byte 164 / 212).
