@@ -111,9 +111,9 @@ namespace Tests
                 int replies = 0;
                 ui.replyBox.TextChanged += (s, e) => { if (ui.replyBox.Text == "03020000") replies++; };
                 master.StartMaster();
-                Until(() => replies >= 3 && ui.startStopCeckBoxh.Checked);
+                Until(() => replies >= 3 && ui.startStopCheckBox.Checked);
                 master.StopMaster();
-                Until(() => !ui.startStopCeckBoxh.Checked);
+                Until(() => !ui.startStopCheckBox.Checked);
                 Assert.True(master.IsActivitySafeToClose); // the thread has ended
                 Assert.False(stream.Online);
             }

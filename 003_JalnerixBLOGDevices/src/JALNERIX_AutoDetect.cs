@@ -99,7 +99,7 @@ namespace Jalnerix.BLOG.Devices
         {
             // Byte 1 of region 0 becomes the firmware index. Bytes 0 and 1 of region 1 are read
             // again below as the two serial-number letters.
-            byte typeConfigurationIndex = identifiers[0][1];
+            byte firmwareIndex = identifiers[0][1];
 
             byte typeManufactureId = identifiers[1][0];
             byte typeRefCt = identifiers[1][1];
@@ -127,7 +127,7 @@ namespace Jalnerix.BLOG.Devices
             {
                 // ".200" must be an entry of JALNERIX_CUB233_200_ID.SupportedModels.
                 dev.Identity.ProductModelProperty.Write(version);
-                dev.Identity.FirmwareIndexProperty.Update(typeConfigurationIndex);
+                dev.Identity.FirmwareIndexProperty.Update(firmwareIndex);
                 dev.Identity.SerialNumberProperty.Update(result.ToString());
                 return dev;
             }
@@ -138,7 +138,7 @@ namespace Jalnerix.BLOG.Devices
 
         private ZENRETIX_ModbusBasedDevice IdentifyCubix(List<byte[]> identifiers)
         {
-            byte typeConfigurationIndex = identifiers[0][1];
+            byte firmwareIndex = identifiers[0][1];
 
             byte typeManufactureId = identifiers[2][0];
             byte typeRefCt = identifiers[2][1];
@@ -163,7 +163,7 @@ namespace Jalnerix.BLOG.Devices
             try
             {
                 dev.Identity.ProductModelProperty.Write(modelVersion);
-                dev.Identity.FirmwareIndexProperty.Update(typeConfigurationIndex);
+                dev.Identity.FirmwareIndexProperty.Update(firmwareIndex);
                 dev.Identity.SerialNumberProperty.Update(result.ToString());
                 return dev;
             }

@@ -70,10 +70,10 @@ namespace Jalnerix.BLOG.Devices
             device.Identity.FirmwareIndexProperty.Update((decimal)firmware);
 
             // A firmware byte of 93 gives "0.93" and 205 gives "2.05".
-            int printableFirmware = firmware / 100;
+            int major = firmware / 100;
             int minor = firmware % 100;
 
-            device.Identity.FirmwareVersionProperty.Update(string.Format("{0}.{1}", printableFirmware.ToString("0"), minor.ToString("00"), firstLetter, secondLetter));
+            device.Identity.FirmwareVersionProperty.Update(string.Format("{0}.{1}", major.ToString("0"), minor.ToString("00"), firstLetter, secondLetter));
         }
     }
 }

@@ -33,7 +33,7 @@ namespace Jalnerix.BLOG.Devices
             ushort familyId=ModbusToolkit.BytesToUShort(regs, 4);
 
             byte typeVersionConfigType = regs[6];
-            byte configurationVendor = regs[7];
+            byte firmware = regs[7];
 
             byte [] configurationLetters = new byte[2];
             
@@ -84,14 +84,14 @@ namespace Jalnerix.BLOG.Devices
             if (!string.IsNullOrEmpty(letters))
                 letters = "-" + letters;
 
-            device.Identity.FirmwareIndexProperty.Update((decimal)configurationVendor);
+            device.Identity.FirmwareIndexProperty.Update((decimal)firmware);
 
             // A firmware byte of 93 gives "0.93" and 123 gives "1.23". Since it is a byte, the
             // highest possible value is "2.55".
-            int printableFirmware = configurationVendor / 100;
-            int minor = configurationVendor % 100;
+            int major = firmware / 100;
+            int minor = firmware % 100;
 
-            device.Identity.FirmwareVersionProperty.Update(string.Format("{0}.{1}{2}", printableFirmware.ToString("0"), minor.ToString("00"), letters));
+            device.Identity.FirmwareVersionProperty.Update(string.Format("{0}.{1}{2}", major.ToString("0"), minor.ToString("00"), letters));
         }
     }
 }

@@ -296,7 +296,7 @@ namespace DrareNo.SETLINE2
    modbusMasterUI.BeginInvoke(new MethodInvoker(
      delegate ()
      {
-      modbusMasterUI.startStopCeckBoxh.Checked = true;
+      modbusMasterUI.startStopCheckBox.Checked = true;
      }
    ));
    console.Status = "Running.";
@@ -307,7 +307,7 @@ namespace DrareNo.SETLINE2
    modbusMasterUI.BeginInvoke(new MethodInvoker(
      delegate ()
      {
-      modbusMasterUI.startStopCeckBoxh.Checked = false;
+      modbusMasterUI.startStopCheckBox.Checked = false;
      }
    ));
   }

@@ -17,7 +17,7 @@ namespace DrareNo.SETLINE2
 	{
 		private readonly ModbusMaster master;
 		internal readonly NumericUpDown interframeUpDown = ControlRows.Number(10, 60000, 1000);
-		internal readonly CheckBox startStopCeckBoxh;
+		internal readonly CheckBox startStopCheckBox;
 		internal readonly StreamComboBox connectionComboBox = new StreamComboBox();
 		internal readonly TextBox requestBox = new TextBox();
 		internal readonly TextBox replyBox = new TextBox();
@@ -37,11 +37,11 @@ namespace DrareNo.SETLINE2
 		public ModbusMasterUI(ModbusMaster master)
 		{
 			this.master = master;
-			startStopCeckBoxh = ControlRows.StartStop(master.StartMaster, master.StopMaster);
+			startStopCheckBox = ControlRows.StartStop(master.StartMaster, master.StopMaster);
 			connectionComboBox.StreamSelected += delegate(InteractiveStream s)
 			{
 				master.Connection = s;
-				startStopCeckBoxh.Enabled = s != null;
+				startStopCheckBox.Enabled = s != null;
 			};
 			requestBox.Width = replyBox.Width = valuesBox.Width = 250;
 			replyBox.ReadOnly = true;
@@ -54,7 +54,7 @@ namespace DrareNo.SETLINE2
 			consoleUI.Dock = DockStyle.Fill;
 			Controls.Add(consoleUI);
 			Controls.Add(ControlRows.Build(
-				"Connection:", connectionComboBox, "Interframe (ms):", interframeUpDown, startStopCeckBoxh, null,
+				"Connection:", connectionComboBox, "Interframe (ms):", interframeUpDown, startStopCheckBox, null,
 				"Request (hex):", requestBox, ControlRows.Button("Send", execute), "Reply:", replyBox, null,
 				"Address:", addressUpDown, "Count:", countUpDown, "Values:", valuesBox,
 				Button("Read float", ReadOneFloat), Button("Read floats", ReadFloats),

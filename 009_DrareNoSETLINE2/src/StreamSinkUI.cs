@@ -81,8 +81,8 @@ namespace DrareNo.SETLINE2
             this.startStopCheckBox.Text = "Start";
             this.startStopCheckBox.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.startStopCheckBox.UseVisualStyleBackColor = true;
-            this.startStopCheckBox.Click += new System.EventHandler(this.startStopCeckBoxh_Click);
-            this.startStopCheckBox.CheckedChanged += new System.EventHandler(this.startStopCeckBoxh_CheckedChanged);
+            this.startStopCheckBox.Click += new System.EventHandler(this.startStopCheckBox_Click);
+            this.startStopCheckBox.CheckedChanged += new System.EventHandler(this.startStopCheckBox_CheckedChanged);
             // 
             // label1
             // 
@@ -142,7 +142,7 @@ namespace DrareNo.SETLINE2
         /// AutoCheck is off, so a click never flips Checked. Checked is read as "receiving": when
         /// set, a click stops the sink, otherwise it starts it.
         /// </summary>
-        private void startStopCeckBoxh_Click(object sender, EventArgs e)
+        private void startStopCheckBox_Click(object sender, EventArgs e)
         {
             // Disabled first so repeated clicks cannot issue another Start or Stop. In this class
             // only choosing a connection enables it again.
@@ -154,7 +154,7 @@ namespace DrareNo.SETLINE2
             }
         }
 
-        private void startStopCeckBoxh_CheckedChanged(object sender, EventArgs e)
+        private void startStopCheckBox_CheckedChanged(object sender, EventArgs e)
         {
         }
 
