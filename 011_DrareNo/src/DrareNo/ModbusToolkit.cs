@@ -460,7 +460,7 @@ namespace DrareNo
 			UShortToBytes (0, adu, 2) ;
 			UShortToBytes ((ushort) (pdu.Length + 1), adu, 4) ;
 			adu[6] = slave ;
-			Array.Copy (pdu, 0, adu, 7, pdu.Length) ;
+			Array.Copy (pdu, 0, adu, TcpPduOffset, pdu.Length) ;
 			return adu ;
 		}
 
@@ -469,11 +469,11 @@ namespace DrareNo
 			int CRC ;
 			byte[] tab ;
 			
-			tab = new byte[pdu.Length + 3] ;
+			tab = new byte[pdu.Length + SerialAduOverhead] ;
 			tab[0] = slave ;
 			
 			for(int i = 0; i < pdu.Length ; i++)
-				tab[1 + i] = pdu[i] ;
+				tab[SerialPduOffset + i] = pdu[i] ;
 
 			CRC =  Calcul_CRC16(tab, 0, 1+pdu.Length) ;
 			// The CRC goes on the wire low byte first, then high byte, unlike the big-endian data
@@ -529,13 +529,13 @@ namespace DrareNo
 			// The CRC covers everything except the last 2 bytes and is compared low byte first,
 			// mirroring SerialAdu.
 			int CRC = Calcul_CRC16 (adu, 0, adu.Length - 2) ;
-			byte temp = (byte) (CRC >> 8) ;
-			byte temp2 = (byte) (CRC - (temp * 256)) ;
-			if ((adu[adu.Length - 2] != temp2) || (adu[adu.Length - 1] != temp))
+			byte crcHigh = (byte) (CRC >> 8) ;
+			byte crcLow = (byte) (CRC - (crcHigh * 256)) ;
+			if ((adu[adu.Length - 2] != crcLow) || (adu[adu.Length - 1] != crcHigh))
 				throw new FormatException ("Bad CRC") ;
-			byte[] pdu = new byte [adu.Length - 3] ;
+			byte[] pdu = new byte [adu.Length - SerialAduOverhead] ;
 
-			for (int i = 0; i < adu.Length - 3; i++)
+			for (int i = 0; i < adu.Length - SerialAduOverhead; i++)
 				pdu[i] = adu[SerialPduOffset + i] ;
 
 			return pdu ;
