@@ -160,7 +160,7 @@ namespace DrareNo.SETLINE2
     byte[] request = ModbusToolkit.ReadHoldingRegistersRequest(0x2710, 0x01);
     byte[] pdu = ModbusToolkit.SerialAdu(255, request);
     stream.SendBytes(pdu, 0, pdu.Length);
-    byte[] response = stream.RecvBytes(3 + ModbusToolkit.ReadHoldingRegistersReplyLength(0x01));
+    byte[] response = stream.RecvBytes(ModbusToolkit.SerialAduOverhead + ModbusToolkit.ReadHoldingRegistersReplyLength(0x01));
     byte[] payload = ModbusToolkit.ParseSerialAdu(
       255, response);
 
@@ -178,7 +178,7 @@ namespace DrareNo.SETLINE2
      request = ModbusToolkit.ReadHoldingRegistersRequest(0x2710, 0x63);
      pdu = ModbusToolkit.SerialAdu(255, request);
      stream.SendBytes(pdu, 0, pdu.Length);
-     response = stream.RecvBytes(3 + ModbusToolkit.ReadHoldingRegistersReplyLength(0x63));
+     response = stream.RecvBytes(ModbusToolkit.SerialAduOverhead + ModbusToolkit.ReadHoldingRegistersReplyLength(0x63));
      payload = ModbusToolkit.ParseSerialAdu(255, response);
 
      // On an exception reply the whole frame is skipped, and a pending key press stays queued for
@@ -210,7 +210,7 @@ namespace DrareNo.SETLINE2
           addressForButton, 8, new byte[] { codeForButton } );
          pdu = ModbusToolkit.SerialAdu(255, request);
          stream.SendBytes(pdu, 0, pdu.Length);
-         response = stream.RecvBytes(3 + ModbusToolkit.ForceMultipleCoilsReplyLength());
+         response = stream.RecvBytes(ModbusToolkit.SerialAduOverhead + ModbusToolkit.ForceMultipleCoilsReplyLength());
          payload = ModbusToolkit.ParseSerialAdu(
           255, response);
 

@@ -419,7 +419,7 @@ namespace DrareNo.SETLINE2
 
   Connection.SendBytes(pdu, 0, pdu.Length);
   // The reply is read at a fixed length: the reply length plus 3 bytes of serial framing.
-  Connection.RecvBytes(ModbusToolkit.WriteMultipleRegistersReplyLength() + 3);
+  Connection.RecvBytes(ModbusToolkit.WriteMultipleRegistersReplyLength() + ModbusToolkit.SerialAduOverhead);
  }
 
  finally
@@ -446,7 +446,7 @@ namespace DrareNo.SETLINE2
    Connection.StartTransaction( );
 
    Connection.SendBytes(pdu, 0, pdu.Length);
-   Connection.RecvBytes(ModbusToolkit.ForceMultipleCoilsReplyLength() + 3);
+   Connection.RecvBytes(ModbusToolkit.ForceMultipleCoilsReplyLength() + ModbusToolkit.SerialAduOverhead);
   }
 
   finally
