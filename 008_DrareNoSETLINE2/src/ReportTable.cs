@@ -111,12 +111,12 @@ namespace DrareNo.SETLINE2
         /// every value to a specified regex pattern (currently) to find the 
         /// desired row.
         /// </summary>
-        /// <param name="regexPatten"></param>
+        /// <param name="regexPattern"></param>
         /// <returns></returns>
-        public ReportGroup FindRowByContent(string regexPatten)
+        public ReportGroup FindRowByContent(string regexPattern)
         {
             // The first row having any value that matches is returned, in row order.
-            Regex regex = new Regex(regexPatten);
+            Regex regex = new Regex(regexPattern);
             foreach (ReportGroup row in reportRows)
                 foreach (ReportValue value in row.Values)
                     if (regex.IsMatch(value.Title))
@@ -127,11 +127,11 @@ namespace DrareNo.SETLINE2
         /// FindRowsByContent is an extension of FindRowByContent, allowing
         /// mutiple similar rows to be found.
         /// </summary>
-        /// <param name="regexPattens"></param>
+        /// <param name="regexPatterns"></param>
         /// <returns></returns>
-        public ReportGroup[] FindRowsByContent(params string[] regexPattens)
+        public ReportGroup[] FindRowsByContent(params string[] regexPatterns)
         {
-            return FindRowsByContent(true, regexPattens);
+            return FindRowsByContent(true, regexPatterns);
         }
         /// <summary>
         /// A null pattern acts as a wildcard. A row is found only if every non-null pattern matches

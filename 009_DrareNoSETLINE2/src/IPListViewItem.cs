@@ -15,7 +15,7 @@ namespace DrareNo.SETLINE2
       ToolTipText = string.Format("{0}{1}{2}", ip.DisplayName, Environment.NewLine, ip.Description);
     }
 
-    internal InteractiveProperty Propterty
+    internal InteractiveProperty Property
     {
       get { return interactiveProperty; }
     }

@@ -9,17 +9,17 @@ namespace DrareNo.SETLINE2
 	{
 		public const string ACTIVITY_NAME = "welcome";
 		readonly WelcomeUI welcomeUI;
-		readonly string[] mruw;
+		readonly string[] mostRecentlyUsedWorkspaces;
 
 		public Welcome()
 		{
 			// The list is read once here, so workspaces used later in the session do not show on
 			// this page.
-			mruw = MainWindow.ReadMostRecentlyUsedWorkspaces();
+			mostRecentlyUsedWorkspaces = MainWindow.ReadMostRecentlyUsedWorkspaces();
 			welcomeUI = new WelcomeUI(this);
 		}
 
-		public string[] MostRecentlyUsedWorkspaces { get { return mruw; } }
+		public string[] MostRecentlyUsedWorkspaces { get { return mostRecentlyUsedWorkspaces; } }
 		protected override void WriteXML(string dstFile, StreamWriter output)
 		{
 		}

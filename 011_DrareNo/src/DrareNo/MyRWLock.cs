@@ -34,7 +34,7 @@ namespace DrareNo
         /// Throws TimeoutException if the lock isn't granted within the timeout. The waiting count
         /// is undone first, so release paths don't hand a permit to a writer that left.
         /// </summary>
-        public void AcquireWriterLock(int milliseconsTimeout)
+        public void AcquireWriterLock(int millisecondsTimeout)
         {
             if (_CriticalSectionIsFree_)
             {
@@ -47,7 +47,7 @@ namespace DrareNo
                 // exitContext true leaves the synchronization domain while blocked. Without it, no
                 // other thread could enter to call a Release method and the wait could never be
                 // signalled.
-                if (writersQueue.WaitOne(milliseconsTimeout, true) == false)
+                if (writersQueue.WaitOne(millisecondsTimeout, true) == false)
                 {
                     WritersWaitingToAcquireWriterLock--;
                     throw new TimeoutException();

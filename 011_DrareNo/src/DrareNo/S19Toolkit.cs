@@ -72,17 +72,17 @@ namespace DrareNo
 						// there are count-3 data bytes, which is 2*count-6 hex characters. For
 						// example, count 0x13 (19) gives 16 data bytes. The checksum is verified
 						// before the data is passed on.
-						string sbdata = record.Substring (8, 2 * bytecount - 6) ;
-						string sped = record.Substring (record.Length - 2,2) ;
+						string dataHex = record.Substring (8, 2 * bytecount - 6) ;
+						string checksumHex = record.Substring (record.Length - 2,2) ;
 					
-						byte[] data = new byte[sbdata.Length / 2] ;
+						byte[] data = new byte[dataHex.Length / 2] ;
 						for (int i = 0; i < data.Length; i++)
-							data[i] = byte.Parse (sbdata.Substring (2 * i, 2), System.Globalization.NumberStyles.HexNumber) ;
+							data[i] = byte.Parse (dataHex.Substring (2 * i, 2), System.Globalization.NumberStyles.HexNumber) ;
 
 						byte sum = (byte) (bytecount + addr + (addr >> 8)) ;
 						foreach (byte b in data)
 							sum += b ;
-						if ((byte) ~sum != byte.Parse (sped, System.Globalization.NumberStyles.HexNumber))
+						if ((byte) ~sum != byte.Parse (checksumHex, System.Globalization.NumberStyles.HexNumber))
 							return false ;
 
 						if (update != null)
