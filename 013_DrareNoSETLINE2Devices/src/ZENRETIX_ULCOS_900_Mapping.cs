@@ -247,7 +247,7 @@ namespace DrareNo.SETLINE2.Devices
             // The decimal raw value is narrowed to the 32-bit float the register pair holds, so
             // digits beyond float precision are lost. Register 138 is byte 18 of alarm 1's block
             // (129 + 9).
-            var v = (float)(decimal)device.Alarms[1].HysteresisAmplitudeProperty.RawValue;
+            var v = (float)device.Alarms[1].HysteresisAmplitudeProperty.RawValue;
             WriteOneFloat(v, 138);
         }
 
@@ -300,13 +300,13 @@ namespace DrareNo.SETLINE2.Devices
 
         private void AL1_AlarmThreshold1Property_PropertyWritten(object sender, EventArgs argsr)
         {
-            var v = (float)(decimal)device.Alarms[1].AlarmThreshold1Property.RawValue;
+            var v = (float)device.Alarms[1].AlarmThreshold1Property.RawValue;
             WriteOneFloat(v, 134);
         }
 
         private void AL1_AlarmThreshold2Property_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.Alarms[1].AlarmThreshold2Property.RawValue;
+            var v = (float)device.Alarms[1].AlarmThreshold2Property.RawValue;
             WriteOneFloat(v, 136);
         }
 
@@ -357,7 +357,7 @@ namespace DrareNo.SETLINE2.Devices
         /// </summary>
         private void AL2_HysteresisAmplitudeProperty_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.Alarms[2].HysteresisAmplitudeProperty.RawValue;
+            var v = (float)device.Alarms[2].HysteresisAmplitudeProperty.RawValue;
             WriteOneFloat(v, 149);
         }
 
@@ -406,13 +406,13 @@ namespace DrareNo.SETLINE2.Devices
 
         private void AL2_AlarmThreshold1Property_PropertyWritten(object sender, EventArgs argsr)
         {
-            var v = (float)(decimal)device.Alarms[2].AlarmThreshold1Property.RawValue;
+            var v = (float)device.Alarms[2].AlarmThreshold1Property.RawValue;
             WriteOneFloat(v, 145);
         }
 
         private void AL2_AlarmThreshold2Property_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.Alarms[2].AlarmThreshold2Property.RawValue;
+            var v = (float)device.Alarms[2].AlarmThreshold2Property.RawValue;
             WriteOneFloat(v, 147);
         }
 
@@ -483,12 +483,12 @@ namespace DrareNo.SETLINE2.Devices
 
         private void AO1_HigherInputProperty_PropertyWritten(object sender, EventArgs args)
         {
-            WriteOneFloat((float)(decimal)device.AnalogOutputs[1].HigherInputProperty.RawValue, 106);
+            WriteOneFloat((float)device.AnalogOutputs[1].HigherInputProperty.RawValue, 106);
         }
 
         private void AO1_LowerInputProperty_PropertyWritten(object sender, EventArgs args)
         {
-            WriteOneFloat((float)(decimal)device.AnalogOutputs[1].LowerInputProperty.RawValue, 104);
+            WriteOneFloat((float)device.AnalogOutputs[1].LowerInputProperty.RawValue, 104);
         }
 
         /// <summary>
@@ -507,25 +507,25 @@ namespace DrareNo.SETLINE2.Devices
 
         private void AO1_LowerOutputLimitProperty_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.AnalogOutputs[1].LowerOutputLimitProperty.RawValue;
+            var v = (float)device.AnalogOutputs[1].LowerOutputLimitProperty.RawValue;
             WriteOneFloat(v, 110);
         }
 
         private void AO1_HigherOutputLimitProperty_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.AnalogOutputs[1].HigherOutputLimitProperty.RawValue;
+            var v = (float)device.AnalogOutputs[1].HigherOutputLimitProperty.RawValue;
             WriteOneFloat(v, 112);
         }
 
         private void AO1_OutputLowerCaliberProperty_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.AnalogOutputs[1].OutputLowerCaliberProperty.RawValue;
+            var v = (float)device.AnalogOutputs[1].OutputLowerCaliberProperty.RawValue;
             WriteOneFloat(v, 100);
         }
 
         private void AO1_OutputHigherCaliberProperty_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.AnalogOutputs[1].OutputHigherCaliberProperty.RawValue;
+            var v = (float)device.AnalogOutputs[1].OutputHigherCaliberProperty.RawValue;
             WriteOneFloat(v, 102);
         }
 
@@ -553,12 +553,12 @@ namespace DrareNo.SETLINE2.Devices
 
         private void AO2_HigherInputProperty_PropertyWritten(object sender, EventArgs args)
         {
-            WriteOneFloat((float)(decimal)device.AnalogOutputs[2].HigherInputProperty.RawValue, 121);
+            WriteOneFloat((float)device.AnalogOutputs[2].HigherInputProperty.RawValue, 121);
         }
 
         private void AO2_LowerInputProperty_PropertyWritten(object sender, EventArgs args)
         {
-            WriteOneFloat((float)(decimal)device.AnalogOutputs[2].LowerInputProperty.RawValue, 119);
+            WriteOneFloat((float)device.AnalogOutputs[2].LowerInputProperty.RawValue, 119);
         }
 
         /// <summary>
@@ -577,25 +577,25 @@ namespace DrareNo.SETLINE2.Devices
 
         private void AO2_LowerOutputLimitProperty_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.AnalogOutputs[2].LowerOutputLimitProperty.RawValue;
+            var v = (float)device.AnalogOutputs[2].LowerOutputLimitProperty.RawValue;
             WriteOneFloat(v, 125);
         }
 
         private void AO2_HigherOutputLimitProperty_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.AnalogOutputs[2].HigherOutputLimitProperty.RawValue;
+            var v = (float)device.AnalogOutputs[2].HigherOutputLimitProperty.RawValue;
             WriteOneFloat(v, 127);
         }
 
         private void AO2_OutputLowerCaliberProperty_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.AnalogOutputs[2].OutputLowerCaliberProperty.RawValue;
+            var v = (float)device.AnalogOutputs[2].OutputLowerCaliberProperty.RawValue;
             WriteOneFloat(v, 115);
         }
 
         private void AO2_OutputHigherCaliberProperty_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.AnalogOutputs[2].OutputHigherCaliberProperty.RawValue;
+            var v = (float)device.AnalogOutputs[2].OutputHigherCaliberProperty.RawValue;
             WriteOneFloat(v, 117);
         }
 
@@ -688,39 +688,39 @@ namespace DrareNo.SETLINE2.Devices
 
         private void FormattedValueHigherLimitProperty_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.AnalogInput.FormattedValueHigherLimitProperty.RawValue;
+            var v = (float)device.AnalogInput.FormattedValueHigherLimitProperty.RawValue;
             // Register 40 is byte 80, input block byte 26, the formatted higher limit.
             WriteOneFloat(v, 40);
         }
 
         private void FormattedValueLowerLimitProperty_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.AnalogInput.FormattedValueLowerLimitProperty.RawValue;
+            var v = (float)device.AnalogInput.FormattedValueLowerLimitProperty.RawValue;
             WriteOneFloat(v, 38);
         }
 
         private void MeasuredValueHigherCaliberProperty_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.AnalogInput.MeasuredValueHigherCaliberProperty.RawValue;
+            var v = (float)device.AnalogInput.MeasuredValueHigherCaliberProperty.RawValue;
             WriteOneFloat(v, 36);
         }
 
         private void MeasuredValueLowerCaliberProperty_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.AnalogInput.MeasuredValueLowerCaliberProperty.RawValue;
+            var v = (float)device.AnalogInput.MeasuredValueLowerCaliberProperty.RawValue;
             // Register 34 is byte 68, input block byte 14, the first float of that block.
             WriteOneFloat(v, 34);
         }
 
         private void FormattedValueOffsetProperty_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.AnalogInput.FormattedValueOffsetProperty.RawValue;
+            var v = (float)device.AnalogInput.FormattedValueOffsetProperty.RawValue;
             WriteOneFloat(v, 44);
         }
 
         private void FormattedValueCutOffProperty_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.AnalogInput.CutOffValueProperty.RawValue;
+            var v = (float)device.AnalogInput.CutOffValueProperty.RawValue;
             WriteOneFloat(v, 42);
         }
 
@@ -732,7 +732,7 @@ namespace DrareNo.SETLINE2.Devices
 
         private void SimulatedValueProperty_PropertyWritten(object sender, EventArgs args)
         {
-            var v = (float)(decimal)device.AnalogInput.SimulatedValueProperty.RawValue;
+            var v = (float)device.AnalogInput.SimulatedValueProperty.RawValue;
             // Register 97 is byte 194, offset 0x30 of the live block that ReadAllVariables reads
             // from register 0x49.
             WriteOneFloat(v, 97);
@@ -1001,12 +1001,12 @@ namespace DrareNo.SETLINE2.Devices
             regs[11] = device.AnalogInput.ExternalColdJunctionCompensationProperty.Value ? (byte)1 : (byte)0;
             regs[12] = device.AnalogInput.CutOffEnabledProperty.Value ? (byte)1 : (byte)0;
             regs[13] = (byte)device.AnalogInput.FormattedValueFilterProperty.Value;
-            ModbusToolkit.FloatToBytes((float)(decimal)device.AnalogInput.MeasuredValueLowerCaliberProperty.RawValue, regs, 14);
-            ModbusToolkit.FloatToBytes((float)(decimal)device.AnalogInput.MeasuredValueHigherCaliberProperty.RawValue, regs, 18);
-            ModbusToolkit.FloatToBytes((float)(decimal)device.AnalogInput.FormattedValueLowerLimitProperty.RawValue, regs, 22);
-            ModbusToolkit.FloatToBytes((float)(decimal)device.AnalogInput.FormattedValueHigherLimitProperty.RawValue, regs, 26);
-            ModbusToolkit.FloatToBytes((float)(decimal)device.AnalogInput.CutOffValueProperty.RawValue, regs, 30);
-            ModbusToolkit.FloatToBytes((float)(decimal)device.AnalogInput.FormattedValueOffsetProperty.RawValue, regs, 34);
+            ModbusToolkit.FloatToBytes((float)device.AnalogInput.MeasuredValueLowerCaliberProperty.RawValue, regs, 14);
+            ModbusToolkit.FloatToBytes((float)device.AnalogInput.MeasuredValueHigherCaliberProperty.RawValue, regs, 18);
+            ModbusToolkit.FloatToBytes((float)device.AnalogInput.FormattedValueLowerLimitProperty.RawValue, regs, 22);
+            ModbusToolkit.FloatToBytes((float)device.AnalogInput.FormattedValueHigherLimitProperty.RawValue, regs, 26);
+            ModbusToolkit.FloatToBytes((float)device.AnalogInput.CutOffValueProperty.RawValue, regs, 30);
+            ModbusToolkit.FloatToBytes((float)device.AnalogInput.FormattedValueOffsetProperty.RawValue, regs, 34);
             // 0x13 = 19 registers, which is the 38 bytes built above.
             WriteRegisters(0x1B, 0x13, regs);
             WriteProcessInputSegments(device.AnalogInput.ProcessInputSegmentsProperty, 2768, 174);
@@ -1071,9 +1071,9 @@ namespace DrareNo.SETLINE2.Devices
             // MemorizedAlarmStateProperty.
             regs[9] = 0;
 
-            ModbusToolkit.FloatToBytes((float)(decimal)device.Alarms[alarmId].AlarmThreshold1Property.RawValue, regs, 10);
-            ModbusToolkit.FloatToBytes((float)(decimal)device.Alarms[alarmId].AlarmThreshold2Property.RawValue, regs, 14);
-            ModbusToolkit.FloatToBytes((float)(decimal)device.Alarms[alarmId].HysteresisAmplitudeProperty.RawValue, regs, 18);
+            ModbusToolkit.FloatToBytes((float)device.Alarms[alarmId].AlarmThreshold1Property.RawValue, regs, 10);
+            ModbusToolkit.FloatToBytes((float)device.Alarms[alarmId].AlarmThreshold2Property.RawValue, regs, 14);
+            ModbusToolkit.FloatToBytes((float)device.Alarms[alarmId].HysteresisAmplitudeProperty.RawValue, regs, 18);
             WriteRegisters(0x81 + ((alarmId - 1) * 0xB), 0xB, regs);
         }
 
@@ -1128,15 +1128,15 @@ namespace DrareNo.SETLINE2.Devices
             // stays 0.
             byte[] regs = new byte[0x1E];
             regs[0] = (byte)device.AnalogOutputs[analogOutputId].OutputCaliberProperty.Value;
-            ModbusToolkit.FloatToBytes((float)(decimal)device.AnalogOutputs[analogOutputId].OutputLowerCaliberProperty.RawValue, regs, 2);
-            ModbusToolkit.FloatToBytes((float)(decimal)device.AnalogOutputs[analogOutputId].OutputHigherCaliberProperty.RawValue, regs, 6);
-            ModbusToolkit.FloatToBytes((float)(decimal)device.AnalogOutputs[analogOutputId].LowerInputProperty.RawValue, regs, 10);
-            ModbusToolkit.FloatToBytes((float)(decimal)device.AnalogOutputs[analogOutputId].HigherInputProperty.RawValue, regs, 14);
+            ModbusToolkit.FloatToBytes((float)device.AnalogOutputs[analogOutputId].OutputLowerCaliberProperty.RawValue, regs, 2);
+            ModbusToolkit.FloatToBytes((float)device.AnalogOutputs[analogOutputId].OutputHigherCaliberProperty.RawValue, regs, 6);
+            ModbusToolkit.FloatToBytes((float)device.AnalogOutputs[analogOutputId].LowerInputProperty.RawValue, regs, 10);
+            ModbusToolkit.FloatToBytes((float)device.AnalogOutputs[analogOutputId].HigherInputProperty.RawValue, regs, 14);
             regs[18] = device.AnalogOutputs[analogOutputId].OutputLimitationProperty.Value ? (byte)1 : (byte)0;
             regs[19] = device.AnalogOutputs[analogOutputId].MemorizeLastValueProperty.Value ? (byte)1 : (byte)0;
             ModbusToolkit.UShortToBytes((ushort)device.AnalogOutputs[analogOutputId].FallbackValueProperty.RawValue, regs, 20);
-            ModbusToolkit.FloatToBytes((float)(decimal)device.AnalogOutputs[analogOutputId].LowerOutputLimitProperty.RawValue, regs, 22);
-            ModbusToolkit.FloatToBytes((float)(decimal)device.AnalogOutputs[analogOutputId].HigherOutputLimitProperty.RawValue, regs, 26);
+            ModbusToolkit.FloatToBytes((float)device.AnalogOutputs[analogOutputId].LowerOutputLimitProperty.RawValue, regs, 22);
+            ModbusToolkit.FloatToBytes((float)device.AnalogOutputs[analogOutputId].HigherOutputLimitProperty.RawValue, regs, 26);
 
             // The buffer is built before the id is checked. An id other than 1 or 2 throws without
             // writing anything.

@@ -227,7 +227,7 @@ namespace DrareNo
                     continue;
 
                 Size s = new Size();                
-                s.Width = (int)c.PreferredSize.Width;
+                s.Width = c.PreferredSize.Width;
                 s.Height = slavePanel.Height - c.Margin.Top - c.Margin.Bottom;
 
                 c.Size = s;
@@ -235,8 +235,6 @@ namespace DrareNo
                 c.Location = new Point(totalWidth + c.Margin.Left , c.Margin.Top);
                 totalWidth += c.Width + c.Margin.Left + c.Margin.Right;
             }
-
-            totalWidth = (int)totalWidth;
 
             slavePanel.Size = new Size(totalWidth, this.Height);
             SetWidthOverflow(totalWidth > this.ClientSize.Width);
