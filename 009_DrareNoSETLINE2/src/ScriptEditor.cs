@@ -198,9 +198,8 @@ namespace DrareNo.SETLINE2
             o.AppendLine("Implements DrareNo.SETLINE2.ScriptInterface");
             o.AppendLine();
 
-            foreach (InteractiveObject i in interactiveObjects)
+            foreach (InteractiveObject io in interactiveObjects)
             {
-                InteractiveObject io = (InteractiveObject)i;
                 // The compacted alias is the VB variable name. The raw alias is used below as the
                 // ioList.get key and in the error text.
                 o.AppendLine(String.Format("DIM {0} AS {1} = Nothing", Comply(io.Alias), io.GetType().Name));
@@ -213,10 +212,8 @@ namespace DrareNo.SETLINE2
             o.AppendLine();
 
             o.AppendLine("Public Sub Initialize( ioList As IOList, title As string, dir As string) Implements ScriptInterface.Initialize");
-            foreach (InteractiveObject i in interactiveObjects)
+            foreach (InteractiveObject io in interactiveObjects)
             {
-                InteractiveObject io = (InteractiveObject)i;
-
                 o.AppendLine(String.Format("    {0} = ioList.get(\"{1}\")", Comply(io.Alias), io.Alias));
                 o.AppendLine(String.Format("    If {0} Is Nothing Then", Comply(io.Alias)));
                 o.AppendLine(String.Format("        Throw New DeviceNotFoundException(\"{0}\")", io.Alias));
@@ -230,9 +227,8 @@ namespace DrareNo.SETLINE2
             o.AppendLine();
 
             o.AppendLine("Public Sub CleanUp( ioList As IOList, success AS Boolean ) Implements ScriptInterface.CleanUp");
-            foreach (InteractiveObject i in interactiveObjects)
+            foreach (InteractiveObject io in interactiveObjects)
             {
-                InteractiveObject io = (InteractiveObject)i;
                 // Each device is taken offline in its own Try, so one failure does not leave the
                 // remaining devices online.
                 o.AppendLine(String.Format("    Try"));
@@ -496,7 +492,7 @@ namespace DrareNo.SETLINE2
                                 // The console is also in interactiveObjects, because the
                                 // constructor adds it. Its state is left alone because it carries
                                 // the ACTIVE run state set above.
-                                if (io != (InteractiveObject)console)
+                                if (io != console)
                                 {
                                     io.ClearState();
                                 }
@@ -553,7 +549,7 @@ namespace DrareNo.SETLINE2
 
             foreach (InteractiveObject io in interactiveObjects)
             {
-                if (io != (InteractiveObject)console)
+                if (io != console)
                 {
                     // Devices are saved by DisplayName only, and ImportContext looks them up by
                     // that name. A project therefore reloads only where a device with the same
