@@ -125,7 +125,7 @@ namespace DrareNo.SETLINE2.Devices
                 this.output1UnitLabel.Text = u;
             }));
 
-            ((SupervChartPrototype)outputs[0]).UpdateUnit(u);
+            outputs[0].UpdateUnit(u);
         }
 
         void Output2CaliberProperty_PropertyUpdated(object sender, EventArgs e)
@@ -136,7 +136,7 @@ namespace DrareNo.SETLINE2.Devices
                 this.output2UnitLabel.Text = u;
             }));
 
-            ((SupervChartPrototype)outputs[1]).UpdateUnit(u);
+            outputs[1].UpdateUnit(u);
         }
 
         void UpdateUnitLabels(string displayed)
@@ -156,9 +156,9 @@ namespace DrareNo.SETLINE2.Devices
 			else
 				UpdateUnitLabels(displayUnit);
 
-            ((SupervChartPrototype)input1Current).UpdateUnit(displayUnit);
+            input1Current.UpdateUnit(displayUnit);
             // The alarm charts plot the analog input value, so they take the input's display unit.
-            foreach (SupervAlarmPrototype a in this.alarms) { ((SupervChartPrototype)a).UpdateUnit(displayUnit); }
+            foreach (SupervAlarmPrototype a in this.alarms) { a.UpdateUnit(displayUnit); }
 		}
 
         void InitializeCharts()

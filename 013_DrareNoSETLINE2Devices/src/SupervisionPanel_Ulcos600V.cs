@@ -107,7 +107,7 @@ namespace DrareNo.SETLINE2.Devices {
             {
                 output1UnitLabel.Text = u;
             }));
-            ((SupervChartPrototype)this.outputs[0]).UpdateUnit(u);
+            this.outputs[0].UpdateUnit(u);
         }
 
         private void Output2CaliberProperty_PropertyUpdated(object sender, EventArgs e)
@@ -117,7 +117,7 @@ namespace DrareNo.SETLINE2.Devices {
             {
                 output2UnitLabel.Text = u;
             }));
-            ((SupervChartPrototype)this.outputs[1]).UpdateUnit(u);
+            this.outputs[1].UpdateUnit(u);
         }
 
         private void UpdateUnitLabels(string displayed) {
@@ -147,9 +147,9 @@ namespace DrareNo.SETLINE2.Devices {
             } else {
                 this.UpdateUnitLabels(displayUnit);
             }
-            ((SupervChartPrototype)input1Voltage).UpdateUnit(displayUnit);
+            input1Voltage.UpdateUnit(displayUnit);
             foreach (SupervAlarmPrototype alarm in alarms) {
-                ((SupervChartPrototype)alarm).UpdateUnit(displayUnit);
+                alarm.UpdateUnit(displayUnit);
             }
         }
 

@@ -381,14 +381,14 @@ namespace DrareNo.SETLINE2.Devices
 			// The label text is marshalled to the UI thread. The chart unit is updated on the
 			// calling thread.
 			output1UnitLabel.BeginInvoke(new MethodInvoker(() => { output1UnitLabel.Text = u; }));
-			((SupervChartPrototype)outputs[0]).UpdateUnit(u);
+			outputs[0].UpdateUnit(u);
 		}
 
 		private void Output2CaliberProperty_PropertyUpdated(object sender, EventArgs e)
 		{
 			string u = ulcos.AnalogOutputs[2].CaliberUnit;
 			output2UnitLabel.BeginInvoke(new MethodInvoker(() => { output2UnitLabel.Text = u; }));
-			((SupervChartPrototype)outputs[1]).UpdateUnit(u);
+			outputs[1].UpdateUnit(u);
 		}
 
 		void UpdateUnitLabels(string measured, string displayed)
@@ -419,13 +419,13 @@ namespace DrareNo.SETLINE2.Devices
 			else
 				UpdateUnitLabels(measuredUnit, displayUnit);
 
-			((SupervChartPrototype)input1Measure).UpdateUnit(measuredUnit);
-			((SupervChartPrototype)input1Display).UpdateUnit(displayUnit);
+			input1Measure.UpdateUnit(measuredUnit);
+			input1Display.UpdateUnit(displayUnit);
 
 			// Alarm charts plot the formatted (or simulated) value, so they take the display unit,
 			// not the measured one.
 			foreach(SupervAlarmPrototype a in alarms)
-				((SupervChartPrototype)a).UpdateUnit(displayUnit);
+				a.UpdateUnit(displayUnit);
 		}
 		
 		/// <summary>
@@ -634,15 +634,15 @@ namespace DrareNo.SETLINE2.Devices
 			List<ChartView> l = new List<ChartView>();
 
 			// Order: measured value, display value, then alarms, then outputs.
-			l.Add(((SupervChartPrototype)input1Measure).ChartView);
-			l.Add(((SupervChartPrototype)input1Display).ChartView);
+			l.Add(input1Measure.ChartView);
+			l.Add(input1Display.ChartView);
 			foreach(SupervAlarmPrototype a  in alarms)
 			{
-				l.Add(((SupervChartPrototype)a).ChartView);
+				l.Add(a.ChartView);
 			}
 			foreach (SupervOutputPrototype o in outputs)
 			{
-				l.Add(((SupervChartPrototype)o).ChartView);
+				l.Add(o.ChartView);
 			}
 
 			return l;
@@ -650,48 +650,48 @@ namespace DrareNo.SETLINE2.Devices
 
 		protected override void UpdateCurrentValues()
 		{
-			((SupervChartPrototype)input1Measure).UpdateValue(mesurePhysiqueTextBox);
+			input1Measure.UpdateValue(mesurePhysiqueTextBox);
 			// The display chart also fills the min and max boxes. The other charts fill one box
 			// each.
 			input1Display.UpdateValue(valeurAffichageTextBox, minAffichageTextBox, maxAffichageTextBox);
 			// Output boxes are filled only for the outputs that have a chart (one or two).
 			if (outputs.Length >= 1)
 			{
-				((SupervChartPrototype)outputs[0]).UpdateValue(output1TextBox);
+				outputs[0].UpdateValue(output1TextBox);
 			}
 			if (outputs.Length >= 2)
 			{
-				((SupervChartPrototype)outputs[1]).UpdateValue(output2TextBox);
+				outputs[1].UpdateValue(output2TextBox);
 			}
 		}
 
 		public override void Start(decimal period_s, decimal window)
 		{
 			base.Start(period_s, window);
-			((SupervChartPrototype)input1Measure).Start(period_s, window);
-			((SupervChartPrototype)input1Display).Start(period_s, window);
+			input1Measure.Start(period_s, window);
+			input1Display.Start(period_s, window);
 			foreach(SupervAlarmPrototype a  in alarms)
 			{
-				((SupervChartPrototype)a).Start(period_s, window);
+				a.Start(period_s, window);
 			}
 			foreach (SupervOutputPrototype o in outputs)
 			{
-				((SupervChartPrototype)o).Start(period_s, window);
+				o.Start(period_s, window);
 			}
 		}
 
 		public override void Clear()
 		{
 			base.Clear();
-			((SupervChartPrototype)input1Measure).Clear();
-			((SupervChartPrototype)input1Display).Clear();
+			input1Measure.Clear();
+			input1Display.Clear();
 			foreach(SupervAlarmPrototype a  in alarms)
 			{
-				((SupervChartPrototype)a).Clear();
+				a.Clear();
 			}
 			foreach (SupervOutputPrototype o in outputs)
 			{
-				((SupervChartPrototype)o).Clear();
+				o.Clear();
 			}
 		}
 
@@ -702,15 +702,15 @@ namespace DrareNo.SETLINE2.Devices
 			// Math.Round uses banker's rounding, so 12.6 s gives 13 and 2.5 s gives 2. Charts only
 			// ever see whole seconds.
 			decimal seconds = (decimal)Math.Round(diff.TotalSeconds);
-			((SupervChartPrototype)input1Measure).BreakChart(seconds);
-			((SupervChartPrototype)input1Display).BreakChart(seconds);
+			input1Measure.BreakChart(seconds);
+			input1Display.BreakChart(seconds);
 			foreach(SupervAlarmPrototype a  in alarms)
 			{
-				((SupervChartPrototype)a).BreakChart(seconds);
+				a.BreakChart(seconds);
 			}
 			foreach (SupervOutputPrototype o in outputs)
 			{
-				((SupervChartPrototype)o).BreakChart(seconds);
+				o.BreakChart(seconds);
 			}
 		}
 
@@ -720,15 +720,15 @@ namespace DrareNo.SETLINE2.Devices
 			TimeSpan diff = now - startTime;
 			// Same whole-second rounding as Break, so breaks and points share one time base.
 			decimal seconds = (decimal)Math.Round(diff.TotalSeconds);
-			((SupervChartPrototype)input1Measure).UpdateChart(seconds);
-			((SupervChartPrototype)input1Display).UpdateChart(seconds);
+			input1Measure.UpdateChart(seconds);
+			input1Display.UpdateChart(seconds);
 			foreach(SupervAlarmPrototype a  in alarms)
 			{
-				((SupervChartPrototype)a).UpdateChart(seconds);
+				a.UpdateChart(seconds);
 			}
 			foreach (SupervOutputPrototype o in outputs)
 			{
-				((SupervChartPrototype)o).UpdateChart(seconds);
+				o.UpdateChart(seconds);
 			}
 		}
 
@@ -823,15 +823,15 @@ namespace DrareNo.SETLINE2.Devices
 				time = time.AddSeconds((double)timestamp);
 				line.SetValue("abs_time", time.ToString());
 
-				((SupervChartPrototype)input1Measure).UpdateReport(line, i);
-				((SupervChartPrototype)input1Display).UpdateReport(line, i);
+				input1Measure.UpdateReport(line, i);
+				input1Display.UpdateReport(line, i);
 				foreach(SupervAlarmPrototype a  in alarms)
 				{
-					((SupervChartPrototype)a).UpdateReport(line, i);
+					a.UpdateReport(line, i);
 				}
 				foreach (SupervOutputPrototype o in outputs)
 				{
-					((SupervChartPrototype)o).UpdateReport(line, i);
+					o.UpdateReport(line, i);
 				}
 			}
 
@@ -925,12 +925,12 @@ namespace DrareNo.SETLINE2.Devices
 
 		protected override void DisposeCharts()
 		{
-			((SupervChartPrototype)input1Measure).Dispose();
-			((SupervChartPrototype)input1Display).Dispose();
+			input1Measure.Dispose();
+			input1Display.Dispose();
 			foreach(SupervAlarmPrototype al in alarms)
-				((SupervChartPrototype)al).Dispose();
+				al.Dispose();
 			foreach (SupervOutputPrototype o in outputs)
-				((SupervChartPrototype)o).Dispose();
+				o.Dispose();
 			// Each prototype is disposed before the base releases its own chart resources.
 			base.DisposeCharts();
 		}

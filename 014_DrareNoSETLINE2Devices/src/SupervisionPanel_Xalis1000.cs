@@ -514,7 +514,7 @@ namespace DrareNo.SETLINE2.Devices
                 this.output1UnitLabel.Text = unit;
             }));
 
-            ((SupervChartPrototype)this.outputs[0]).UpdateUnit(unit);
+            this.outputs[0].UpdateUnit(unit);
         }
 
         private void Output2CaliberProperty_PropertyUpdated(object sender, EventArgs e)
@@ -526,7 +526,7 @@ namespace DrareNo.SETLINE2.Devices
                 this.output2UnitLabel.Text = unit;
             }));
 
-            ((SupervChartPrototype)this.outputs[1]).UpdateUnit(unit);
+            this.outputs[1].UpdateUnit(unit);
         }
 
         private void UpdateUnitLabels(string measured, string displayed)
@@ -563,11 +563,11 @@ namespace DrareNo.SETLINE2.Devices
 
 
             // notify charts
-            ((SupervChartPrototype)this.input1Measure).UpdateUnit(measuredUnit);
-            ((SupervChartPrototype)this.input1Display).UpdateUnit(displayUnit);
+            this.input1Measure.UpdateUnit(measuredUnit);
+            this.input1Display.UpdateUnit(displayUnit);
             // Alarm charts plot the formatted or simulated input value, so they take the display
             // unit, not the measured one.
-            foreach (var alarm in this.alarms) ((SupervChartPrototype)alarm).UpdateUnit(displayUnit);
+            foreach (var alarm in this.alarms) alarm.UpdateUnit(displayUnit);
         }
         #endregion
 
@@ -669,20 +669,20 @@ namespace DrareNo.SETLINE2.Devices
         protected override List<ChartView> GetChartViews()
         {
             List<ChartView> list = new List<ChartView>();
-            list.Add(((SupervChartPrototype)this.input1Measure).ChartView);
-            list.Add(((SupervChartPrototype)this.input1Display).ChartView);
+            list.Add(this.input1Measure.ChartView);
+            list.Add(this.input1Display.ChartView);
 
             SupervAlarmPrototype[] array = this.alarms;
             for (int i = 0; i < array.Length; i++)
             {
                 SupervAlarmPrototype supervAlarmPrototype = array[i];
-                list.Add(((SupervChartPrototype)supervAlarmPrototype).ChartView);
+                list.Add(supervAlarmPrototype.ChartView);
             }
             SupervOutputPrototype[] array2 = this.outputs;
             for (int i = 0; i < array2.Length; i++)
             {
                 SupervOutputPrototype supervOutputPrototype = array2[i];
-                list.Add(((SupervChartPrototype)supervOutputPrototype).ChartView);
+                list.Add(supervOutputPrototype.ChartView);
             }
             return list;
         }
@@ -694,7 +694,7 @@ namespace DrareNo.SETLINE2.Devices
         protected override void UpdateCurrentValues()
         {
             // update the charts
-            ((SupervChartPrototype)this.input1Measure).UpdateValue(this.mesurePhysiqueTextBox);
+            this.input1Measure.UpdateValue(this.mesurePhysiqueTextBox);
             this.input1Display.UpdateValue(this.valeurAffichageTextBox, this.minAffichageTextBox, this.maxAffichageTextBox);
 
             if (xalis.AnalogOutputsCount >= 1)
@@ -711,19 +711,19 @@ namespace DrareNo.SETLINE2.Devices
         {
             base.Start(period_s, window);
 
-            ((SupervChartPrototype)this.input1Measure).Start(period_s, window);
-            ((SupervChartPrototype)this.input1Display).Start(period_s, window);
+            this.input1Measure.Start(period_s, window);
+            this.input1Display.Start(period_s, window);
             SupervAlarmPrototype[] array = this.alarms;
             for (int i = 0; i < array.Length; i++)
             {
                 SupervAlarmPrototype supervAlarmPrototype = array[i];
-                ((SupervChartPrototype)supervAlarmPrototype).Start(period_s, window);
+                supervAlarmPrototype.Start(period_s, window);
             }
             SupervOutputPrototype[] array2 = this.outputs;
             for (int i = 0; i < array2.Length; i++)
             {
                 SupervOutputPrototype supervOutputPrototype = array2[i];
-                ((SupervChartPrototype)supervOutputPrototype).Start(period_s, window);
+                supervOutputPrototype.Start(period_s, window);
             }
         }
 
@@ -731,19 +731,19 @@ namespace DrareNo.SETLINE2.Devices
         {
             base.Clear();
 
-            ((SupervChartPrototype)this.input1Measure).Clear();
-            ((SupervChartPrototype)this.input1Display).Clear();
+            this.input1Measure.Clear();
+            this.input1Display.Clear();
             SupervAlarmPrototype[] array = this.alarms;
             for (int i = 0; i < array.Length; i++)
             {
                 SupervAlarmPrototype supervAlarmPrototype = array[i];
-                ((SupervChartPrototype)supervAlarmPrototype).Clear();
+                supervAlarmPrototype.Clear();
             }
             SupervOutputPrototype[] array2 = this.outputs;
             for (int i = 0; i < array2.Length; i++)
             {
                 SupervOutputPrototype supervOutputPrototype = array2[i];
-                ((SupervChartPrototype)supervOutputPrototype).Clear();
+                supervOutputPrototype.Clear();
             }
         }
 
@@ -756,19 +756,19 @@ namespace DrareNo.SETLINE2.Devices
             // the same time scale as the samples.
             decimal num_seconds = (decimal)Math.Round(timeSpan.TotalSeconds);
 
-            ((SupervChartPrototype)this.input1Measure).BreakChart(num_seconds);
-            ((SupervChartPrototype)this.input1Display).BreakChart(num_seconds);
+            this.input1Measure.BreakChart(num_seconds);
+            this.input1Display.BreakChart(num_seconds);
             SupervAlarmPrototype[] array = this.alarms;
             for (int i = 0; i < array.Length; i++)
             {
                 SupervAlarmPrototype supervAlarmPrototype = array[i];
-                ((SupervChartPrototype)supervAlarmPrototype).BreakChart(num_seconds);
+                supervAlarmPrototype.BreakChart(num_seconds);
             }
             SupervOutputPrototype[] array2 = this.outputs;
             for (int i = 0; i < array2.Length; i++)
             {
                 SupervOutputPrototype supervOutputPrototype = array2[i];
-                ((SupervChartPrototype)supervOutputPrototype).BreakChart(num_seconds);
+                supervOutputPrototype.BreakChart(num_seconds);
             }
         }
 
@@ -778,28 +778,28 @@ namespace DrareNo.SETLINE2.Devices
             TimeSpan timeSpan = now - startTime;
             decimal num_seconds = (decimal)Math.Round(timeSpan.TotalSeconds);
 
-            ((SupervChartPrototype)this.input1Measure).UpdateChart(num_seconds);
-            ((SupervChartPrototype)this.input1Display).UpdateChart(num_seconds);
+            this.input1Measure.UpdateChart(num_seconds);
+            this.input1Display.UpdateChart(num_seconds);
             SupervAlarmPrototype[] array = this.alarms;
             for (int i = 0; i < array.Length; i++)
             {
                 SupervAlarmPrototype supervAlarmPrototype = array[i];
-                ((SupervChartPrototype)supervAlarmPrototype).UpdateChart(num_seconds);
+                supervAlarmPrototype.UpdateChart(num_seconds);
             }
             SupervOutputPrototype[] array2 = this.outputs;
             for (int i = 0; i < array2.Length; i++)
             {
                 SupervOutputPrototype supervOutputPrototype = array2[i];
-                ((SupervChartPrototype)supervOutputPrototype).UpdateChart(num_seconds);
+                supervOutputPrototype.UpdateChart(num_seconds);
             }
         }
 
         protected override void DisposeCharts()
         {
-            ((SupervChartPrototype)this.input1Measure).Dispose();
-            ((SupervChartPrototype)this.input1Display).Dispose();
-            foreach (var alarm in this.alarms) ((SupervChartPrototype)alarm).Dispose();
-            foreach (var output in this.outputs) ((SupervChartPrototype)output).Dispose();
+            this.input1Measure.Dispose();
+            this.input1Display.Dispose();
+            foreach (var alarm in this.alarms) alarm.Dispose();
+            foreach (var output in this.outputs) output.Dispose();
             // Prototype charts are disposed before the base cleanup runs.
             base.DisposeCharts();
         }
@@ -969,19 +969,19 @@ namespace DrareNo.SETLINE2.Devices
                 DateTime relTime = new DateTime(startTime.Ticks);
                 relTime = relTime.AddSeconds((double)num_seconds);
                 csvReportRow.SetValue("abs_time", relTime.ToString());
-                ((SupervChartPrototype)this.input1Measure).UpdateReport(csvReportRow, i);
-                ((SupervChartPrototype)this.input1Display).UpdateReport(csvReportRow, i);
+                this.input1Measure.UpdateReport(csvReportRow, i);
+                this.input1Display.UpdateReport(csvReportRow, i);
                 SupervAlarmPrototype[] array = this.alarms;
                 for (int j = 0; j < array.Length; j++)
                 {
                     SupervAlarmPrototype supervAlarmPrototype = array[j];
-                    ((SupervChartPrototype)supervAlarmPrototype).UpdateReport(csvReportRow, i);
+                    supervAlarmPrototype.UpdateReport(csvReportRow, i);
                 }
                 SupervOutputPrototype[] array2 = this.outputs;
                 for (int j = 0; j < array2.Length; j++)
                 {
                     SupervOutputPrototype supervOutputPrototype = array2[j];
-                    ((SupervChartPrototype)supervOutputPrototype).UpdateReport(csvReportRow, i);
+                    supervOutputPrototype.UpdateReport(csvReportRow, i);
                 }
             }
 
@@ -1111,11 +1111,11 @@ namespace DrareNo.SETLINE2.Devices
             protected override void CreateMinMax()
             {
                 base.CreateMinMax();
-                ((SupervInputPrototype)this).minimumSlider.LinePen = new Pen(ZENRETIX_XALIS_Const.PrimaryColor, 1f);
-                ((SupervInputPrototype)this).maximumSlider.LinePen = new Pen(ZENRETIX_XALIS_Const.PrimaryColor, 1f);
-                ((SupervInputPrototype)this).minIcon.Icon = XALIS.XalisResources.MinIcon;
-                ((SupervInputPrototype)this).maxIcon.Icon = XALIS.XalisResources.MaxIcon;
-                ((SupervInputPrototype)this).minMaxBand.Brush = new SolidBrush(ZENRETIX_XALIS_Const.SecondaryColor);
+                this.minimumSlider.LinePen = new Pen(ZENRETIX_XALIS_Const.PrimaryColor, 1f);
+                this.maximumSlider.LinePen = new Pen(ZENRETIX_XALIS_Const.PrimaryColor, 1f);
+                this.minIcon.Icon = XALIS.XalisResources.MinIcon;
+                this.maxIcon.Icon = XALIS.XalisResources.MaxIcon;
+                this.minMaxBand.Brush = new SolidBrush(ZENRETIX_XALIS_Const.SecondaryColor);
             }
 
             public override void UpdateUnit(string u)
