@@ -57,16 +57,16 @@ namespace DrareNo
 			try
 			{
 				String textToverify = Text; // it will not be the final text, it will be perhaps modified later
+				IPAddress address = IPAddress.Parse(textToverify);
 				foreach (string pattern in ExcludePatterns)
 				{
 					Regex myRegex = new Regex(pattern);
 					// Any exclusion match is treated like a parse failure.
-					if (myRegex.IsMatch(textToverify) || myRegex.IsMatch(IPAddress.Parse(textToverify).ToString()))
+					if (myRegex.IsMatch(textToverify) || myRegex.IsMatch(address.ToString()))
 					{
 						throw new Exception(String.Format("\"{0}\" matches exclusion pattern \"{1}\"", textToverify, pattern));
 					}
 				}
-				IPAddress address = IPAddress.Parse(textToverify);
 			}
 			catch
 			{
