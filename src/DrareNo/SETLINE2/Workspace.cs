@@ -1105,7 +1105,6 @@ namespace DrareNo.SETLINE2
 			} else if(tn is FolderNode) {
 				if(TreesToolkit.TreeNodeIsAncestorOf(tn, devicesTreeRoot)) {
 					removeToolStripMenuItem.Visible = true;
-					removeToolStripMenuItem.Tag = tn;
 					devicesRootContextMenuStrip.Show(treeView1, mea.Location);
 				}
 			} else if(tn is DeviceNode) {
@@ -1145,7 +1144,6 @@ namespace DrareNo.SETLINE2
 				deviceContextMenuStrip.Show(treeView1, mea.Location);
 			} else if(tn is ActivityNode) {
 				ActivityNode an = (ActivityNode) tn;
-				removeToolStripMenuItem2.Tag = an;
 				activityContextMenuStrip.Show(treeView1, mea.Location);
 			}
 		}
@@ -1255,7 +1253,7 @@ namespace DrareNo.SETLINE2
 		}
 
 		private void removeToolStripMenuItem_Click(object sender, EventArgs e) {
-			TreeNode tn = (TreeNode)((ToolStripItem)sender).Tag;
+			TreeNode tn = treeView1.SelectedNode;
 
 			if(TreesToolkit.TreeNodeIsAncestorOf(tn, devicesTreeRoot)) {
 				RemoveDeviceNodes(tn);
@@ -1313,7 +1311,7 @@ namespace DrareNo.SETLINE2
 
 		private void removeToolStripMenuItem1_Click(object sender, EventArgs e)
 		{
-			TreeNode tn = (TreeNode)((ToolStripItem)sender).Tag;
+			TreeNode tn = treeView1.SelectedNode;
 
 			RemoveDeviceNodes(tn);
 		}
@@ -1357,7 +1355,7 @@ namespace DrareNo.SETLINE2
 		}
 
 		private void removeToolStripMenuItem2_Click(object sender, EventArgs e) {
-			TreeNode tn = (TreeNode)((ToolStripItem)sender).Tag;
+			TreeNode tn = treeView1.SelectedNode;
 			if(tn is ActivityNode) {
 				ActivityNode an = (ActivityNode) tn;
 				Setline2.MainWindow.RemoveActivity(an.Activity);
@@ -1365,7 +1363,7 @@ namespace DrareNo.SETLINE2
 		}
 
 		private void onlineToolStripMenuItem_Click(object sender, EventArgs e) {
-			TreeNode tn = (TreeNode)((ToolStripItem)sender).Tag;
+			TreeNode tn = treeView1.SelectedNode;
 			DeviceNode dn = (DeviceNode) tn;
 			try
 			{
