@@ -100,7 +100,7 @@ namespace DrareNo.SETLINE2.Devices
                 if (c.Online)
                 {
                     c.OnlineProperty.PropertyWritten += TcpClientOnlineProperty_PropertyUpdated;
-                    activeClients.Add(c);
+                    lock (activeClients) activeClients.Add(c);
                 }
             }
 
@@ -158,10 +158,17 @@ namespace DrareNo.SETLINE2.Devices
             //Reset internal state
             this.StateProperty.Reset(TcpServerStates.CLIENTS_SHUTDOWN_ERROR);
 
-            foreach (TcpClient c in activeClients)
+            // Taken out under the lock, since clients are accepted and dropped on other threads.
+            TcpClient[] clients;
+            lock (activeClients)
+            {
+                clients = activeClients.ToArray();
+                this.activeClients.Clear();
+            }
+            foreach (TcpClient c in clients)
             {
                 // Unsubscribe first: setting Online false would otherwise run the handler, which
-                // removes the client from activeClients while this loop iterates it and throws.
+                // disposes the client a second time.
                 c.OnlineProperty.PropertyWritten -= TcpClientOnlineProperty_PropertyUpdated;
 
                 try
@@ -175,9 +182,6 @@ namespace DrareNo.SETLINE2.Devices
                     this.StateProperty.Set(IOStateLevels.Warning, TcpServerStates.CLIENTS_SHUTDOWN_ERROR, "Failed to close one or more : " + ex.Message);
                 }
             }
-
-            // Emptied after the loop, since the list cannot change during foreach.
-            this.activeClients.Clear();
 
             //Cleanup network sockets
             try
@@ -211,7 +215,7 @@ namespace DrareNo.SETLINE2.Devices
             {
                 client.Dispose();
                 client.OnlineProperty.PropertyWritten -= TcpClientOnlineProperty_PropertyUpdated;
-                this.activeClients.Remove(client);
+                lock (activeClients) this.activeClients.Remove(client);
             }
         }
 
