@@ -69,7 +69,9 @@ namespace Tests
                 foreach (string line in new[] { "Title;Bench report", "Operator;Alice", "Introduction text", "Name;Value;Unit;", "gain;1.25;V;", "offset;0.5;;", "serial;serial-42;", "Conclusion text" })
                     Assert.Contains(line, csv);
 
-                string ods = Filled<OdsReport>().ExportToFile(dir);
+                var odsReport = Filled<OdsReport>();
+                odsReport.GetTable("results").Rows[2].SetValue("value", "1,5");   // a decimal comma
+                string ods = odsReport.ExportToFile(dir);
                 Assert.EndsWith(".ods", ods);
                 using (ZipFile zip = ZipFile.Read(ods))
                 {
@@ -81,10 +83,12 @@ namespace Tests
                     doc.Load(content);
                     var ns = new XmlNamespaceManager(doc.NameTable);
                     ns.AddNamespace("table", OdsReport.XMLNS_TABLE);
+                    ns.AddNamespace("office", OdsReport.XMLNS_OFFICE);
                     string[] Rows(string name) => doc.SelectNodes("//table:table[@table:name='" + name + "']/table:table-row", ns).Cast<XmlNode>()
                         .Select(r => string.Join(";", r.SelectNodes("table:table-cell", ns).Cast<XmlNode>().Select(c => c.InnerText))).ToArray();
                     Assert.Equal(2, doc.SelectNodes("//table:table", ns).Count);
-                    Assert.Equal(new[] { "Name;Value;Unit", "gain;1.25;V", "offset;0.5;", "span;12;mA" }, Rows("Results"));
+                    Assert.Equal(new[] { "Name;Value;Unit", "gain;1.25;V", "offset;0.5;", "span;1,5;mA" }, Rows("Results"));
+                    Assert.Equal(new[] { "1.25", "0.5" }, doc.SelectNodes("//table:table-cell/@office:value", ns).Cast<XmlNode>().Select(v => v.Value));
                     Assert.Equal(new[] { "Key;Text", "serial;serial-42", "firmware;firmware-42" }, Rows("Identification"));
                 }
 

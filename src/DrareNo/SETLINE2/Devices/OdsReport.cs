@@ -83,14 +83,17 @@ namespace DrareNo.SETLINE2.Devices
         }
 
         /// <summary>
-        /// Export content to printer.
+        /// Export content to printer: the document is saved to a temporary file and opened in the
+        /// system's spreadsheet viewer, which prints it.
         /// </summary>
         /// <param name="showOptions"></param>
         protected override void ExportToPrinterImpl(bool showOptions)
         {
             var dir = GenerateOdsWorkingCopy();
             ProduceReport(dir);
-            RepackOdsWorkingCopy(dir, null);
+            String fileName = Path.Combine(Path.GetTempPath(), Path.ChangeExtension(Path.GetRandomFileName(), FileExtension));
+            RepackOdsWorkingCopy(dir, fileName);
+            SystemToolkit.Open(fileName);
         }
 
         private void RepackOdsWorkingCopy(string workingDir, string outputFile)
@@ -337,10 +340,10 @@ namespace DrareNo.SETLINE2.Devices
                         continue;
 
                     decimal dValue;
-                    // NumberStyles.Any accepts thousands separators, sign, parentheses, exponent
-                    // and the invariant currency sign: "1,234.50" becomes 1234.50, "(5)" becomes
-                    // -5, and "1,5" becomes 15.
-                    bool isNumeric = Decimal.TryParse(value.Title, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out dValue);
+                    // NumberStyles.Any without thousands separators accepts sign, parentheses,
+                    // exponent and the invariant currency sign: "(5)" becomes -5, while "1,5" (a
+                    // decimal comma) stays text rather than becoming 15.
+                    bool isNumeric = Decimal.TryParse(value.Title, System.Globalization.NumberStyles.Any & ~System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out dValue);
                     if (isNumeric)
                     {
                         // value cell type
