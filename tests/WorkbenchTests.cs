@@ -335,6 +335,9 @@ namespace Tests
                     opened.Add(w.SelectedActivity.GetType().Name + ":" + w.SelectedActivity.ActivityContext);
                 }
                 Assert.Equal(new[] { "ScriptEditor:" + files[0].File, "DocBrowser:" + files[1].File, "FacadeViewer:" }, opened.Select(o => o.Replace(files[2].File, "")).ToArray());
+                DocBrowser browser = w.FindActivities().OfType<DocBrowser>().Single();
+                DoubleClick(w, files[1]);   // the document again: its browser comes to the front
+                Assert.Same(browser, w.SelectedActivity);
             }
             finally { Quit(w); RegistryToolkit.RemoveValue(RegistryToolkit.KeyForScanDir(1)); }
         }
@@ -406,6 +409,14 @@ namespace Tests
                 editor.StartScript();
                 ScriptView view = All(dashboard.ActivityUI).OfType<ScriptView>().Single();
                 Pump(() => view.maskedTextBox1.Enabled);
+                // Answering No keeps the editor, whether it is removed or another workspace is loaded.
+                Func<Form, bool> question = f => All(f).OfType<Button>().Any(b => b.Text == "No");
+                WhenShown(question, f => Click(f, "No"));
+                w.RemoveActivity(editor);
+                WhenShown(question, f => Click(f, "No"));
+                Call(w, "LoadWorkspaceFrom_delegate", file);
+                Assert.True(w.Workspace.Exists(editor) && !editor.IsActivitySafeToClose);
+                Assert.Same(editor, w.FindActivityTab(editor).Activity);
                 bool asked = false;
                 WhenShown(f => All(f).OfType<Button>().Any(b => b.Text == "No"), f => { asked = true; Click(f, "No"); });
                 w.Close();

@@ -274,7 +274,7 @@ namespace DrareNo.SETLINE2 {
 					if (current.Activity.IsActivitySafeToSwitch == false) {
 						// The prompt appears only when the tab being left reports itself unsafe to
 						// switch. Any answer other than Yes keeps the current tab.
-						DialogResult result = currentAskIfActivityIsSafeToSwitchDelegate(current.Activity, next.Activity);
+						DialogResult result = currentAskIfActivityIsSafeToSwitchDelegate(current.Activity, next != null ? next.Activity : null);
 						if (result != DialogResult.Yes) {
 							e.Cancel = true;
 						}
@@ -315,8 +315,12 @@ namespace DrareNo.SETLINE2 {
 			if (me.Button == MouseButtons.Right) {
 				for (int i = 0; i < tabControl1.TabCount; i++) {
 					if (tabControl1.GetTabRect(i).Contains(me.Location)) {
-						// The menu acts on the selected tab: the right-clicked one.
+						// The menu acts on the selected tab: the right-clicked one. None shows when
+						// the user stays on the current tab.
 						tabControl1.SelectedIndex = i;
+						if (tabControl1.SelectedIndex != i) {
+							break;
+						}
 						if (tabControl1.TabPages[i] is ActivityTab) {
 							renameThisActivityToolStripMenuItem.Enabled = true;
 						}
@@ -515,10 +519,14 @@ namespace DrareNo.SETLINE2 {
         ActivityTab CreateActivityTab(Activity a) {
 
 			// An activity that is not tied to an object must already be in the workspace before it
-			// gets a tab.
+			// gets a tab. A single-instance one stands for the instance the workspace holds.
 			if (a.TiedToAnObject == false) {
 				if (workspace != null && workspace.Exists(a) == false) {
-					throw new Exception("Cannot open activity");
+					List<Activity> held = a.MultipleInstancesAllowed ? new List<Activity>() : workspace.FindActivities(a.BaseTitle, a.ActivityContext);
+					if (held.Count == 0) {
+						throw new Exception("Cannot open activity");
+					}
+					a = held[0];
 				}
 			}
 
@@ -567,11 +575,14 @@ namespace DrareNo.SETLINE2 {
         //-----------------------------------------
 
         public void RemoveActivity(Activity a) {
+			// An activity the user keeps open stays in the workspace, whole.
+			if (CloseActivity(a) == false) {
+				return;
+			}
 			if (a.TiedToAnObject == false) {
 				workspace.Remove(a);
 				a.Dispose();
 			}
-			CloseActivity(a);
 		}
 
         //-----------------------------------------
@@ -765,11 +776,17 @@ namespace DrareNo.SETLINE2 {
 
         //-----------------------------------------
 
-        public void ClearWorkspace() {
-			KillTabPages(tabControl1.TabPages);
+        /// <summary>
+        /// Nothing is cleared, and false is returned, when the user keeps an unsafe activity open.
+        /// </summary>
+        public bool ClearWorkspace() {
+			if (KillTabPages(tabControl1.TabPages) == false) {
+				return false;
+			}
 			workspace.Clear();
 			Workspace.GoOffline(DeviceRegistry.FindAllDevices());
 			DeviceRegistry.UnregisterAll();
+			return true;
 		}
 
         //-----------------------------------------
@@ -842,9 +859,12 @@ namespace DrareNo.SETLINE2 {
 
 
 			// The current tabs, workspace and device registrations are cleared before parsing
-			// starts. A file that fails partway therefore leaves only what was read up to that
-			// point.
-			ClearWorkspace();
+			// starts, unless the user keeps an activity open. A file that fails partway therefore
+			// leaves only what was read up to that point.
+			if (ClearWorkspace() == false) {
+				fs.Close();
+				return;
+			}
 			_jit_selected_tab_ = -1;
 			while (reader.Read()) {
 
