@@ -86,6 +86,9 @@ namespace Tests
             ui.execute();
             Assert.Equal("C101", ui.replyBox.Text);
             Assert.Equal(new[] { "Modbus exception 01 (ILLEGAL FUNCTION) to function 41" }, errors);
+            master.Connection = new TcpClient { DeviceIdentifier = "127.0.0.1:" + CoreTests.FreePort() };
+            master.Wk6000_input_calibration(0, 230, 5);   // nothing answers: the calibration failed
+            Assert.Equal(2, errors.Count);
         }
 
         [Fact]
@@ -140,10 +143,13 @@ namespace Tests
             Encoding.ASCII.GetBytes(string.Concat(rows)).CopyTo(instrument.Image, 2 * 0x2711);
             var lcd = new LcdStream { Connection = new TcpClient { DeviceIdentifier = "127.0.0.1:" + CoreTests.FreePort() } };
             var ui = (LcdStreamUI)lcd.ActivityUI;
+            var errors = new List<string>();
+            lcd.Console.ExceptionSet += errors.Add;
             using (Show(ui))
             {
-                lcd.Start();      // nothing answers: the start fails, and it can be started again
+                lcd.Start();      // nothing answers: the start fails, says so, and it can be started again
                 Until(() => !ScriptTests.Field<Thread>(lcd, "_sinkThread_").IsAlive);
+                Assert.Single(errors);
                 lcd.Connection = stream;
                 lcd.Start();
                 Until(() => ui.LCD.RowText(4) == rows[4]);
@@ -165,10 +171,13 @@ namespace Tests
             var sink = new StreamSink { Connection = new TcpClient { DeviceIdentifier = "127.0.0.1:" + CoreTests.FreePort() } };
             var lines = new List<string>();
             sink.Console.DebugAdded += s => { lock (lines) lines.Add(s); };
+            var errors = new List<string>();
+            sink.Console.ExceptionSet += errors.Add;
             using (Show(sink.ActivityUI))
             {
-                sink.Start();     // nothing answers: the start fails, and it can be started again
+                sink.Start();     // nothing answers: the start fails, says so, and it can be started again
                 Until(() => !ScriptTests.Field<Thread>(sink, "_sinkThread_").IsAlive);
+                Assert.Single(errors);
                 sink.Connection = new TcpClient { DeviceIdentifier = "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port, ReadTimeout = 200 };
                 sink.Start();
                 Until(() => listener.Pending());

@@ -62,7 +62,8 @@ namespace DrareNo.SETLINE2
   }
 
   /// <summary>
-  /// Hard stop that does not wait for the thread to finish. Dispose and forced removal use it.
+  /// Hard stop that waits for the thread to take the stream offline. Dispose and forced removal
+  /// use it.
   /// </summary>
   internal void Abort()
   {
@@ -70,7 +71,10 @@ namespace DrareNo.SETLINE2
    {
     if ( _sinkThread_ != null )
      if ( _sinkThread_.IsAlive )
+     {
       _sinkThread_.Abort();
+      _sinkThread_.Join();
+     }
    }
   }
 
@@ -223,13 +227,18 @@ namespace DrareNo.SETLINE2
     } while ( _runThread_ );
    }
 
-   catch
+   catch ( ThreadAbortException )
    {
+   }
+
+   catch ( Exception e )
+   {
+    console.Exception = e.Message;
    }
 
    finally
    {
-    // Reached on a stop or on any error, which the empty catch hides. Either way the flag is
+    // Reached on a stop or on any error, which the console shows. Either way the flag is
     // cleared (so a failed start can be started again), the device goes offline and the checkbox
     // is reset.
     _runThread_ = false;

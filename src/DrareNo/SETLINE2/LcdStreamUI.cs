@@ -1,10 +1,13 @@
 using System.Windows.Forms;
 
+using DrareNo.SETLINE2.Devices;
+
 namespace DrareNo.SETLINE2
 {
 	/// <summary>
 	/// The LCD stream's page: the stream, Start/Stop, the screen and its five keys. The keys work
-	/// while the stream runs, and stay disabled from a press until the stream has sent it.
+	/// while the stream runs, and stay disabled from a press until the stream has sent it. Errors go to
+	/// the console below.
 	/// </summary>
 	public class LcdStreamUI : UserControl
 	{
@@ -32,6 +35,9 @@ namespace DrareNo.SETLINE2
 			AddKey(keys, "Right", 160, 50, lcdStream.Right);
 			AddKey(keys, "Down", 80, 100, lcdStream.Down);
 			AutoScroll = true;
+			ScriptConsoleActivityUI consoleUI = new ScriptConsoleActivityUI(lcdStream.Console);
+			consoleUI.Dock = DockStyle.Fill;
+			Controls.Add(consoleUI);
 			Controls.Add(ControlRows.Build("Connection:", connectionComboBox, startStopCheckBox, null, LCD, null, keys));
 		}
 

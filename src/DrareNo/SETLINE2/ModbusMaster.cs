@@ -792,8 +792,7 @@ namespace DrareNo.SETLINE2
   }
 
   /// <summary>
-  /// Any failure in the sequence is swallowed by the outer catch. Results appear only on the
-  /// console.
+  /// Any failure in the sequence is shown on the console by the outer catch, as the results are.
   /// </summary>
   internal void Wk6000_input_calibration(byte step, float refVoltage, float refCurrent)
   {
@@ -833,8 +832,9 @@ namespace DrareNo.SETLINE2
      Connection.GoOffline(goGuid);
     }
    }
-   catch
+   catch ( Exception e )
    {
+    console.Exception = e.Message;
    }
   }
  }

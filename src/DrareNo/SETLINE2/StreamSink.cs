@@ -38,11 +38,11 @@ namespace DrareNo.SETLINE2
 		/// <summary>The console used by this activity.</summary>
 		internal Devices.ScriptConsole Console { get { return this.console; } }
 
-		/// <summary>Force thread to abort.</summary>
+		/// <summary>Force thread to abort, and wait until it has taken the stream offline.</summary>
 		internal void Abort()
 		{
 			lock(_lock_)
-			{ if(_sinkThread_ != null) if(_sinkThread_.IsAlive) _sinkThread_.Abort(); }
+			{ if(_sinkThread_ != null) if(_sinkThread_.IsAlive) { _sinkThread_.Abort(); _sinkThread_.Join(); } }
 		}
 
 		/// <summary>Start the sink thread and actually start reading and display received bytes.</summary>
@@ -101,7 +101,8 @@ namespace DrareNo.SETLINE2
 				}
 				while(_runThread_);
 			}
-			catch {}	// ignore all exceptions
+			catch(ThreadAbortException) {}
+			catch(Exception e) { console.Exception = e.Message; }	// shown on the console
 			// The flag is cleared however the thread ends, so a failed start can be started again.
 			finally { _runThread_ = false; this.Connection.GoOffline(current); OnSinkStopped(); }
 		}
