@@ -216,6 +216,17 @@ namespace Tests
         }
 
         [Fact]
+        public void RibbonLaysItsButtonsOutWithoutTheGapOfARemovedOne()
+        {
+            var ribbon = new Ribbon();
+            Button one = new Button { Text = "one" }, two = new Button { Text = "two" };
+            ribbon.Add(one);
+            ribbon.Add(two);
+            ribbon.Remove(one);
+            Assert.Equal((two.Margin.Left, two.Width + two.Margin.Horizontal), (two.Left, ribbon.GetControls().Owner.Width));
+        }
+
+        [Fact]
         public void SynchronizerHoldsACheckpointUntilEveryRegisteredThreadReachesIt()
         {
             string id = "tests-" + Guid.NewGuid();

@@ -63,8 +63,9 @@ namespace DrareNo
         {
             if (sortedControls.Contains(c))
             {
-                slavePanel.Controls.Remove(c);
+                // Out of the ordering first, so the layout that ControlRemoved runs closes its gap.
                 sortedControls.Remove(c);
+                slavePanel.Controls.Remove(c);
                 c.TextChanged -= control_TextChanged;
                 c.VisibleChanged -= control_VisibleChanged;
             }
