@@ -104,8 +104,11 @@ namespace FTDI
                             // unit.
                             break;
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            // Shown beside its serial; the unit isn't tried again until the next Start.
+                            backgroundWorker1.ReportProgress(1, ex.Message);
+                            devicestoIgnore.Add(sn);
                         }
                     }
                 }
