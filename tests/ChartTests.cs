@@ -68,6 +68,17 @@ namespace Tests
                 a.AddPoint(5.5m, 1);
                 Pump();
                 Assert.True(tip.Visible);
+
+                // Hovering the second series, then where its line crosses a point of the first:
+                // the highlighted series keeps no point of the other one.
+                Cursor.Position = cc.PointToScreen(new Point(cc.XAxis.ChartToScreen(2), cc.YAxis1.ChartToScreen(4)));
+                Pump();
+                Cursor.Position = cc.PointToScreen(new Point(cc.XAxis.ChartToScreen(5), cc.YAxis1.ChartToScreen(1)));
+                Pump();
+                Assert.Equal((1, null), (ScriptTests.Field<int>(cc, "highlightedChart"), ScriptTests.Field<ChartPoint>(cc, "highlightedPoint")));
+                // The hovered series removed, the chart still draws.
+                cc.Remove(b);
+                using (Graphics g = Graphics.FromImage(bmp)) { cc.Draw(g); }
             }
         }
 
@@ -134,6 +145,9 @@ namespace Tests
                     target.DataGridView[0, 2].Value = 1m;
                     Assert.Equal(new decimal[] { 1, 1, 2 }, target.Chart.Points.Select(p => p.X));
                 }
+                // A dot typed where it separates thousands is still the decimal point.
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal((1.5m, 2.5m), (ChartDataGridView.Parse("1.5"), ChartDataGridView.Parse("2,5")));
             }
             finally
             {

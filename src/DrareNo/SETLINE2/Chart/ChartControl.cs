@@ -205,6 +205,8 @@ namespace DrareNo.SETLINE2.Chart {
         }
         private void _Remove(ChartData chart) {
             if (charts.Contains(chart)) {
+                // The highlight indexes charts: it is dropped first, and the control repainted.
+                MouseHasLeft();
                 int index = charts.IndexOf(chart);
                 charts.RemoveAt(index);
                 // Removing at the same index keeps selectionCache aligned with charts; removing by
@@ -448,7 +450,10 @@ namespace DrareNo.SETLINE2.Chart {
             SmoothingMode orig = graphics.SmoothingMode;
             graphics.SmoothingMode = SmoothingMode.HighQuality;
 
-            Draw(graphics);
+            // The cache may be rebuilt meanwhile on a thread that changes the chart data.
+            lock (chartDataLock) {
+                Draw(graphics);
+            }
 
             graphics.SmoothingMode = orig;
 
@@ -940,6 +945,8 @@ namespace DrareNo.SETLINE2.Chart {
                             foundCurrent = true;
                             if (indexOfClosestInSelected == -1) {
                                 closestPoint = candidateClosestPoint;
+                                // An earlier chart's exact point is not this chart's.
+                                highlightedPoint = null;
                             }
                             else {
                                 highlightedPoint = charts[i].SelectedPoints[indexOfClosestInSelected];

@@ -327,10 +327,10 @@ namespace DrareNo.SETLINE2.Chart {
 		/// <exception cref="System.FormatException">Thrown when text can't be parsed to value</exception>
 		public static decimal Parse(string s) {
 			try {
-				// The current culture is tried first. If it rejects the text, the invariant
-				// culture is used, so "1.5" is still read as 1.5 under a culture whose decimal
-				// separator is a comma.
-				return decimal.Parse(s);
+				// The current culture is tried first, without thousands separators. If it rejects
+				// the text, the invariant culture is used, so "1.5" is still read as 1.5 under a
+				// culture whose decimal separator is a comma (and whose thousands separator is a dot).
+				return decimal.Parse(s, NumberStyles.Number & ~NumberStyles.AllowThousands);
 			}
 			catch (FormatException) {
 				return decimal.Parse(s, CultureInfo.InvariantCulture);
