@@ -323,6 +323,11 @@ namespace Tests
             Assert.Equal((null, -1), (list.Value, list.Index));
             list.Reset();
             Assert.Equal("B", list.Value);
+
+            var table = new InteractiveTable(device, "Segments", false, new decimal[] { 1, 2 }, new decimal[] { 10, 20 });
+            Assert.True(table.SetYSilently(1, 50));
+            table.Reset();
+            Assert.Equal((20m, 20m), (table.GetY(1), table.YMax));
         }
 
         static IEnumerable<Control> All(Control c)

@@ -189,10 +189,12 @@ namespace DrareNo.SETLINE2.Devices
 
     /// <summary>
     /// Changes one Y value in place with no lock, no notification and no min/max rescan; returns
-    /// true when the value differed.
+    /// true when the value differed. The defaults are copied first, so Reset can restore them.
     /// </summary>
     public bool SetYSilently(int index, decimal value)
     {
+      if (yValues == defaultY)
+        yValues = (decimal[])defaultY.Clone();
       decimal oldValue = yValues[index];
       yValues[index] = value;
 
