@@ -53,6 +53,7 @@ namespace DrareNo
                     throw new TimeoutException();
                 }
 
+                // The releaser has already marked the section as this writer's.
                 WritersWaitingToAcquireWriterLock--;
                 WriterInCriticalSection = true;
             }
@@ -77,10 +78,13 @@ namespace DrareNo
                     throw new TimeoutException();
                 }
 
+                // The releaser has already counted this reader in the section.
                 ReadersWaitingToAcquireReaderLock--;
             }
-
-            ReadersInCriticalSection++;
+            else
+            {
+                ReadersInCriticalSection++;
+            }
             Console.Out.WriteLine(ReadersInCriticalSection.ToString() + " reader(s) in critical section");
         }
 
@@ -93,10 +97,12 @@ namespace DrareNo
 
             WriterInCriticalSection = false;
 
-            // A waiting writer is served before any waiting reader.
+            // A waiting writer is served before any waiting reader. The section is handed over
+            // before they wake, so a thread arriving meanwhile doesn't find it free.
             if (WritersWaitingToAcquireWriterLock > 0)
             {
                 //find a writer if any or..
+                WriterInCriticalSection = true;
                 writersQueue.Release();
             }
             else
@@ -105,6 +111,7 @@ namespace DrareNo
                 for (int i = 0; i < ReadersWaitingToAcquireReaderLock; i++)
                 {
                     // One permit is released per waiting reader, so all of them enter together.
+                    ReadersInCriticalSection++;
                     readersQueue.Release();
                 }
             }
@@ -125,6 +132,7 @@ namespace DrareNo
                 if (WritersWaitingToAcquireWriterLock > 0)
                 {
                     //There will be no more looked thread, so wake him up...
+                    WriterInCriticalSection = true;
                     writersQueue.Release();
                 }
             }
