@@ -522,8 +522,8 @@ namespace DrareNo.SETLINE2 {
 			// gets a tab. A single-instance one stands for the instance the workspace holds.
 			if (a.TiedToAnObject == false) {
 				if (workspace != null && workspace.Exists(a) == false) {
-					List<Activity> held = a.MultipleInstancesAllowed ? new List<Activity>() : workspace.FindActivities(a.BaseTitle, a.ActivityContext);
-					if (held.Count == 0) {
+					List<Activity> held = workspace.FindActivities(a.BaseTitle, a.ActivityContext);
+					if (a.MultipleInstancesAllowed || held.Count == 0) {
 						throw new Exception("Cannot open activity");
 					}
 					a = held[0];
